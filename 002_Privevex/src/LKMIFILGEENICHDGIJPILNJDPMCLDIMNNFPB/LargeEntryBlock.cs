@@ -1,0 +1,38 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
+	/// <summary>
+	/// Same layout as the 24-entry record but with 192 entries after the header.
+	/// </summary>
+	internal struct LargeEntryBlock {
+		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
+		public EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[] Entries;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal LargeEntryBlock(BinaryReader reader) {
+			EnsureInitialized();
+			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+			// 192 entries are read back to back; the reader ends just past the last one.
+			Entries = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[192];
+			for (int index = 0; index < 192; index++) {
+				Entries[index] = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN(reader);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void EnsureInitialized() {
+			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool AlwaysTrue() {
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool AlwaysFalse() {
+			return false;
+		}
+	}
+}

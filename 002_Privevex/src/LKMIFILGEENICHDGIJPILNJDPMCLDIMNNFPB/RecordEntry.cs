@@ -1,0 +1,45 @@
+using System.IO;
+using System.Runtime.CompilerServices;
+namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+{
+	/// <summary>
+	/// Reads one header followed by exactly one item from the stream, so each entry consumes the
+	/// bytes of both parts in that order.
+	/// </summary>
+	internal struct RecordEntry
+	{
+		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
+		public JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[] Items;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal RecordEntry(BinaryReader reader)
+		{
+			CallRuntimeHook();
+
+			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+
+			// The item count is fixed at one and never read from the data.
+			Items = new JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[1];
+			for (int i = 0; i < 1; i++)
+			{
+				Items[i] = new JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ(reader);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void CallRuntimeHook()
+		{
+			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool ReturnTrue()
+		{
+			return true;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool ReturnFalse()
+		{
+			return false;
+		}
+	}
+}

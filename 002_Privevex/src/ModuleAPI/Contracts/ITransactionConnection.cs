@@ -1,0 +1,64 @@
+using System.Diagnostics.CodeAnalysis;
+using TEN = Privevex.Noah.ErrorNotification;
+using log4net;
+using Privevex.Noah;
+using Privevex.Noah.Common;
+using Privevex.Noah.ClientIF;
+using Privevex.Noah.DataIF;
+using Privevex.Noah.Modules;
+using IMCBASE = IMCLauncher;
+using Privevex.Noah.Util;
+using util = Privevex.Noah.Util;
+
+namespace ModuleAPI.Contracts
+{
+    internal interface ITransactionConnection
+    {
+        /// <summary>
+        /// Transactions are addressed by an integer port number for lookup and removal, and by id
+        /// for cancellation.
+        /// </summary>
+        KNBNMLJCEICJAENOFJHFDKAIDACKPFABJLAP CreateSession();
+
+        void Connect(object connectionInformation, int Id);
+
+        /// <summary>
+        /// isRequest, the order type and the event type string fix what kind of transaction is
+        /// created.
+        /// </summary>
+        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE CreateTransaction(bool isRequest, TransactionOrderType transactionOrderType, string eventType);
+
+        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE GetTransaction(int portNumber);
+
+        void RemoveTransaction(int portNumber);
+
+        void Disconnect();
+
+        void CancelTransaction(int id);
+
+        /// <summary>
+        /// Returns an integer for the submitted request.
+        /// </summary>
+        int SubmitRequest(object reqestEntry);
+
+        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE GetTransactionByUrl(object url);
+
+        void HandleResponse(object httpResponse);
+
+        void HandleRequest(object httpRequest);
+
+        /// <summary>
+        /// Checks whether a URL is valid before a transaction is looked up by it.
+        /// </summary>
+        bool IsValidUrl(string url);
+
+        int TransactionCount { get; }
+        UserType UserType { get; }
+        string ServerUrl { get; }
+        bool IsConnected { get; }
+        /// <summary>
+        /// IsBusy and IsConnected let callers check the connection state before starting new work.
+        /// </summary>
+        bool IsBusy { get; }
+    }
+}

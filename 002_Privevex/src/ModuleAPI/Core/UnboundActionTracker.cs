@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Privevex.Noah.ClientIF;
+using Privevex.Noah.Modules;
+using log4net;
+
+namespace ModuleAPI.Core
+{
+    /// <summary>
+    /// Keeps the unbound actions of this client in step with the events of the NOAH client.
+    /// </summary>
+    internal class UnboundActionTracker : Privevex.Noah.Modules.IChain
+    {
+        static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
+        #region IChain implementation
+
+        UnboundActions actions;
+
+        public UnboundActions Actions
+        {
+            get { return actions; }
+        }
+
+        /// <summary>
+        /// Remove an action id from the referenced actions of every action in the collection
+        /// </summary>
+        /// <param name="actionId">The id of the action</param>
+        public void RemoveReferences(int actionId)
+        {
+            // Before the first Reload there is no collection, so there is nothing to clean up.
+            if (actions == null)
+                return;
+            // The count is read once; entries added to the collection while this runs are not
+            // visited.
+            int count = actions.Count;
+            for (int i = 0; i < count; i++)
+            {
+                UnboundAction action = actions[i];
+                if (action.ReferencedActions != null)
+                {
+                    // Duplicates of the id are all dropped, since every matching element is
+                    // skipped.
+                    bool found = false;
+                    List<int> kept = new List<int>();
+                    int length = action.ReferencedActions.Length;
+                    for (int j = 0; j < length; j++)
+                    {
+                        if (actionId != action.ReferencedActions[j])
+                            kept.Add(action.ReferencedActions[j]);
+                        else
+                            found = true;
+                    }
+                    // The array is replaced only when the id was present, so untouched actions
+                    // keep their array instance; an emptied list becomes null rather than a
+                    // zero-length array.
+                    if (found)
+                        action.ReferencedActions = kept.Count > 0 ? kept.ToArray() : null;
+                }
+            }
+        }
+        
+        /// <summary>
+        /// Reload all actions of this client that are not removed into a new collection
+        /// </summary>
+        public void Reload()
+        {
+            // A new collection replaces the old one, so entries added by earlier events are
+            // discarded on reload.
+            actions = new UnboundActions();
+
+            foreach (IUnBoundAction action in OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundActions(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId))
+            {
+                // Actions marked removed for this instance are skipped, so the list holds only
+                // live entries.
+                if (action.IsRemoved(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId))
+                    continue;
+                actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction(action, actions));
+            }
+        }
+
+        /// <summary>
+        /// Receive events from the NOAH Client.
+        /// </summary>
+        /// <param name="args">The client event</param>
+        /// <returns>True if the event type is handled here, else false</returns>
+        bool IChain.HandleRequest(INCEventArgs args)
+        {
+            // Every listed event type counts as handled even when its own processing logs an
+            // error.
+            bool handled = true;
+            // Every case dereferences the collection, so Reload must have run before the first
+            // event arrives.
+            switch (args.EventType)
+            {
+                case NCEventType.NCSubmitOrderRequest:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(714), args.EventType, args.ActionId, args.SessionId);
+                    // The new entry is fetched from the NOAH client by this instance's id and the
+                    // event's action id, then added with the collection as its owner.
+                    actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction((IUnBoundAction)OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundAction(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId, args.ActionId), actions));
+                    break;
+                case NCEventType.OrderStatus:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2004), args.EventType, args.ActionId, args.SessionId);
+                    try
+                    {
+                        // A status update for an id not in the list is caught and logged instead
+                        // of escaping to the NOAH client.
+                        actions.Get(args.ActionId, false).ELIAIKLDNACODBFCEHMDIIIBLIPCMMMBPNLN();
+                    }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2110), args.ActionId, ex.Message);
+                    }
+                    break;
+                case NCEventType.OnlineOrderStatus:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1492), args.EventType, args.ActionId, args.SessionId);
+                    try
+                    {
+                        // Parent is cleared before removal, so the entry no longer points at the
+                        // collection once it is dropped.
+                        actions.Get(args.ActionId, false).Parent = null;
+                        // Get is called a second time here; a false result from removal is logged
+                        // but does not stop the reference cleanup below.
+                        if (!actions.GPIEAOIINBILGCBCDDEPECFFOLGNMKDENGDK(actions.Get(args.ActionId, false)))
+                            log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1598), args.ActionId);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1730), args.ActionId, ex.Message);
+                    }
+                    // References to the id are stripped even when the removal above failed or
+                    // threw, so no remaining action keeps pointing at a deleted one.
+                    RemoveReferences(args.ActionId);
+                    break;
+                case NCEventType.NCRequestOrderReceiptRequest:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1898), args.EventType, args.ActionId, args.SessionId);
+                    actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction((IUnBoundAction)OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundAction(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId, args.ActionId), actions));
+                    break;
+                case NCEventType.NCRequestOrderStatusRequest:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(820), args.EventType, args.ActionId, args.SessionId);
+                    try
+                    {
+                        actions.Get(args.ActionId, false).Parent = null;
+                        if (!actions.GPIEAOIINBILGCBCDDEPECFFOLGNMKDENGDK(actions.Get(args.ActionId, false)))
+                            log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(926), args.ActionId);
+                    }
+                    catch (Exception ex)
+                    {
+                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1040), args.ActionId, ex.Message);
+                    }
+                    RemoveReferences(args.ActionId);
+                    break;
+                case NCEventType.NCOrderStatus:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1348), args.EventType, args.ActionId, args.SessionId);
+                    // Unlike the other status cases, this call is not wrapped in try/catch, so a
+                    // failure here propagates to the caller.
+                    actions.Get(args.ActionId, false).GIEDPBDGKNCDMICFGCGEGNIBDFCJLOKGAAJI(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1454));
+                    break;
+                case NCEventType.OnlineRequestOrderStatusRequest:
+                    if (log.IsInfoEnabled)
+                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1204), args.EventType, args.ActionId, args.SessionId);
+                    actions.Get(args.ActionId, false).GIEDPBDGKNCDMICFGCGEGNIBDFCJLOKGAAJI(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1310));
+                    break;
+                default:
+                    // Unlisted event types report false so the chain can pass them on.
+                    handled = false;
+                    break;
+            }
+            return handled;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,164 @@
+#pragma warning disable
+namespace Privevex.Noah.Modules {
+    using Privevex.Noah;
+    using Privevex.Noah.ClientIF;
+
+    /// <summary>
+    /// One converter entry: the class id plus the data type and the source and target formats it
+    /// converts between.
+    /// </summary>
+    public class ActionConverter : NoahObjectBase {
+
+        /// <summary>CLSID/PGID</summary>
+        private string clsid;
+        private short dataType;
+        private short fromDataFmt;
+        private short toDataFmt;
+        private bool validateFlag;
+        private NoahVersionType versionType;
+        private ActionConverters parent;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal ActionConverter() {
+            // Loader setup happens before any field is set; every field keeps its default until a
+            // caller assigns it.
+            Initialize();
+        }
+        /// <summary>
+        /// CLSID/PGID
+        /// </summary>
+        public string CLSID {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return clsid;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                // Stored as given; null and empty strings are kept without any check.
+                clsid = value;
+            }
+        }
+        public short DataType {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return dataType;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                dataType = value;
+            }
+        }
+        public short FromDataFmt {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return fromDataFmt;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                // Neither format setter compares against the other, so a converter whose source
+                // and target formats are equal is accepted.
+                fromDataFmt = value;
+            }
+        }
+        public short ToDataFmt {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return toDataFmt;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                toDataFmt = value;
+            }
+        }
+        public bool ValidateFlag {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return validateFlag;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                // Only stored here; nothing in this class reads the flag or validates data.
+                validateFlag = value;
+            }
+        }
+        public ActionConverters Parent {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return parent;
+            }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            internal set {
+                // Internal so only this assembly can attach the converter to its owning
+                // collection.
+                parent = value;
+            }
+        }
+        /// <summary>
+        /// The version is exposed through internal get and set methods rather than a public
+        /// property, so outside code can neither read nor change it.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
+        internal NoahVersionType GetVersionType() { return versionType; }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [System.Runtime.CompilerServices.SpecialName]
+        internal void SetVersionType(NoahVersionType value) { versionType = value; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void Initialize() {
+            RuntimeSupport.Loader.Initialize();
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static bool ReturnTrue() {
+            return true;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static bool ReturnFalse() {
+            return false;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetRegistry() {
+            // Returned as object, so callers must cast to the registry type they expect.
+            return InstanceSupport.Registry.GetCurrent();
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static int GetInstanceId(object instance) {
+            // The cast throws InvalidCastException if the instance is not a tracked object, and a
+            // null instance throws NullReferenceException.
+            return ((InstanceSupport.TrackedObject)instance).InstanceId;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static object GetClassPath(object converter, int index) {
+            // The index is passed straight to the converter; this helper checks neither its range
+            // nor the converter for null.
+            return ((IActionConverter)converter).ClassPath(index);
+        }
+        /// <summary>
+        /// Each getter below reads one field for the entry at index, so callers rebuild a converter
+        /// by passing the same index to all of them.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static short GetDataType(object converter, int index) {
+            return ((IActionConverter)converter).DataType(index);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static short GetFromDataFmt(object converter, int index) {
+            return ((IActionConverter)converter).FromDataFmt(index);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static short GetToDataFmt(object converter, int index) {
+            return ((IActionConverter)converter).ToDataFmt(index);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static bool GetValidateFlag(object converter, int index) {
+            // A wrong object type throws InvalidCastException from the cast before the index is
+            // used.
+            return ((IActionConverter)converter).ValidateFlag(index);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static NoahVersionType GetVersionType(object converter, int index) {
+            return ((IActionConverter)converter).VersionType(index);
+        }
+
+    }
+}

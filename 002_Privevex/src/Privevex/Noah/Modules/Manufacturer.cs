@@ -1,0 +1,52 @@
+using log4net;
+
+using Privevex.Noah.Common;
+using Privevex.Noah.Common.Define;
+using Privevex.Noah.Common.Properties;
+using NoahBizLogic;
+using NoahDataIdl;
+using Privevex.Data;
+using Privevex.Noah.ClientIF;
+
+namespace Privevex.Noah.Modules
+{
+    /// <summary>
+    /// 製造元クラスです。
+    /// </summary>
+    public class Manufacturer : NoahObjectBase
+    {
+        /// <summary>製造元コード</summary>
+        private readonly short _code;
+        /// <summary>製造元名称</summary>
+        private readonly string _name;
+        /// <summary>親製造元</summary>
+        private readonly Manufacturers _parent;
+
+        /// <summary>
+        /// オブジェクトを初期化します。
+        /// </summary>
+        internal Manufacturer()
+        { 
+        }
+
+        /// <summary>製造元コード</summary>
+        public short Code
+        {
+            // The field is readonly, so it can only be set in a constructor and the code stays
+            // fixed for the object's lifetime.
+            get { return _code; }
+        }
+        /// <summary>製造元の名称</summary>
+        public string Name
+        {
+            // Readonly like the code: the name cannot change after construction.
+            get { return _name; }
+        }
+        /// <summary>親製造元</summary>
+        public Manufacturers Parent
+        {
+            // Readonly: links this entry to its owning collection for its whole lifetime.
+            get { return _parent; }
+        }
+    }
+}

@@ -1,0 +1,454 @@
+namespace Privevex.Noah.Modules
+{
+	using System;
+	using Privevex.Noah.ClientIF;
+	using log4net;
+	using Microsoft.Win32;
+	using System.Collections.Generic;
+	using System.Collections.ObjectModel;
+	using System.Diagnostics;
+	using System.Reflection;
+	using System.Runtime.CompilerServices;
+	public sealed partial class ModuleAPI : MarshalByRefObject, IDisposable
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static string GetLauncherPath()
+		{
+			string text;
+			// When the path from string 29004 exists, the fixed path from string 29054 is used.
+			// Otherwise the launcher location is read from the LocalMachine registry hive, and the
+			// result is null if that value is missing or is not a string.
+			if (!PathExists(EncodedStrings.Default.Get(29004)))
+			{
+				text = ReadRegistryValue(RegistryHive.LocalMachine, EncodedStrings.Default.Get(29104), EncodedStrings.Default.Get(29166)) as string;
+			}
+			else
+			{
+				text = EncodedStrings.Default.Get(29054);
+			}
+			return text;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static void LaunchModule(int? actionId, object launchMode, object moduleObject)
+		{
+			Process process = new Process();
+			// UseShellExecute must be false to start the file directly with the arguments set
+			// below.
+			process.StartInfo.UseShellExecute = false;
+			process.StartInfo.FileName = GetLauncherPath();
+			// The arguments are built from pairs of a fixed prefix and a value, in a set order:
+			// class id, name, module id, action id, launch mode, launch option and launch context.
+			// A null action id adds only its prefix, with no value after it.
+			process.StartInfo.Arguments = string.Concat(new object[]
+			{
+				EncodedStrings.Default.Get(29192),
+				((Module)moduleObject).ClassId,
+				EncodedStrings.Default.Get(29202),
+				((Module)moduleObject).Name,
+				EncodedStrings.Default.Get(29214),
+				((Module)moduleObject).ModuleId,
+				EncodedStrings.Default.Get(29226),
+				actionId,
+				EncodedStrings.Default.Get(29238),
+				launchMode,
+				EncodedStrings.Default.Get(29250),
+				((Module)moduleObject).GetLaunchOption(),
+				EncodedStrings.Default.Get(29262),
+				((Module)moduleObject).GetLaunchContext()
+			});
+			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29274), process.StartInfo.Arguments);
+			// The result of Start is only logged. The method does not wait for the process or read
+			// its exit code.
+			bool flag = process.Start();
+			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29344), flag);
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void LaunchWithAction(Module module, Action action)
+		{
+			// Every public entry follows the same pattern: debug logging of entry and exit,
+			// EnsureInitialized before any work, and any exception logged as Fatal and then
+			// rethrown unchanged to the caller.
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29410), MethodBase.GetCurrentMethod().Name);
+				}
+				EnsureInitialized();
+				// A null action is allowed and launches the module with no action id.
+				int? actionId = action == null ? (int?)null : GetActionId(action);
+				// This launch mode differs from the one used for unbound actions, which tells the
+				// launcher which kind of action the id refers to.
+				LaunchModule(actionId, EncodedStrings.Default.Get(29434), module);
+			}
+			catch (Exception exception)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				// A bare throw keeps the original stack trace.
+				throw;
+			}
+			finally
+			{
+				// The exit log sits in the finally block, so it is written on success, on failure
+				// and on an early return alike.
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29440), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void LaunchWithUnboundAction(Module module, UnboundAction action)
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29464), MethodBase.GetCurrentMethod().Name);
+				}
+				EnsureInitialized();
+				// Unbound actions get their id through GetUnboundActionId, which is separate from
+				// the lookup used for bound actions.
+				int? actionId = action == null ? (int?)null : GetUnboundActionId(action);
+				LaunchModule(actionId, EncodedStrings.Default.Get(29488), module);
+			}
+			catch (Exception exception)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29494), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void EnableeTONA()
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29518), MethodBase.GetCurrentMethod().Name);
+				}
+				// This call only makes sure the API is initialized and does no other work.
+				EnsureInitialized();
+			}
+			catch (Exception exception)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29542), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+		public ActionCategories ActionCategories
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29566), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// The categories are built fresh on every read and are not cached.
+					return (ActionCategories)GetActionCategories(GetActionCategoriesSource());
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29590), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+		public ReadOnlyCollection<Action> ActionCollection
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				ReadOnlyCollection<Action> result;
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29614), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					Actions actions = new Actions();
+					// The instance id and the filter are passed to the client core so it returns
+					// only the actions that apply to this instance.
+					IEnumerable<IAction> clientActions = ((IClientCore)ClientConnection.Provider.GetInstance().GetClientCore()).GetActionCollection(ClientConnection.Provider.GetInstance().InstanceId, GetActionCollectionFilter());
+					foreach (IAction current in clientActions)
+					{
+						// Actions marked as removed for this instance are left out of the list
+						// returned to modules.
+						if (!current.IsRemoved(ClientConnection.Provider.GetInstance().InstanceId))
+						{
+							actions.AddAction(new Action(current, actions));
+						}
+					}
+					// The actions are copied into a new list so callers get a read-only snapshot
+					// that later changes to the Actions container do not alter.
+					List<Action> list = new List<Action>();
+					foreach (Action item in actions)
+					{
+						list.Add(item);
+					}
+					result = list.AsReadOnly();
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29638), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+				return result;
+			}
+		}
+		public Patient CurrentPatient
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29662), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// The patient is fetched once and cached in
+					// LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ; later calls return the cached object
+					// without asking the client core again. While the core reports no patient,
+					// nothing is cached, so the next call asks again.
+					if (LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ == null && GetPatient(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())) != null)
+					{
+						// The core is asked a second time here, so the object wrapped may differ
+						// from the one tested for null in the condition above.
+						LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = new Patient((IPatient)GetPatient(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())));
+						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+						{
+							// These details are written only when debug logging is enabled and
+							// only when the patient is first cached, not on every read.
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29686), (object)GetPatientId(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29720), GetPatientNumber(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29762), GetPatientFirstName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29810), GetPatientLastName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29860), GetPatientBirthDate(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+						}
+					}
+					return LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ;
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29906), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			private set
+			{
+				LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = value;
+			}
+		}
+		public Session CurrentSession
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29930), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// Without a current patient there is no session, so null is returned rather
+					// than asking for one.
+					if (CurrentPatient == null)
+					{
+						return null;
+					}
+					// CurrentPatient is read twice in this getter. After the first read caches a
+					// patient, the second read returns that same cached object.
+					return (Session)GetPatientSession(CurrentPatient);
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29954), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+		public User CurrentUser
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29978), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// Same caching rule as the patient: the user is read once and kept in
+					// MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO. A null user from the core leaves the
+					// field null, and the next call asks again.
+					if (MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO == null && GetUser(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())) != null)
+					{
+						MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = new User((IUser)GetUser(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())));
+						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+						{
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30002), GetUserId(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30042), GetUserName(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
+						}
+					}
+					return MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO;
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30074), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			private set
+			{
+				MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = value;
+			}
+		}
+		public bool EditOldActionsAllowed
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30098), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// The setting is read from the client context on each call, so a change there
+					// shows up at once.
+					return GetEditOldActionsAllowed(GetClientContext());
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30122), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+		public bool eTONAInstalled
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30146), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					return false;
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30170), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+		public int LanguageId
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30194), MethodBase.GetCurrentMethod().Name);
+					}
+					EnsureInitialized();
+					// The language is read from the client core on each call and is not cached.
+					return GetLanguageId(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext()));
+				}
+				catch (Exception exception)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30218), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,528 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Remoting;
+using System.Runtime.ExceptionServices;
+using Privevex.Noah.ClientIF;
+using Privevex.Noah.DataInterfaces.Data;
+using System.Reflection;
+using log4net;
+using Privevex.Noah.Util;
+
+namespace Privevex.Noah.Modules
+{
+	public sealed partial class ModuleAPI : MarshalByRefObject, IDisposable
+	{
+		public int RegionId
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30242), MethodBase.GetCurrentMethod().Name);
+					}
+					// Every public member calls CheckConnected before using Connection, and any
+					// exception is logged and rethrown unchanged.
+					this.CheckConnected();
+					return ((IClientCore)this.Connection.ClientCore).GetRegionId(this.Connection.InstanceId);
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30266), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		public Manufacturer Manufacturer
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30290), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					// Bits 16-31 of the effective module id hold the manufacturer's module type
+					// id. For example, an id of 0x00050012 gives 5. The lookup uses the alias when
+					// one is set, so the manufacturer follows the alias.
+					int num = this.GetEffectiveModuleId() >> 16 & 0xFFFF;
+					foreach (Manufacturer manufacturer in this.Data.Manufacturers)
+					{
+						if ((int)manufacturer.ModuleTypeId == num)
+						{
+							return manufacturer;
+						}
+					}
+					// Returns null when no manufacturer in the catalogue has that type id. Callers
+					// that read ModuleTypeId straight off the result then throw a
+					// NullReferenceException.
+					return null;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30314), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		public Manufacturers Manufacturers
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30338), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					return this.Data.Manufacturers;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30362), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private bool CanUseAlias(int num)
+		{
+			int instanceId = this.Connection.InstanceId;
+			List<IModuleAlias> moduleAliases = ((ISettings)this.Connection.ClientCore).GetModuleAliases(instanceId);
+			if (moduleAliases == null)
+			{
+				return false;
+			}
+			// Only the first alias entry that reports a replacement list for this instance is
+			// used. Later entries are never consulted, even if they would allow the id.
+			IModuleAlias moduleAlias = moduleAliases.Find(delegate(IModuleAlias ma)
+			{
+				return ma.CanReplaceManModIds(instanceId) != null;
+			});
+			if (moduleAlias == null)
+			{
+				return false;
+			}
+			// The replacement list is fetched again here, so a host that changes it between calls
+			// is handled. A null list at this point still means the alias is refused.
+			if (moduleAlias.CanReplaceManModIds(instanceId) == null)
+			{
+				return false;
+			}
+			return ((IEnumerable<IManufacModulIds>)moduleAlias.CanReplaceManModIds(instanceId)).Any(delegate(IManufacModulIds manMod)
+			{
+				// The requested id must be listed as an alias id in that entry's replacement list.
+				// Null or empty lists, or no matching entry, all refuse the alias.
+				return manMod.AlId == num;
+			});
+		}
+
+		public int ModuleAlias
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30386), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					return AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30410), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				// The two flags record whether the alias id names a known module and whether that
+				// module shares the module type of the module this instance was registered with.
+				bool flag = default(bool);
+				bool flag2 = default(bool);
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30434), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					// Zero clears the alias. The host is then told the registered module id
+					// instead of zero, so it falls back to the module's own identity.
+					if (0 == value)
+					{
+						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
+						this.Connection.SetModuleAlias(NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG);
+					}
+					else
+					{
+						flag = false;
+						flag2 = false;
+						foreach (Module module_3 in this.Modules)
+						{
+							if (value == module_3.ModuleId)
+							{
+								flag = true;
+								// An alias must have the same module type as the module found by
+								// SetModuleId. If SetModuleId found no module, that field is null
+								// and this line throws a NullReferenceException.
+								if (module_3.ModuleTypeId == OHMFJNKMCHMEJMKIAMLDPFGCEEGNKMBFDPPE.ModuleTypeId)
+								{
+									flag2 = true;
+								}
+								// Module ids are treated as unique, so only the first match is
+								// checked.
+								break;
+							}
+						}
+						if (!flag)
+						{
+							throw new InvalidOperationException(Strings.Get(30458));
+						}
+						if (!flag2)
+						{
+							throw new InvalidOperationException(Strings.Get(30516));
+						}
+						// Checked last, because this one asks the host for its alias settings,
+						// while the earlier checks use only the local catalogue.
+						if (!this.CanUseAlias(value))
+						{
+							throw new InvalidOperationException(Strings.Get(30566));
+						}
+						// The field is set only after every check passes, so a rejected value
+						// leaves the previous alias in place.
+						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
+						this.Connection.SetModuleAlias(AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP);
+					}
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30632), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void SetModuleId(int num)
+		{
+			NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG = num;
+			// The module is looked up once and cached along with the id. The alias setter relies
+			// on this cached module for its type check, so it becomes null if the id is not in the
+			// catalogue.
+			OHMFJNKMCHMEJMKIAMLDPFGCEEGNKMBFDPPE = this.FindModule(num);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private int GetEffectiveModuleId()
+		{
+			// Zero means no alias is set. Any non-zero alias takes priority over the registered
+			// module id.
+			if (AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP != 0)
+			{
+				return AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
+			}
+			return NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private Module FindModule(int moduleId)
+		{
+			// Returns null when no module has the id. The first match wins.
+			Module module2_ = null;
+			foreach (Module module_ in this.Modules)
+			{
+				if (moduleId == module_.ModuleId)
+				{
+					module2_ = module_;
+					break;
+				}
+			}
+			return module2_;
+		}
+
+		public ModuleCategories ModuleCategories
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30656), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					return this.Data.ModuleCategories;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30680), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		public Modules Modules
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30704), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					return this.Data.Modules;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30728), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		public ActionConverters ActionConverters
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				try
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30752), MethodBase.GetCurrentMethod().Name);
+					}
+					this.CheckConnected();
+					return this.Data.ActionConverters;
+				}
+				catch (Exception ex)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					throw;
+				}
+				finally
+				{
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					{
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30776), MethodBase.GetCurrentMethod().Name);
+					}
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void PutInfoByPatientID(string identification)
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30800), MethodBase.GetCurrentMethod().Name);
+				}
+				this.CheckConnected();
+				// Patient data is keyed by the current patient and by the manufacturer's module
+				// type, which is derived from the alias when one is set. This throws if there is
+				// no current patient or no matching manufacturer.
+				this.PutPatientInfo(this.Connection.ClientCore, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+			}
+			catch (Exception ex)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30824), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void DeleteInfoByPatientID(string identification)
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30848), MethodBase.GetCurrentMethod().Name);
+				}
+				this.CheckConnected();
+				// The delete uses the same patient and module type key as PutInfoByPatientID, so
+				// data is removed only for the manufacturer the effective module id resolves to.
+				this.DeletePatientInfo(this.Connection.ClientCore, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+			}
+			catch (Exception ex)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30872), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool StartNoahGUI()
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30896), MethodBase.GetCurrentMethod().Name);
+				}
+				this.CheckConnected();
+				return ((IClientCore)this.Connection.ClientCore).StartGUI(this.Connection.InstanceId);
+			}
+			catch (Exception ex)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30920), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool SetPatientByInfo(int[] patientInfo, out int patientId)
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30944), MethodBase.GetCurrentMethod().Name);
+				}
+				this.CheckConnected();
+				// patientId is whatever the host writes, even when the call returns false.
+				bool flag = ((IClientCore)this.Connection.ClientCore).SetPatientIDByInfo(this.Connection.InstanceId, patientInfo, out patientId);
+				if (flag)
+				{
+					// The host has switched patients, so the cached current patient is cleared,
+					// presumably so it is fetched again on next access. It is left untouched when
+					// the host reports no match.
+					this.CurrentPatient = null;
+					return true;
+				}
+				return false;
+			}
+			catch (Exception ex)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30968), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool GetPatientIDsByInfo(object patientInfo, out int[] patientIds)
+		{
+			try
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30992), MethodBase.GetCurrentMethod().Name);
+				}
+				this.CheckConnected();
+				return ((IClientCore)this.Connection.ClientCore).GetPatientIDsByInfo(this.Connection.InstanceId, patientInfo, out patientIds);
+			}
+			catch (Exception ex)
+			{
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				throw;
+			}
+			finally
+			{
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				{
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(31016), MethodBase.GetCurrentMethod().Name);
+				}
+			}
+		}
+	}
+}
