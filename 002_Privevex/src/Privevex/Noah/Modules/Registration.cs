@@ -1,5 +1,6 @@
 namespace Privevex.Noah.Modules
 {
+    using LinqUtilities;
     using Privevex.Noah.ClientIF;
     using log4net;
     using System;
@@ -102,7 +103,7 @@ namespace Privevex.Noah.Modules
                 List<IDataDescr> actionShow = null;
                 List<IManufacModulIds> moduleAlias = null;
                 List<IProtocol> protocols = null;
-                if (!Util.IsNullOrEmpty(regData.ActionMake))
+                if (!EnumerableExtensions.IsNullOrEmpty(regData.ActionMake))
                 {
                     actionMake = new List<IDataDescr>();
                     foreach (DataType makeType in regData.ActionMake)
@@ -113,7 +114,7 @@ namespace Privevex.Noah.Modules
                     }
                 }
 
-                if (!Util.IsNullOrEmpty(regData.ActionShow))
+                if (!EnumerableExtensions.IsNullOrEmpty(regData.ActionShow))
                 {
                     actionShow = new List<IDataDescr>();
                     foreach (DataType showType in regData.ActionShow)
@@ -122,7 +123,7 @@ namespace Privevex.Noah.Modules
                     }
                 }
 
-                if (!Util.IsNullOrEmpty(regData.ModuleAlias))
+                if (!EnumerableExtensions.IsNullOrEmpty(regData.ModuleAlias))
                 {
                     moduleAlias = new List<IManufacModulIds>();
                     foreach (ModuleAlias alias in regData.ModuleAlias)
@@ -131,7 +132,7 @@ namespace Privevex.Noah.Modules
                     }
                 }
 
-                if (!Util.IsNullOrEmpty(regData.Protocols))
+                if (!EnumerableExtensions.IsNullOrEmpty(regData.Protocols))
                 {
                     protocols = new List<IProtocol>();
                     foreach (Protocol protocol in regData.Protocols)
@@ -139,7 +140,7 @@ namespace Privevex.Noah.Modules
                         // A protocol whose DataTypes is null or empty is skipped entirely and is
                         // not registered. For example, two protocols where one has no data types
                         // yield a list with one IProtocol.
-                        if (!Util.IsNullOrEmpty(protocol.DataTypes))
+                        if (!EnumerableExtensions.IsNullOrEmpty(protocol.DataTypes))
                         {
                             List<DataType> dataTypes = protocol.DataTypes;
                             // A fresh descriptor list is built for each protocol, so descriptors
