@@ -34,7 +34,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class DataDescr : IDataDescr
+    public class DataDescr : IDataDescr
     {
         public short TypeCode;
         public short FmtStd;
@@ -42,7 +42,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class ProtocolDescr : IProtocol
+    public class ProtocolDescr : IProtocol
     {
         public short ProtocolCode;
         public List<DataDescr> DataTypes;
@@ -51,7 +51,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class ManufacModulIds : IManufacModulIds
+    public class ManufacModulIds : IManufacModulIds
     {
         public int ManufacturerId;
         public int ModuleId;

@@ -57,7 +57,7 @@ namespace Privevex.Noah.ClientIF
             }
         }
 
-        internal static T Read<T>(Func<NoahDatabase, T> query)
+        public static T Read<T>(Func<NoahDatabase, T> query)
         {
             return Change(query);
         }
@@ -101,9 +101,10 @@ namespace Privevex.Noah.ClientIF
         }
     }
 
-    /// <summary>What the Noah stand-in keeps. Each list is one table.</summary>
+    /// <summary>What the Noah stand-in keeps. Each list is one table; examples and tests read it
+    /// through NoahService.Read, as Noah's own screens show it.</summary>
     [Serializable]
-    internal class NoahDatabase
+    public class NoahDatabase
     {
         public bool ServiceUp;
         public int LastId;
@@ -117,7 +118,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class ModuleRegistration
+    public class ModuleRegistration
     {
         public int Id;
         public int ManufacturerId;
@@ -139,7 +140,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class ConverterRegistration
+    public class ConverterRegistration
     {
         public int Id;
         public NoahVersionType VersionType;
