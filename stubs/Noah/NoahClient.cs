@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Privevex.Noah.ClientIF
 {
-    public interface INoahClient
+    public partial interface INoahClient
     {
         bool RegisterModule4(int instanceId, int manufacturerId, int manufacturerModuleId, string name, string version, int category, string exePath, string buttonDllPath, string helpPath, string printHandler, bool show, List<IDataDescr> actionMake, List<IDataDescr> actionShow, List<IProtocol> protocols, List<IManufacModulIds> moduleAlias, string imcServer, string uninstallCmd);
         bool UnregisterModule(int instanceId, int manufacturerId, int manufacturerModuleId);
@@ -19,11 +19,14 @@ namespace Privevex.Noah.ClientIF
 
     public interface IDataDescr
     {
+        short DataTypeCode(int instanceId);
+        short DataFmtStd(int instanceId);
     }
 
     public interface IProtocol
     {
         short Code(int instanceId);
+        int InstanceId { get; }
     }
 
     public interface IManufacModulIds
@@ -39,6 +42,8 @@ namespace Privevex.Noah.ClientIF
         public short TypeCode;
         public short FmtStd;
 
+        public short DataTypeCode(int instanceId) { return this.TypeCode; }
+        public short DataFmtStd(int instanceId) { return this.FmtStd; }
     }
 
     [Serializable]
@@ -48,6 +53,15 @@ namespace Privevex.Noah.ClientIF
         public List<DataDescr> DataTypes;
 
         public short Code(int instanceId) { return this.ProtocolCode; }
+
+        /// <summary>The connection the protocol was handed to.</summary>
+        [NonSerialized]
+        public int Instance;
+
+        public int InstanceId
+        {
+            get { return this.Instance; }
+        }
     }
 
     [Serializable]

@@ -23,10 +23,18 @@ namespace Privevex.Noah.ClientIF
 
     public interface INCEventArgs
     {
+        NCEventType EventType { get; }
+        int SessionId { get; }
+        int ActionId { get; }
+        int[] ActionIds { get; }
+        int ManufacturerID { get; }
     }
 
+    /// <summary>A module's answers to Noah before it switches patient or closes the module.</summary>
     public interface IMSCallBack
     {
+        bool CanSwitchPatient();
+        bool AcceptToDisconnect();
     }
 
     public class NoahClientConnect

@@ -109,6 +109,28 @@ namespace Privevex.Noah.ClientIF
         public int LastId;
         public List<ModuleRegistration> Modules = new List<ModuleRegistration>();
         public List<ConverterRegistration> Converters = new List<ConverterRegistration>();
+        public int CurrentPatientId;
+        public int CurrentUserId;
+        public int LanguageId;
+        public int RegionId;
+        public int GuiRequests;
+        public NoahProperties Properties = new NoahProperties { DatabaseBlobs = new BlobSizes { PublicDataSize = 4 << 20, PrivateDataSize = 4 << 20, ClientSetupSize = 64 << 10, UserSetupSize = 64 << 10, ManufacturerSetupSize = 64 << 10 } };
+        public List<PatientRecord> Patients = new List<PatientRecord>();
+        public List<UserRecord> Users = new List<UserRecord>();
+        public List<SessionRecord> Sessions = new List<SessionRecord>();
+        public List<ActionRecord> Actions = new List<ActionRecord>();
+        public List<ActionRecord> UnboundActions = new List<ActionRecord>();
+        public List<SetupRecord> PatientSetups = new List<SetupRecord>();
+        public List<SetupRecord> UserSetups = new List<SetupRecord>();
+        public List<CatalogueEntry> Manufacturers = new List<CatalogueEntry>();
+        public List<CatalogueEntry> ModuleCategories = new List<CatalogueEntry>();
+        public List<CatalogueEntry> ActionCategories = new List<CatalogueEntry>();
+        public List<DataTypeEntry> DataTypes = new List<DataTypeEntry>();
+        public List<ManufacturerSetupRecord> ManufacturerSetups = new List<ManufacturerSetupRecord>();
+        public List<PatientIdentification> PatientIdentifications = new List<PatientIdentification>();
+        public Dictionary<string, object> GlobalClientSettings = new Dictionary<string, object>();
+        /// <summary>Open IMC requests: the requested module's id, and the id of the module asking.</summary>
+        public Dictionary<int, int> ImcRequests = new Dictionary<int, int>();
 
         public int NextId()
         {
@@ -117,7 +139,7 @@ namespace Privevex.Noah.ClientIF
     }
 
     [Serializable]
-    internal class ModuleRegistration
+    internal partial class ModuleRegistration
     {
         public int Id;
         public int ManufacturerId;
@@ -136,10 +158,11 @@ namespace Privevex.Noah.ClientIF
         public List<ManufacModulIds> Aliases;
         public string IMCServer;
         public string UninstallCmd;
+        public NoahVersionType VerType;
     }
 
     [Serializable]
-    internal class ConverterRegistration
+    internal partial class ConverterRegistration
     {
         public int Id;
         public NoahVersionType VersionType;
