@@ -1,8 +1,3 @@
-using Privevex.Noah.SessionInfo;
-using Privevex.Noah.Attributes;
-using Privevex.Noah.Database.ModuleConfig;
-using Privevex.Noah.Module.Resources;
-using Privevex.Noah.Himl;
 using System.Runtime.CompilerServices;
 
 namespace Privevex.Noah.Modules

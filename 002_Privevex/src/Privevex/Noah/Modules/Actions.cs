@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataInterface;
 using log4net;
 
 namespace Privevex.Noah.Modules

@@ -1,7 +1,5 @@
 using Privevex.Noah.Common;
 using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataIF;
-using util = Privevex.Noah.Util;
 using TRA = System.Globalization.CultureInfo;
 using log4net;
 

@@ -1,11 +1,6 @@
 using log4net;
 
 using Privevex.Noah.Common;
-using Privevex.Noah.Common.Define;
-using Privevex.Noah.Common.Properties;
-using NoahBizLogic;
-using NoahDataIdl;
-using Privevex.Data;
 using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules

@@ -18,7 +18,7 @@ namespace Privevex.Noah.Modules
 			// When the path from string 29004 exists, the fixed path from string 29054 is used.
 			// Otherwise the launcher location is read from the LocalMachine registry hive, and the
 			// result is null if that value is missing or is not a string.
-			if (!PathExists(EncodedStrings.Default.Get(29004)))
+			if (!FileExists(EncodedStrings.Default.Get(29004)))
 			{
 				text = ReadRegistryValue(RegistryHive.LocalMachine, EncodedStrings.Default.Get(29104), EncodedStrings.Default.Get(29166)) as string;
 			}
@@ -27,40 +27,6 @@ namespace Privevex.Noah.Modules
 				text = EncodedStrings.Default.Get(29054);
 			}
 			return text;
-		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		static void LaunchModule(int? actionId, object launchMode, object moduleObject)
-		{
-			Process process = new Process();
-			// UseShellExecute must be false to start the file directly with the arguments set
-			// below.
-			process.StartInfo.UseShellExecute = false;
-			process.StartInfo.FileName = GetLauncherPath();
-			// The arguments are built from pairs of a fixed prefix and a value, in a set order:
-			// class id, name, module id, action id, launch mode, launch option and launch context.
-			// A null action id adds only its prefix, with no value after it.
-			process.StartInfo.Arguments = string.Concat(new object[]
-			{
-				EncodedStrings.Default.Get(29192),
-				((Module)moduleObject).ClassId,
-				EncodedStrings.Default.Get(29202),
-				((Module)moduleObject).Name,
-				EncodedStrings.Default.Get(29214),
-				((Module)moduleObject).ModuleId,
-				EncodedStrings.Default.Get(29226),
-				actionId,
-				EncodedStrings.Default.Get(29238),
-				launchMode,
-				EncodedStrings.Default.Get(29250),
-				((Module)moduleObject).GetLaunchOption(),
-				EncodedStrings.Default.Get(29262),
-				((Module)moduleObject).GetLaunchContext()
-			});
-			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29274), process.StartInfo.Arguments);
-			// The result of Start is only logged. The method does not wait for the process or read
-			// its exit code.
-			bool flag = process.Start();
-			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29344), flag);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void LaunchWithAction(Module module, Action action)

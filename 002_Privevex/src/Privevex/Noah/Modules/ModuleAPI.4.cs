@@ -6,10 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Remoting;
 using System.Runtime.ExceptionServices;
 using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataInterfaces.Data;
 using System.Reflection;
 using log4net;
-using Privevex.Noah.Util;
 
 namespace Privevex.Noah.Modules
 {

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 
 using Privevex.Noah.ClientIF;
-using NoahModules;
 
 namespace Privevex.Noah.Modules
 {

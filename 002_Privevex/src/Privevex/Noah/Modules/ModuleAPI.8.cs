@@ -8,13 +8,11 @@ using System.Security.Cryptography;
 
 using log4net;
 
-using Common;
 
 
 using Privevex;
 using Privevex.Noah;
 using Privevex.Noah.ClientIF;
-using Privevex.Noah.ModuleIF;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Privevex.Noah;
-using Privevex.Noah.Util;
 using Privevex.Noah.Modules;
 using Privevex.Noah.ClientIF;
 using NoahDataInterfaces;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using log4net;
 using Privevex.Noah.ClientIF;
-using IMCLauncher;
 
 namespace Privevex.Noah.Modules {
 	/// <summary>
