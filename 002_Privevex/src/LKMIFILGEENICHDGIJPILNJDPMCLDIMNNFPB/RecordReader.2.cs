@@ -1,0 +1,13 @@
+namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+{
+	internal partial class RecordReader
+	{
+		/// <summary>
+		/// The protection tool's per-instance hook: the same empty hook as CallRuntimeHook.
+		/// </summary>
+		internal static void ay(object instance)
+		{
+			CallRuntimeHook();
+		}
+	}
+}
