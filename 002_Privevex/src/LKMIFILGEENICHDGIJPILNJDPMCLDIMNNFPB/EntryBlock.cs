@@ -1,5 +1,6 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using ModuleAPI;
 
 namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
 	/// <summary>
@@ -7,19 +8,19 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
 	/// reader.
 	/// </summary>
 	internal struct EntryBlock {
-		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
-		public EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[] Entries;
+		public DeviceSettings Header;
+		public ChannelSettings[] Entries;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal EntryBlock(BinaryReader reader) {
 			// Runs before any bytes are read, so the shared component is ready for every record.
 			EnsureInitialized();
-			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+			Header = new DeviceSettings(reader);
 			// Count is fixed by the layout, not read from the stream; a short stream throws
 			// partway.
-			Entries = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[24];
+			Entries = new ChannelSettings[24];
 			for (int index = 0; index < 24; index++) {
-				Entries[index] = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN(reader);
+				Entries[index] = new ChannelSettings(reader);
 			}
 		}
 

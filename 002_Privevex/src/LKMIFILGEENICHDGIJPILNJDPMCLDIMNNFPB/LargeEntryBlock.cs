@@ -1,22 +1,23 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using ModuleAPI;
 
 namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
 	/// <summary>
 	/// Same layout as the 24-entry record but with 192 entries after the header.
 	/// </summary>
 	internal struct LargeEntryBlock {
-		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
-		public EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[] Entries;
+		public DeviceSettings Header;
+		public ChannelSettings[] Entries;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal LargeEntryBlock(BinaryReader reader) {
 			EnsureInitialized();
-			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+			Header = new DeviceSettings(reader);
 			// 192 entries are read back to back; the reader ends just past the last one.
-			Entries = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[192];
+			Entries = new ChannelSettings[192];
 			for (int index = 0; index < 192; index++) {
-				Entries[index] = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN(reader);
+				Entries[index] = new ChannelSettings(reader);
 			}
 		}
 

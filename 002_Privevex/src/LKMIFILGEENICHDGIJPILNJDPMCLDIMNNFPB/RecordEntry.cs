@@ -1,5 +1,6 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using ModuleAPI;
 namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 {
 	/// <summary>
@@ -8,7 +9,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 	/// </summary>
 	internal struct RecordEntry
 	{
-		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
+		public DeviceSettings Header;
 		public JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[] Items;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -16,7 +17,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		{
 			CallRuntimeHook();
 
-			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+			Header = new DeviceSettings(reader);
 
 			// The item count is fixed at one and never read from the data.
 			Items = new JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[1];

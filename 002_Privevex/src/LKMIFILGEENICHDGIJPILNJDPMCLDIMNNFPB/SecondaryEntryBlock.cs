@@ -1,22 +1,23 @@
 using System.IO;
 using System.Runtime.CompilerServices;
+using ModuleAPI;
 
 namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
 	/// <summary>
 	/// Same 24-entry layout; the header is read first, so the entries start right after it.
 	/// </summary>
 	internal struct SecondaryEntryBlock {
-		public HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP Header;
-		public EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[] Entries;
+		public DeviceSettings Header;
+		public ChannelSettings[] Entries;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal SecondaryEntryBlock(BinaryReader reader) {
 			EnsureInitialized();
-			Header = new HLDEPNJFJMEOMHEDCJCMDCFHDPHDCKJPIAHP(reader);
+			Header = new DeviceSettings(reader);
 			// Array is always full length; no entry slot is left null after a complete read.
-			Entries = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN[24];
+			Entries = new ChannelSettings[24];
 			for (int index = 0; index < 24; index++) {
-				Entries[index] = new EMHNGALDLJPNJFPDHFLLLIGDJCNEOJPHIPMN(reader);
+				Entries[index] = new ChannelSettings(reader);
 			}
 		}
 

@@ -1,7 +1,4 @@
 using System.IO;
-using log4net;
-using System.Security.Cryptography;
-using NOAHClientIF; 
 
 
 
