@@ -1,15 +1,3 @@
-using System;
-using System.Diagnostics.CodeAnalysis;
-using TEN = Privevex.Noah.ErrorNotification;
-using log4net;
-using Privevex.Noah;
-using Privevex.Noah.Common;
-using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataIF;
-using Privevex.Noah.Modules;
-using IMCBASE = IMCLauncher;
-using Privevex.Noah.Util;
-
 namespace ModuleAPI.Contracts
 {
     /// <summary>

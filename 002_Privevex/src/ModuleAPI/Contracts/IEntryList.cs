@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Privevex.Noah.Util;
-using Privevex.Noah.Common;
 
 namespace ModuleAPI.Contracts
 {

@@ -1,7 +1,3 @@
-using System;
-using Privevex.Noah;
-using CMNAUTIL = Privevex.Noah.Util; 
-using util = Privevex.Noah.Util;
 using Modules = Privevex.Noah.Modules;
 
 namespace ModuleAPI.Contracts

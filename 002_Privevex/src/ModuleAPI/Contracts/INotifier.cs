@@ -1,7 +1,4 @@
 using System;
-using Privevex.Noah;
-using CMNAUTIL = Privevex.Noah.Util; 
-using util = Privevex.Noah.Util;
 
 namespace ModuleAPI.Contracts
 {

@@ -1,14 +1,4 @@
-using System.Diagnostics.CodeAnalysis;
-using TEN = Privevex.Noah.ErrorNotification;
-using log4net;
-using Privevex.Noah;
 using Privevex.Noah.Common;
-using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataIF;
-using Privevex.Noah.Modules;
-using IMCBASE = IMCLauncher;
-using Privevex.Noah.Util;
-using util = Privevex.Noah.Util;
 
 namespace ModuleAPI.Contracts
 {
@@ -26,9 +16,9 @@ namespace ModuleAPI.Contracts
         /// isRequest, the order type and the event type string fix what kind of transaction is
         /// created.
         /// </summary>
-        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE CreateTransaction(bool isRequest, TransactionOrderType transactionOrderType, string eventType);
+        ITransaction CreateTransaction(bool isRequest, TransactionOrderType transactionOrderType, string eventType);
 
-        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE GetTransaction(int portNumber);
+        ITransaction GetTransaction(int portNumber);
 
         void RemoveTransaction(int portNumber);
 
@@ -41,7 +31,7 @@ namespace ModuleAPI.Contracts
         /// </summary>
         int SubmitRequest(object reqestEntry);
 
-        DOIFDDAGFLAMDBFFMBACDCHKIOFHHNNJIPGE GetTransactionByUrl(object url);
+        ITransaction GetTransactionByUrl(object url);
 
         void HandleResponse(object httpResponse);
 

@@ -1,12 +1,5 @@
 using System.Collections.ObjectModel;
-using System.Diagnostics.CodeAnalysis;
-using System.Globalization;
 using Privevex.Noah.Common;
-using Privevex.Noah.ClientIF;
-using Privevex.Noah.DataIF;
-using log4net;
-using util = Privevex.Noah.Util;
-using TRA = System.Globalization.CultureInfo;
 
 namespace ModuleAPI.Contracts
 {
