@@ -1,10 +1,4 @@
 using System.Runtime.CompilerServices;
-using Privevex.Noah.ClientIF;
-using Privevex.Noah.Common;
-using Privevex.Noah.DataIF.ErrorDefCpp;
-using Privevex.Noah.Modules;
-using log4net;
-using util = Privevex.Noah.Util;
 
 
 namespace ModuleAPI.Runtime

@@ -1,5 +1,3 @@
-using log4net;
-
 namespace Privevex.Noah.Modules.Internal
 {
 	internal static class ServiceLocator
