@@ -26,7 +26,7 @@ namespace ModuleAPI.Threading
                 if (setting != null)
                 {
                     if (Log.IsInfoEnabled)
-                        Log.InfoFormat("time-out in seconds om share lock: {0}", setting);
+                        Log.InfoFormat("time-out in milliseconds om share lock: {0}", setting);
                     // If the value is not an int, the parse throws before the assignment, so the
                     // 15000 default stays. The error is logged rather than breaking type
                     // initialisation.
@@ -52,14 +52,14 @@ namespace ModuleAPI.Threading
         {
             if (readerWriterLock.TryEnterWriteLock(LockTimeout))
                 return new LockReleaser(readerWriterLock.ExitWriteLock);
-            throw new TimeoutException(string.Format("TryEnterReadLock, timeout {0}", LockTimeout));
+            throw new TimeoutException(string.Format("TryEnterWriteLock, timeout {0}", LockTimeout));
         }
 
         public static IDisposable UpgradeableReadLock(this ReaderWriterLockSlim readerWriterLock)
         {
             if (readerWriterLock.TryEnterUpgradeableReadLock(LockTimeout))
                 return new LockReleaser(readerWriterLock.ExitUpgradeableReadLock);
-            throw new TimeoutException(string.Format("TryEnterReadLock, timeout {0}", LockTimeout));
+            throw new TimeoutException(string.Format("TryEnterUpgradeableReadLock, timeout {0}", LockTimeout));
         }
 
         /// <summary>
