@@ -114,7 +114,7 @@ namespace Privevex.Noah.ClientIF
         public int LanguageId;
         public int RegionId;
         public int GuiRequests;
-        public NoahProperties Properties = new NoahProperties { DatabaseBlobs = new BlobSizes { PublicDataSize = 4 << 20, PrivateDataSize = 4 << 20, ClientSetupSize = 64 << 10, UserSetupSize = 64 << 10, ManufacturerSetupSize = 64 << 10 } };
+        public NoahProperties Properties = new NoahProperties { DatabaseBlobs = new BlobSizes { PublicDataSize = 4 << 20, PrivateDataSize = 4 << 20, ClientSetupSize = 64 << 10, UserSetupSize = 64 << 10, ManufacturerSetupSize = 64 << 10 }, ServerVersion = new Version { FileMajorPart = 4, FileMinorPart = 3, FileBuildPart = 0, FilePrivatePart = 1936 }, ClientVersion = new Version { FileMajorPart = 4, FileMinorPart = 3, FileBuildPart = 0, FilePrivatePart = 1936 } };
         public List<PatientRecord> Patients = new List<PatientRecord>();
         public List<UserRecord> Users = new List<UserRecord>();
         public List<SessionRecord> Sessions = new List<SessionRecord>();

@@ -210,7 +210,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 					this.modules = new Modules();
 					foreach (IModule imodule in ((ISettings)GetSettings(GetSession())).GetModules(GetInstanceId(GetSession())))
 					{
-						((NoahObjectCollection<Module>)this.modules).Add(new Module(imodule, (Modules)this.modules));
+						((NoahObjectCollection<Privevex.Noah.Modules.Module>)this.modules).Add(new Privevex.Noah.Modules.Module(imodule, (Modules)this.modules));
 					}
 				}
 				return (Modules)this.modules;
@@ -307,7 +307,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetSession()
 		{
-			return OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG();
+			return ModuleProcessHolder.GetInstance();
 		}
 
 		/// <summary>
@@ -316,7 +316,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetSettings(object session)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)session).HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO();
+			return ((ModuleNoahClientProcess)session).NoahClient;
 		}
 
 		/// <summary>
@@ -326,7 +326,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static int GetInstanceId(object session)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)session).InstanceId;
+			return ((ModuleNoahClientProcess)session).InstanceId;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

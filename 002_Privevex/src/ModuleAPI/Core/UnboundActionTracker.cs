@@ -70,13 +70,13 @@ namespace ModuleAPI.Core
             // discarded on reload.
             actions = new UnboundActions();
 
-            foreach (IUnBoundAction action in OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundActions(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId))
+            foreach (IUnBoundAction action in ModuleProcessHolder.GetInstance().NoahClient.GetUnBoundActions(ModuleProcessHolder.GetInstance().InstanceId))
             {
                 // Actions marked removed for this instance are skipped, so the list holds only
                 // live entries.
-                if (action.IsRemoved(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId))
+                if (action.IsRemoved(ModuleProcessHolder.GetInstance().InstanceId))
                     continue;
-                actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction(action, actions));
+                actions.AddLocal(new UnboundAction(action, actions));
             }
         }
 
@@ -99,7 +99,7 @@ namespace ModuleAPI.Core
                         log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(714), args.EventType, args.ActionId, args.SessionId);
                     // The new entry is fetched from the NOAH client by this instance's id and the
                     // event's action id, then added with the collection as its owner.
-                    actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction((IUnBoundAction)OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundAction(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId, args.ActionId), actions));
+                    actions.AddLocal(new UnboundAction((IUnBoundAction)ModuleProcessHolder.GetInstance().NoahClient.GetUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), actions));
                     break;
                 case NCEventType.OrderStatus:
                     if (log.IsInfoEnabled)
@@ -108,7 +108,7 @@ namespace ModuleAPI.Core
                     {
                         // A status update for an id not in the list is caught and logged instead
                         // of escaping to the NOAH client.
-                        actions.Get(args.ActionId, false).ELIAIKLDNACODBFCEHMDIIIBLIPCMMMBPNLN();
+                        actions.Get(args.ActionId, false).ClearLoadedProperties();
                     }
                     catch (Exception ex)
                     {
@@ -125,7 +125,7 @@ namespace ModuleAPI.Core
                         actions.Get(args.ActionId, false).Parent = null;
                         // Get is called a second time here; a false result from removal is logged
                         // but does not stop the reference cleanup below.
-                        if (!actions.GPIEAOIINBILGCBCDDEPECFFOLGNMKDENGDK(actions.Get(args.ActionId, false)))
+                        if (!actions.Remove(actions.Get(args.ActionId, false)))
                             log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1598), args.ActionId);
                     }
                     catch (Exception ex)
@@ -139,7 +139,7 @@ namespace ModuleAPI.Core
                 case NCEventType.NCRequestOrderReceiptRequest:
                     if (log.IsInfoEnabled)
                         log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1898), args.EventType, args.ActionId, args.SessionId);
-                    actions.OBMENMLEKNALKIDBKMLPNFOHEGLPCBHPIMBK(new UnboundAction((IUnBoundAction)OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO().GetUnBoundAction(OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG().InstanceId, args.ActionId), actions));
+                    actions.AddLocal(new UnboundAction((IUnBoundAction)ModuleProcessHolder.GetInstance().NoahClient.GetUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), actions));
                     break;
                 case NCEventType.NCRequestOrderStatusRequest:
                     if (log.IsInfoEnabled)
@@ -147,7 +147,7 @@ namespace ModuleAPI.Core
                     try
                     {
                         actions.Get(args.ActionId, false).Parent = null;
-                        if (!actions.GPIEAOIINBILGCBCDDEPECFFOLGNMKDENGDK(actions.Get(args.ActionId, false)))
+                        if (!actions.Remove(actions.Get(args.ActionId, false)))
                             log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(926), args.ActionId);
                     }
                     catch (Exception ex)
@@ -161,12 +161,12 @@ namespace ModuleAPI.Core
                         log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1348), args.EventType, args.ActionId, args.SessionId);
                     // Unlike the other status cases, this call is not wrapped in try/catch, so a
                     // failure here propagates to the caller.
-                    actions.Get(args.ActionId, false).GIEDPBDGKNCDMICFGCGEGNIBDFCJLOKGAAJI(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1454));
+                    actions.Get(args.ActionId, false).ResetLoadedProperty(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1454));
                     break;
                 case NCEventType.OnlineRequestOrderStatusRequest:
                     if (log.IsInfoEnabled)
                         log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1204), args.EventType, args.ActionId, args.SessionId);
-                    actions.Get(args.ActionId, false).GIEDPBDGKNCDMICFGCGEGNIBDFCJLOKGAAJI(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1310));
+                    actions.Get(args.ActionId, false).ResetLoadedProperty(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1310));
                     break;
                 default:
                     // Unlisted event types report false so the chain can pass them on.

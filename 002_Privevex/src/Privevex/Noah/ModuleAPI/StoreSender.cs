@@ -82,7 +82,7 @@ namespace Privevex.Noah.ModuleAPI
                 else
                 {
                     // ブロードキャスト
-                    eventPublisher.BroadCast(ev);
+                    eventPublisher.Publish(ev);
                 }
             }
         }

@@ -302,7 +302,7 @@ namespace Privevex.Noah.Modules
         private bool IsAliasOfCurrentModule()
         {
             int currentModuleId = ModuleContext.ClientCore.ModuleId;
-            List<IModuleAlias> aliases = ((ISettings)ModuleContext.ClientCore.ClientCoreIF).GetModuleAliases(ModuleContext.ClientCore.InstanceId);
+            List<IModuleAlias> aliases = ((ISettings)ModuleContext.ClientCore.NoahClient).GetModuleAliases(ModuleContext.ClientCore.InstanceId);
             if (aliases == null)
                 return false;
 
@@ -392,7 +392,7 @@ namespace Privevex.Noah.Modules
             if (referencedActions == null || referencedActions.Length == 0)
                 return true;
 
-            INoahClient noahClient = (INoahClient)ModuleContext.ClientCore.ClientCoreIF;
+            INoahClient noahClient = (INoahClient)ModuleContext.ClientCore.NoahClient;
             if (noahClient == null)
             {
                 _logger.Error("No connection to the Noah client.");
@@ -496,7 +496,7 @@ namespace Privevex.Noah.Modules
             DateTime createDate = CreateDate;
             // The calendar day is compared with the server clock, not the local one. Editing
             // actions from earlier days needs EditOldActions.
-            if (createDate.Date != ((IClientCore)ModuleContext.ClientCore.ClientCoreIF).NoahServerTime(ModuleContext.ClientCore.InstanceId).Date
+            if (createDate.Date != ((IClientCore)ModuleContext.ClientCore.NoahClient).NoahServerTime(ModuleContext.ClientCore.InstanceId).Date
                 && !ModuleContext.ClientCore.EditOldActions)
             {
                 _logger.Error("Cannot modify an action that was not created today.");
@@ -532,7 +532,7 @@ namespace Privevex.Noah.Modules
                 return 0;
             if (_action == null)
                 return 0;
-            return ((IClientCore)ModuleContext.ClientCore.ClientCoreIF).GetArchivedActionsCount(ModuleContext.ClientCore.InstanceId, Id, false);
+            return ((IClientCore)ModuleContext.ClientCore.NoahClient).GetArchivedActionsCount(ModuleContext.ClientCore.InstanceId, Id, false);
         }
 
         //! Returns the archived versions of the action.
@@ -541,7 +541,7 @@ namespace Privevex.Noah.Modules
             if (Id == 0)
                 return null;
 
-            List<IAction> archivedActions = ((IClientCore)ModuleContext.ClientCore.ClientCoreIF).GetArchivedActions(ModuleContext.ClientCore.InstanceId, Id);
+            List<IAction> archivedActions = ((IClientCore)ModuleContext.ClientCore.NoahClient).GetArchivedActions(ModuleContext.ClientCore.InstanceId, Id);
             if (archivedActions != null)
             {
                 List<Action> result = new List<Action>();
@@ -601,10 +601,10 @@ namespace Privevex.Noah.Modules
                     return convertedAction;
                 }
 
-                if (ModuleContext.ClientCore == null || ModuleContext.ClientCore.ClientCoreIF == null)
+                if (ModuleContext.ClientCore == null || ModuleContext.ClientCore.NoahClient == null)
                     throw new InvalidOperationException("No connection to the client core.");
 
-                byte[] publicData = (byte[])((IClientCore)ModuleContext.ClientCore.ClientCoreIF).ConvertPublicData(ModuleContext.ClientCore.InstanceId,
+                byte[] publicData = (byte[])((IClientCore)ModuleContext.ClientCore.NoahClient).ConvertPublicData(ModuleContext.ClientCore.InstanceId,
                     _dataType.Code, _dataType.Format, convertToFormat, _publicData);
                 if (publicData == null)
                     return null;
@@ -635,10 +635,10 @@ namespace Privevex.Noah.Modules
                 if (_logger.IsDebugEnabled)
                     _logger.DebugFormat("Validating action {0} with data type {1} and format {2}", Id, _dataType.Code, _dataType.Format);
 
-                if (ModuleContext.ClientCore == null || ModuleContext.ClientCore.ClientCoreIF == null)
+                if (ModuleContext.ClientCore == null || ModuleContext.ClientCore.NoahClient == null)
                     throw new InvalidOperationException("No connection to the client core.");
 
-                IClientCore clientCoreIF = (IClientCore)ModuleContext.ClientCore.ClientCoreIF;
+                IClientCore clientCoreIF = (IClientCore)ModuleContext.ClientCore.NoahClient;
                 // Data type code 1 in format 500 has its own validation call. All other types go
                 // through the general XML action check.
                 if (DataType.Format == 500 && DataType.Code == 1)
@@ -780,7 +780,7 @@ namespace Privevex.Noah.Modules
                 {
                     // The IsValid check runs only for detached actions. For an action with a
                     // parent, the value goes straight to the server.
-                    if (!value.IsValid())
+                    if (!value.Exists())
                     {
                         _logger.Error("The data type of the action is not valid.");
                         throw new InvalidOperationException("The data type of the action is not valid.");
@@ -808,7 +808,7 @@ namespace Privevex.Noah.Modules
             set
             {
                 if (!CanModify()) return;
-                if (ObjectHelper.IsNullOrDefault<string>(value))
+                if (string.IsNullOrEmpty(value))
                 {
                     _logger.Error("Property 'Description' cannot be empty or null!");
                     throw new ArgumentException("Property 'Description' cannot be empty or null!");
@@ -910,9 +910,9 @@ namespace Privevex.Noah.Modules
             {
                 if (_module == null)
                 {
-                    if (ModuleContext.ClientCore != null && ModuleContext.Application != null)
+                    if (ModuleContext.ClientCore != null && ModuleContext.ClientCore.Data != null)
                     {
-                        foreach (Module m in ModuleContext.Application.Modules)
+                        foreach (Module m in ModuleContext.ClientCore.Data.GetModules())
                         {
                             if (_moduleId == m.ModuleId)
                             {
@@ -995,7 +995,7 @@ namespace Privevex.Noah.Modules
             if (data != null)
             {
                 int length = data.Length;
-                int? maximum = ModuleContext.ClientCore.Properties.MaxSmallBlobSize;
+                int? maximum = ModuleContext.ClientCore.NoahProperties.MaxSmallBlobSize;
                 // A null maximum makes the lifted comparison false, so no size limit is applied.
                 if (length > maximum)
                 {
@@ -1053,7 +1053,7 @@ namespace Privevex.Noah.Modules
             if (data != null)
             {
                 int length = data.Length;
-                int? maximum = ModuleContext.ClientCore.Properties.MaxBigBlobSize;
+                int? maximum = ModuleContext.ClientCore.NoahProperties.MaxBigBlobSize;
                 // A null maximum makes the lifted comparison false, so no size limit is applied.
                 if (length > maximum)
                 {

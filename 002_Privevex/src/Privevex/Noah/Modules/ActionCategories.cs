@@ -21,7 +21,7 @@ namespace Privevex.Noah.Modules
         internal static void InitializeRuntime()
         {
             // Every new collection reaches this call through its constructor.
-            RuntimeGuard.Current.Initialize();
+            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -25,6 +25,21 @@ namespace Privevex.Noah.Modules
             CheckRuntime();
 		}
 
+        /// <summary>
+        /// A category of Noah's catalogue.
+        /// </summary>
+        internal ActionCategory(Privevex.Noah.ClientIF.IActionCategory category, ActionCategories parent)
+            : this()
+        {
+            int instanceId = GetInstanceId(Create());
+            code = (short)GetCode(category, instanceId);
+            description = (string)GetDescription(category, instanceId);
+            ear = (short)GetEar(category, instanceId);
+            iconPath = (string)GetIconPath(category, instanceId);
+            name = (string)GetName(category, instanceId);
+            this.parent = parent;
+        }
+
         public short Code
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -94,7 +109,7 @@ namespace Privevex.Noah.Modules
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object Create()
         {
-            return LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB.OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG();
+            return ModuleProcessHolder.GetInstance();
         }
 
         /// <summary>
@@ -104,7 +119,7 @@ namespace Privevex.Noah.Modules
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetInstanceId(object a)
         {
-            return ((LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB.HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)a).InstanceId;
+            return ((ModuleNoahClientProcess)a).InstanceId;
         }
 
         /// <summary>

@@ -25,6 +25,19 @@ namespace Privevex.Noah.Modules {
             Initialize();
         }
         /// <summary>
+        /// A converter registered with Noah.
+        /// </summary>
+        internal ActionConverter(IActionConverter converter, ActionConverters parent) : this() {
+            int instanceId = GetInstanceId(GetRegistry());
+            clsid = (string)GetClassPath(converter, instanceId);
+            dataType = GetDataType(converter, instanceId);
+            fromDataFmt = GetFromDataFmt(converter, instanceId);
+            toDataFmt = GetToDataFmt(converter, instanceId);
+            validateFlag = GetValidateFlag(converter, instanceId);
+            versionType = GetVersionType(converter, instanceId);
+            this.parent = parent;
+        }
+        /// <summary>
         /// CLSID/PGID
         /// </summary>
         public string CLSID {
@@ -106,7 +119,7 @@ namespace Privevex.Noah.Modules {
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void Initialize() {
-            RuntimeSupport.Loader.Initialize();
+            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool ReturnTrue() {
@@ -119,13 +132,13 @@ namespace Privevex.Noah.Modules {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetRegistry() {
             // Returned as object, so callers must cast to the registry type they expect.
-            return InstanceSupport.Registry.GetCurrent();
+            return ModuleProcessHolder.GetInstance();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetInstanceId(object instance) {
             // The cast throws InvalidCastException if the instance is not a tracked object, and a
             // null instance throws NullReferenceException.
-            return ((InstanceSupport.TrackedObject)instance).InstanceId;
+            return ((ModuleNoahClientProcess)instance).InstanceId;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetClassPath(object converter, int index) {

@@ -52,6 +52,14 @@ namespace Privevex.Noah.Modules
 		/// 	<para>Actions 클래스 인스턴스를 복제 생성하는 역할을 하는 생성자입니다.</para>
 		/// </summary>
         /// <param name="clone">복사 대상이 되는 Actions 인스턴스입니다.</param>
+        /// <summary>
+        /// The actions of a session.
+        /// </summary>
+        internal Actions(Session parent)
+            : base(parent)
+        {
+        }
+
         internal Actions(Actions clone)
         {
             try
@@ -198,7 +206,7 @@ namespace Privevex.Noah.Modules
                         // becomes the patient's current session; the comparison uses server time,
                         // not the local clock, so a client clock on a different day does not
                         // change the outcome.
-                        if (DateUtil.IsSameDate(session.CreateDate(instanceId),
+                        if (Utility.IfDate(session.CreateDate(instanceId),
                                                 ((IClientCore)Client.GetNoahClient()).NoahServerTime(instanceId)))
                         {
                             isNewSession = true;
@@ -396,7 +404,7 @@ namespace Privevex.Noah.Modules
 
                     if (result)
                     {
-                        if (DateUtil.IsSameDate(session.CreateDate(Client.InstanceId),
+                        if (Utility.IfDate(session.CreateDate(Client.InstanceId),
                                                 ((IClientCore)Client.GetNoahClient()).NoahServerTime(Client.InstanceId)))
                         {
                             isNewSession = true;
@@ -636,7 +644,7 @@ namespace Privevex.Noah.Modules
                     // Removal needs two checks in order: the module must be allowed to remove the
                     // action, and no other action in the patient may reference it; either failure
                     // throws before the server is contacted.
-                    if (!base[index].IsRemovable())
+                    if (!base[index].BelongsToCurrentModule())
                         throw new InvalidOperationException(string.Format(
                             "Module({0}) cannot remove the action of module({1}).", moduleId, typeId));
                     if (FindReferencingActions(base[index], true).Count > 0)
@@ -646,7 +654,7 @@ namespace Privevex.Noah.Modules
                     int actionId = base[index].Id;
                     // The action is removed on the server first and from the local list second, so
                     // if the server call throws the local list is left unchanged.
-                    base[index].GetActualIAction().Remove(Client.InstanceId);
+                    base[index].ClientActionIF.Remove(Client.InstanceId);
                     base.RemoveAt(index);
                     if (log.IsInfoEnabled) log.InfoFormat("Deleted action id : {0}", actionId);
                     return;
@@ -692,14 +700,14 @@ namespace Privevex.Noah.Modules
                     Action action = Get(actionId, false);
                     int moduleId = Client.ModuleId;
                     int typeId = action.ModuleId;
-                    if (!action.IsRemovable())
+                    if (!action.BelongsToCurrentModule())
                         throw new InvalidOperationException(string.Format(
                             "Module({0}) cannot remove the action of module({1}).", moduleId, typeId));
                     if (FindReferencingActions(action, true).Count > 0)
                         throw new InvalidOperationException("The action is referenced by other actions.");
                     int removedActionId = action.Id;
                     // The action is deleted on the server before the local list is changed.
-                    action.GetActualIAction().Remove(Client.InstanceId);
+                    action.ClientActionIF.Remove(Client.InstanceId);
                     base.Remove(action.Id);
                     if (log.IsInfoEnabled) log.InfoFormat("Deleted action id : {0}", removedActionId);
                 }

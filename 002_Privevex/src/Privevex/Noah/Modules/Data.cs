@@ -15,6 +15,14 @@ namespace Privevex.Noah.Modules
             items.Clear();
         }
 
+        /// <summary>
+        /// The data types Noah knows.
+        /// </summary>
+        internal static DataTypes getInstance()
+        {
+            return ModuleProcessHolder.GetInstance().Data.GetDataTypes();
+        }
+
         #region IList Members
 
         public void Add(DataType item)

@@ -8,7 +8,7 @@ namespace Privevex.Noah.Modules
     /// <summary>
     /// A generic event publisher. Publishes event whenever Publish() is called.
     /// </summary>
-    public partial class EventPublisher : IEventPublisher
+    public partial class EventPublisher : global::ModuleAPI.Contracts.INotifier
     {
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -93,7 +93,7 @@ namespace Privevex.Noah.Modules
                 }
                 // The delegate is looked up by key at fire time, so subscribers added or removed
                 // up to this point are included. With no subscribers the lookup yields null.
-                EventsHelper.Fire(_notificationSubscribers[_notifyEventKey], new object[] { this, notifyEventArgs });
+                global::ModuleAPI.EventInvoker.RaiseEvent(_notificationSubscribers[_notifyEventKey], new object[] { this, notifyEventArgs });
             }
             catch (Exception ex)
             {

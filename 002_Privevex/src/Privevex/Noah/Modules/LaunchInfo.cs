@@ -74,5 +74,14 @@ namespace Privevex.Noah.Modules
             get { return _ActionGroup; }
             internal set { _ActionGroup = value; }
         }
+
+        /// <summary>What Noah handed over when the module connected.</summary>
+        public object Data { get; internal set; }
+
+        internal object ModuleInfo { get; set; }
+
+        internal object ActionSettings { get; set; }
+
+        internal object ModuleCommands { get; set; }
     }
 }

@@ -24,6 +24,25 @@ namespace Privevex.Noah.Modules
         { 
         }
 
+        /// <summary>
+        /// A manufacturer of Noah's catalogue.
+        /// </summary>
+        internal Manufacturer(IManufacture manufacturer, Manufacturers parent)
+        {
+            int instanceId = ModuleProcessHolder.GetInstance().InstanceId;
+            _code = manufacturer.Code(instanceId);
+            _name = manufacturer.Name(instanceId);
+            _parent = parent;
+        }
+
+        /// <summary>
+        /// The manufacturer's part of a module id (its bits 16-31): the manufacturer's code.
+        /// </summary>
+        internal short ModuleTypeId
+        {
+            get { return _code; }
+        }
+
         /// <summary>製造元コード</summary>
         public short Code
         {

@@ -47,6 +47,90 @@ namespace Privevex.Noah.Modules
         }
 
         /// <summary>
+        /// A copy of the module, with copies of its data types and category.
+        /// </summary>
+        internal Module(Module other)
+        {
+            foreach (DataType dataType in other._canMake)
+                this._canMake.Add(dataType.Copy());
+            foreach (DataType dataType in other._canShow)
+                this._canShow.Add(dataType.Copy());
+            this._category = other._category == null ? null : new ModuleCategory(other._category);
+            this._classId = other._classId;
+            this._verType = other._verType;
+            this.VerType = other.VerType;
+            this.IMCServer = other.IMCServer;
+            this.ModuleId = other.ModuleId;
+            this._parent = other._parent;
+            this._name = other._name;
+            this._path = other._path;
+            this._progId = other._progId;
+            this._protocols = other._protocols;
+            this._isLoadedBusinessLogicModule = other._isLoadedBusinessLogicModule;
+            this._commandCode = other._commandCode;
+            this._buttonDllPath = other._buttonDllPath;
+        }
+
+        /// <summary>
+        /// A module registered with Noah: the program it runs is its class id and path.
+        /// </summary>
+        internal Module(IModule module, Modules parent)
+        {
+            int instanceId = ModuleProcessHolder.GetInstance().InstanceId;
+            this.ModuleId = module.ModuleID(instanceId);
+            this._name = module.Name(instanceId);
+            this._classId = module.ExePath(instanceId);
+            this._path = module.ExePath(instanceId);
+            this.IMCServer = module.IMCServer(instanceId);
+            this._verType = module.VersionType(instanceId);
+            this.VerType = this._verType;
+            foreach (ModuleCategory category in ModuleProcessHolder.GetInstance().Data.GetModuleCategories())
+            {
+                if (category.Code == module.Category(instanceId))
+                    this._category = category;
+            }
+            AddDataTypes(this._canMake, module.ActionMake(instanceId), instanceId);
+            AddDataTypes(this._canShow, module.ActionShow(instanceId), instanceId);
+            this._protocols = new Protocols();
+            this._protocols.Parent = this;
+            if (module.Protocols(instanceId) != null)
+            {
+                foreach (IProtocol protocol in module.Protocols(instanceId))
+                {
+                    ProtocolFactories.CurrentFactory.Protocol = protocol;
+                    Protocol item = new Protocol();
+                    item.Parent = this._protocols;
+                    this._protocols.Add(item);
+                }
+            }
+            this._parent = parent;
+        }
+
+        private static void AddDataTypes(DataTypes dataTypes, System.Collections.Generic.List<IDataDescr> descriptions, int instanceId)
+        {
+            if (descriptions == null)
+                return;
+            foreach (IDataDescr description in descriptions)
+                dataTypes.Add(new DataType(description.DataTypeCode(instanceId), description.DataFmtStd(instanceId), 0));
+        }
+
+        /// <summary>
+        /// The manufacturer's part of the module id (its bits 16-31).
+        /// </summary>
+        internal short ModuleTypeId
+        {
+            get { return (short)(this.ModuleId >> 16 & 0xFFFF); }
+        }
+
+        /// <summary>
+        /// A hidden string of the module, read from the hidden string table.
+        /// </summary>
+        internal static string GetString(int id)
+        {
+            return OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(id);
+        }
+
+        /// <summary>
         /// 当データで出来る処理を取得する
         /// </summary>
         public DataTypes CanMake
@@ -178,17 +262,17 @@ namespace Privevex.Noah.Modules
                     this._launcher = new Launch();
                 }
                 // IMCクライアントのRequest時に使用した識別子,Instance
-                IClientCore client = ClientSession.GetCurrent().GetClientCore();
+                IClientCore client = ModuleProcessHolder.GetInstance().NoahClient;
                 // The request is registered with the client core before the launcher runs, so it
                 // already exists by the time the launched module could connect back.
-                client.IMCRequest(ClientSession.GetCurrent().InstanceId, this.ModuleId, ClientSession.GetCurrent().ModuleId, imcClient);
+                client.IMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId, ModuleProcessHolder.GetInstance().ModuleId, imcClient);
 
                 // Only the launcher's return value signals failure here; on false the request
                 // registered just above is withdrawn before throwing, so the client core is not
                 // left holding a request for a module that never started.
                 if (!this._launcher.LaunchIMC(this.IMCServer, this._verType, this.ModuleId))
                 {
-                    client.RevokeIMCRequest(ClientSession.GetCurrent().InstanceId, this.ModuleId);
+                    client.RevokeIMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId);
                     throw new InvalidOperationException("モジュールの起動に失敗しました。");
                 }
             }

@@ -24,16 +24,16 @@ namespace Privevex.Noah.Modules
 
             try
             {
-                syncRoot = ccFrameWork.SyncRoot;
+                syncRoot = ccFrameWork.ModuleSyncRoot;
                 // The ref overload records whether the lock was really taken, so the finally block
                 // releases only a lock this call holds, even if Enter itself throws.
                 Monitor.Enter(syncRoot, ref lockTaken);
 
-                HIMLIMOONEBLOEKKJELHJBKPIEINLCIKDABI(moduleId, callback);
+                RegisterCallback(moduleId, callback);
 
                 // launchData and the ref field are filled in by the host call; launchData stays
                 // null if the host leaves it unset.
-                NCRCode result = ((IClientCore)ccFrameWork.CProxyObject).ConnectModule(ccFrameWork.ModuleId, moduleId, connectAsPrintHandler, ref launchData, ref KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
+                NCRCode result = ((IClientCore)ccFrameWork.NoahClient).ConnectModule(ccFrameWork.ModuleId, moduleId, connectAsPrintHandler, ref launchData, ref KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
 
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
                     DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[ConnectModule] result = {0}", result);
@@ -50,8 +50,8 @@ namespace Privevex.Noah.Modules
                 // on this instance throw at the check above, so a second Connect fails rather than
                 // connecting twice.
                 GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC = true;
-                MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Initialize();
-                FHCHOCCKCNJNPNHEEKLEOPIEOPPHAGJMMLCG(moduleId);
+                MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Reload();
+                SetModuleId(moduleId);
             }
             finally
             {
@@ -75,7 +75,7 @@ namespace Privevex.Noah.Modules
 
                 // All exceptions are logged as fatal and rethrown unchanged, so callers still see
                 // the original exception type.
-                return ccFrameWork.GetCProperties();
+                return ccFrameWork.NoahProperties;
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace Privevex.Noah.Modules
                     {
                         foreach (Action action in actions)
                         {
-                            if (action.ActionId == actionId)
+                            if (action.Id == actionId)
                             {
                                 return action;
                             }
@@ -138,7 +138,7 @@ namespace Privevex.Noah.Modules
             // A null id, or no current patient, gives null without reading
             // UnboundActionCollection.
             return actionId != null && CurrentPatient != null
-                   ? UnboundActionCollection.First(unboundAction => unboundAction.UnboundActionId == actionId)
+                   ? UnboundActionCollection.First(unboundAction => unboundAction.Id == actionId)
                    : null;
         }
 
@@ -232,15 +232,15 @@ namespace Privevex.Noah.Modules
 
                 // This runs before Disconnect, so a failure here leaves the current connection
                 // open and no module is started.
-                MBCEAELOJIDOBGIACHGMDDPKKAOFPFLDFMMF();
+                ThrowIfNotInitialized();
                 // The current connection is disposed before the new module starts, so this
                 // instance cannot be used again after this call even if the launch fails.
                 Disconnect();
                 // An ActionId of 0 is treated the same as a null action, so the new module starts
                 // without a selected action.
-                LaunchModule(action == null || action.ActionId == 0
+                LaunchModule(action == null || action.Id == 0
                       ? (int?)null
-                      : action.ActionId, "action", module);
+                      : action.Id, "action", module);
             }
             catch (Exception ex)
             {
@@ -268,9 +268,9 @@ namespace Privevex.Noah.Modules
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
                     DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
-                MBCEAELOJIDOBGIACHGMDDPKKAOFPFLDFMMF();
-                IEnumerable<UnboundAction> ual = MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.GGGMKNPPLGHFJPOHOPDMGNEGLLKAEFOPJLIM()
-                                         .Where(unboundAction => unboundAction.Date >= startDate && unboundAction.Date <= endDate);
+                ThrowIfNotInitialized();
+                IEnumerable<UnboundAction> ual = MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Actions
+                                         .Where(unboundAction => unboundAction.CreateDate >= startDate && unboundAction.CreateDate <= endDate);
 
                 // The results are copied into a new list, so the returned read-only view does not
                 // change if the source collection changes later.
@@ -303,8 +303,8 @@ namespace Privevex.Noah.Modules
                         if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
                             DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
-                        MBCEAELOJIDOBGIACHGMDDPKKAOFPFLDFMMF();
-                        return MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.GGGMKNPPLGHFJPOHOPDMGNEGLLKAEFOPJLIM();
+                        ThrowIfNotInitialized();
+                        return MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Actions;
                     }
                     catch (Exception ex)
                     {
@@ -332,15 +332,15 @@ namespace Privevex.Noah.Modules
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
                     DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
-                MBCEAELOJIDOBGIACHGMDDPKKAOFPFLDFMMF();
+                ThrowIfNotInitialized();
                 // As in CloseAndLaunchWithAction, the connection is closed first and stays closed
                 // if LaunchModule throws.
                 Disconnect();
                 // An UnboundActionId of 0 is treated the same as a null unbound action, so the new
                 // module starts without one.
-                LaunchModule(unboundAction == null || unboundAction.UnboundActionId == 0
+                LaunchModule(unboundAction == null || unboundAction.Id == 0
                       ? (int?)null
-                      : unboundAction.UnboundActionId, "unboundAction", module);
+                      : unboundAction.Id, "unboundAction", module);
             }
             catch (Exception ex)
             {
@@ -365,7 +365,7 @@ namespace Privevex.Noah.Modules
         {
             // Web and WebSocket modules take the same launch path; only the Windows client starts
             // a local process.
-            switch (((Module)target).FKACFIBCNNEMLGKPIHDHENMHNFAPDPBEFFAG())
+            switch (((Module)target).VerType)
             {
                 case NoahVersionType.Web:
                     DLKHJBBMNNNIPKJPLGAJBLLLDLIJDIFLKPJH(actionId, actionKind, target);

@@ -40,7 +40,7 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29410), MethodBase.GetCurrentMethod().Name);
 				}
-				EnsureInitialized();
+				ThrowIfNotInitialized();
 				// A null action is allowed and launches the module with no action id.
 				int? actionId = action == null ? (int?)null : GetActionId(action);
 				// This launch mode differs from the one used for unbound actions, which tells the
@@ -72,7 +72,7 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29464), MethodBase.GetCurrentMethod().Name);
 				}
-				EnsureInitialized();
+				ThrowIfNotInitialized();
 				// Unbound actions get their id through GetUnboundActionId, which is separate from
 				// the lookup used for bound actions.
 				int? actionId = action == null ? (int?)null : GetUnboundActionId(action);
@@ -101,7 +101,7 @@ namespace Privevex.Noah.Modules
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29518), MethodBase.GetCurrentMethod().Name);
 				}
 				// This call only makes sure the API is initialized and does no other work.
-				EnsureInitialized();
+				ThrowIfNotInitialized();
 			}
 			catch (Exception exception)
 			{
@@ -127,7 +127,7 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29566), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// The categories are built fresh on every read and are not cached.
 					return (ActionCategories)GetActionCategories(GetActionCategoriesSource());
 				}
@@ -157,18 +157,18 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29614), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					Actions actions = new Actions();
 					// The instance id and the filter are passed to the client core so it returns
 					// only the actions that apply to this instance.
-					IEnumerable<IAction> clientActions = ((IClientCore)ClientConnection.Provider.GetInstance().GetClientCore()).GetActionCollection(ClientConnection.Provider.GetInstance().InstanceId, GetActionCollectionFilter());
+					IEnumerable<IAction> clientActions = ModuleProcessHolder.GetInstance().NoahClient.GetActionCollection(ModuleProcessHolder.GetInstance().InstanceId, GetActionCollectionFilter());
 					foreach (IAction current in clientActions)
 					{
 						// Actions marked as removed for this instance are left out of the list
 						// returned to modules.
-						if (!current.IsRemoved(ClientConnection.Provider.GetInstance().InstanceId))
+						if (!current.IsRemoved(ModuleProcessHolder.GetInstance().InstanceId))
 						{
-							actions.AddAction(new Action(current, actions));
+							actions.AddLocal(new Action(current, actions));
 						}
 					}
 					// The actions are copied into a new list so callers get a read-only snapshot
@@ -206,16 +206,16 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29662), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// The patient is fetched once and cached in
 					// LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ; later calls return the cached object
 					// without asking the client core again. While the core reports no patient,
 					// nothing is cached, so the next call asks again.
-					if (LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ == null && GetPatient(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())) != null)
+					if (LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ == null && GetCurrentPatient(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
 					{
 						// The core is asked a second time here, so the object wrapped may differ
 						// from the one tested for null in the condition above.
-						LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = new Patient((IPatient)GetPatient(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())));
+						LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = new Patient((IPatient)GetCurrentPatient(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
 						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 						{
 							// These details are written only when debug logging is enabled and
@@ -224,7 +224,7 @@ namespace Privevex.Noah.Modules
 							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29720), GetPatientNumber(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
 							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29762), GetPatientFirstName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
 							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29810), GetPatientLastName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29860), GetPatientBirthDate(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29860), LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ.BirthDate);
 						}
 					}
 					return LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ;
@@ -259,7 +259,7 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29930), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// Without a current patient there is no session, so null is returned rather
 					// than asking for one.
 					if (CurrentPatient == null)
@@ -268,7 +268,7 @@ namespace Privevex.Noah.Modules
 					}
 					// CurrentPatient is read twice in this getter. After the first read caches a
 					// patient, the second read returns that same cached object.
-					return (Session)GetPatientSession(CurrentPatient);
+					return (Session)GetPatientCurrentSession(CurrentPatient);
 				}
 				catch (Exception exception)
 				{
@@ -295,17 +295,17 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29978), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// Same caching rule as the patient: the user is read once and kept in
 					// MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO. A null user from the core leaves the
 					// field null, and the next call asks again.
-					if (MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO == null && GetUser(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())) != null)
+					if (MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO == null && GetCurrentUser(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
 					{
-						MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = new User((IUser)GetUser(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext())));
+						MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = new User((IUser)GetCurrentUser(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
 						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 						{
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30002), GetUserId(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30042), GetUserName(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30002), GetUserInitials(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30042), GetUserFullName(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
 						}
 					}
 					return MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO;
@@ -340,10 +340,10 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30098), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// The setting is read from the client context on each call, so a change there
 					// shows up at once.
-					return GetEditOldActionsAllowed(GetClientContext());
+					return GetEditOldActions(GetServiceInstance());
 				}
 				catch (Exception exception)
 				{
@@ -370,7 +370,7 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30146), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					return false;
 				}
 				catch (Exception exception)
@@ -398,9 +398,9 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30194), MethodBase.GetCurrentMethod().Name);
 					}
-					EnsureInitialized();
+					ThrowIfNotInitialized();
 					// The language is read from the client core on each call and is not cached.
-					return GetLanguageId(GetClientCore(GetClientContext()), GetInstanceId(GetClientContext()));
+					return GetLanguageId(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance()));
 				}
 				catch (Exception exception)
 				{

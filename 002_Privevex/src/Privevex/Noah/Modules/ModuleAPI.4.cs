@@ -26,8 +26,8 @@ namespace Privevex.Noah.Modules
 					}
 					// Every public member calls CheckConnected before using Connection, and any
 					// exception is logged and rethrown unchanged.
-					this.CheckConnected();
-					return ((IClientCore)this.Connection.ClientCore).GetRegionId(this.Connection.InstanceId);
+					this.ThrowIfNotInitialized();
+					return ((IClientCore)this.Connection.NoahClient).GetRegionId(this.Connection.InstanceId);
 				}
 				catch (Exception ex)
 				{
@@ -55,12 +55,12 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30290), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
+					this.ThrowIfNotInitialized();
 					// Bits 16-31 of the effective module id hold the manufacturer's module type
 					// id. For example, an id of 0x00050012 gives 5. The lookup uses the alias when
 					// one is set, so the manufacturer follows the alias.
 					int num = this.GetEffectiveModuleId() >> 16 & 0xFFFF;
-					foreach (Manufacturer manufacturer in this.Data.Manufacturers)
+					foreach (Manufacturer manufacturer in this.Data.GetManufacturers())
 					{
 						if ((int)manufacturer.ModuleTypeId == num)
 						{
@@ -98,8 +98,8 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30338), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
-					return this.Data.Manufacturers;
+					this.ThrowIfNotInitialized();
+					return this.Data.GetManufacturers();
 				}
 				catch (Exception ex)
 				{
@@ -120,7 +120,7 @@ namespace Privevex.Noah.Modules
 		private bool CanUseAlias(int num)
 		{
 			int instanceId = this.Connection.InstanceId;
-			List<IModuleAlias> moduleAliases = ((ISettings)this.Connection.ClientCore).GetModuleAliases(instanceId);
+			List<IModuleAlias> moduleAliases = ((ISettings)this.Connection.NoahClient).GetModuleAliases(instanceId);
 			if (moduleAliases == null)
 			{
 				return false;
@@ -160,7 +160,7 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30386), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
+					this.ThrowIfNotInitialized();
 					return AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
 				}
 				catch (Exception ex)
@@ -189,13 +189,13 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30434), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
+					this.ThrowIfNotInitialized();
 					// Zero clears the alias. The host is then told the registered module id
 					// instead of zero, so it falls back to the module's own identity.
 					if (0 == value)
 					{
 						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
-						this.Connection.SetModuleAlias(NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG);
+						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG);
 					}
 					else
 					{
@@ -235,7 +235,7 @@ namespace Privevex.Noah.Modules
 						// The field is set only after every check passes, so a rejected value
 						// leaves the previous alias in place.
 						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
-						this.Connection.SetModuleAlias(AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP);
+						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP);
 					}
 				}
 				catch (Exception ex)
@@ -302,8 +302,8 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30656), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
-					return this.Data.ModuleCategories;
+					this.ThrowIfNotInitialized();
+					return this.Data.GetModuleCategories();
 				}
 				catch (Exception ex)
 				{
@@ -331,8 +331,8 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30704), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
-					return this.Data.Modules;
+					this.ThrowIfNotInitialized();
+					return this.Data.GetModules();
 				}
 				catch (Exception ex)
 				{
@@ -360,8 +360,8 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30752), MethodBase.GetCurrentMethod().Name);
 					}
-					this.CheckConnected();
-					return this.Data.ActionConverters;
+					this.ThrowIfNotInitialized();
+					return this.Data.GetActionConverters();
 				}
 				catch (Exception ex)
 				{
@@ -387,11 +387,11 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30800), MethodBase.GetCurrentMethod().Name);
 				}
-				this.CheckConnected();
+				this.ThrowIfNotInitialized();
 				// Patient data is keyed by the current patient and by the manufacturer's module
 				// type, which is derived from the alias when one is set. This throws if there is
 				// no current patient or no matching manufacturer.
-				this.PutPatientInfo(this.Connection.ClientCore, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+				PutPatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
 			}
 			catch (Exception ex)
 			{
@@ -416,10 +416,10 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30848), MethodBase.GetCurrentMethod().Name);
 				}
-				this.CheckConnected();
+				this.ThrowIfNotInitialized();
 				// The delete uses the same patient and module type key as PutInfoByPatientID, so
 				// data is removed only for the manufacturer the effective module id resolves to.
-				this.DeletePatientInfo(this.Connection.ClientCore, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+				DeletePatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
 			}
 			catch (Exception ex)
 			{
@@ -444,8 +444,8 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30896), MethodBase.GetCurrentMethod().Name);
 				}
-				this.CheckConnected();
-				return ((IClientCore)this.Connection.ClientCore).StartGUI(this.Connection.InstanceId);
+				this.ThrowIfNotInitialized();
+				return ((IClientCore)this.Connection.NoahClient).StartGUI(this.Connection.InstanceId);
 			}
 			catch (Exception ex)
 			{
@@ -470,9 +470,9 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30944), MethodBase.GetCurrentMethod().Name);
 				}
-				this.CheckConnected();
+				this.ThrowIfNotInitialized();
 				// patientId is whatever the host writes, even when the call returns false.
-				bool flag = ((IClientCore)this.Connection.ClientCore).SetPatientIDByInfo(this.Connection.InstanceId, patientInfo, out patientId);
+				bool flag = ((IClientCore)this.Connection.NoahClient).SetPatientIDByInfo(this.Connection.InstanceId, patientInfo, out patientId);
 				if (flag)
 				{
 					// The host has switched patients, so the cached current patient is cleared,
@@ -506,8 +506,8 @@ namespace Privevex.Noah.Modules
 				{
 					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30992), MethodBase.GetCurrentMethod().Name);
 				}
-				this.CheckConnected();
-				return ((IClientCore)this.Connection.ClientCore).GetPatientIDsByInfo(this.Connection.InstanceId, patientInfo, out patientIds);
+				this.ThrowIfNotInitialized();
+				return ((IClientCore)this.Connection.NoahClient).GetPatientIDsByInfo(this.Connection.InstanceId, patientInfo, out patientIds);
 			}
 			catch (Exception ex)
 			{

@@ -29,10 +29,10 @@ namespace Privevex.Noah.Modules
             {
                 // Every public call checks initialisation first, so an uninitialised API fails
                 // here before any host call.
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // The manufacturer is passed as its integer value. The search text goes to the
                 // host unchanged, so its pattern format is whatever the host accepts.
-                core.GetPatientFromIdentification(this.sub, patientInfo, (int)this.Manufacturer, out patientIds);
+                core.GetPatientFromIdentification(this.sub, patientInfo, (int)this.Manufacturer.ModuleTypeId, out patientIds);
             }
             catch (Exception ex)
             {
@@ -85,10 +85,10 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // This obsolete variant differs from GetPatientsSetupEx only in passing true as
                 // the last argument and in the result type it converts to.
-                setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
+                setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient.Id, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
                 return Convert(setupData);
             }
             catch (Exception ex)
@@ -113,10 +113,10 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // No patient is passed here, so the result is not limited to the current patient.
                 // The last argument is true, as in the other obsolete variant.
-                Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
+                Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientSetupForCompanyModules(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
                 return Convert(setupData);
             }
             catch (Exception ex)
@@ -163,10 +163,10 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // Same call as GetPatientsSetup but with false as the last argument. The result is
                 // converted to the newer PatientSetup type.
-                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
+                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient.Id, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
                 return ConvertEx(patientSetups);
             }
             catch (Exception ex)
@@ -190,10 +190,10 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // Same call as GetPatientSetupForCompanyModules but with false as the last
                 // argument.
-                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
+                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientSetupForCompanyModules(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
                 return ConvertEx(patientSetups);
             }
             catch (Exception ex)
@@ -217,7 +217,7 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("IsNoahAlive()", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
 
                 // Initialisation is checked before asking the host, so this call throws rather
                 // than returning false when the API is not initialised.
@@ -244,7 +244,7 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetupKeys({0})", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
 
                 // The host result is cast to a string array, so a result of another type throws
                 // InvalidCastException.
@@ -292,7 +292,7 @@ namespace Privevex.Noah.Modules
             try
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetup({0})", MethodBase.GetCurrentMethod().Name);
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 
                 // The host result is cast to the interface array, so a result of another array
                 // type throws here and is logged below.
@@ -325,7 +325,7 @@ namespace Privevex.Noah.Modules
             // conversion needs an initialised core and sub.
             for (int i = 0; i < manufacturerSetupNoah.Length; i++)
             {
-                manufacturerSetupNoah[i] = (IManufacturerSetup) core.CreateManufacturerSetup(this.sub, manufacturerSetups[i].ManufacturerID, manufacturerSetups[i].Key, manufacturerSetups[i].Setup);
+                manufacturerSetupNoah[i] = (IManufacturerSetup) core.CreateManufacturerSetup(this.sub, manufacturerSetups[i].ManufacturerID, manufacturerSetups[i].Key, manufacturerSetups[i].Data);
             }
 
             return manufacturerSetupNoah;
@@ -347,7 +347,7 @@ namespace Privevex.Noah.Modules
                 // to the host.
                 if (SetupData == null) return;
 
-                this.CheckInit();
+                this.ThrowIfNotInitialized();
                 // The limit must be known before the loop below. A lifted comparison against a
                 // null limit evaluates to false, so without this check every record would pass the
                 // size test.
@@ -362,9 +362,9 @@ namespace Privevex.Noah.Modules
                     // Every record is checked before anything is sent, so one oversized record
                     // means none of the array is stored. Example: with a limit of 1024, a Setup of
                     // 1025 bytes throws ArgumentException, while one of exactly 1024 bytes passes.
-                    if (SetupData[i].Setup.Length > noahProperties.MaxManufacturerBlobSize)
+                    if (SetupData[i].Data.Length > noahProperties.MaxManufacturerBlobSize)
                     {
-                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup() : data records length {0} exceeding 'MaxManufacturerBlobSize' {1} for Index {2}", SetupData[i].Setup.Length, noahProperties.MaxManufacturerBlobSize, i);
+                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup() : data records length {0} exceeding 'MaxManufacturerBlobSize' {1} for Index {2}", SetupData[i].Data.Length, noahProperties.MaxManufacturerBlobSize, i);
                         throw new System.ArgumentException("data records length exceeding 'MaxManufacturerBlobSize'");
                     }
                 }
@@ -398,8 +398,8 @@ namespace Privevex.Noah.Modules
 
                 // The COM server is ended before this object is disconnected. Errors are logged
                 // and rethrown, so Dispose itself can throw.
-                this.EndComServer(true);
-                DisconnectObject(this);
+                this.Dispose(true);
+                System.Runtime.Remoting.RemotingServices.Disconnect(this);
             }
             catch (Exception ex)
             {

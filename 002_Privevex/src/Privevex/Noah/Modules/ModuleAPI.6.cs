@@ -36,20 +36,20 @@ namespace Privevex.Noah.Modules
 						lockTaken = false;
 						try
 						{
-							// Taking Connection.SyncRoot keeps other users of the connection from
+							// Taking Connection.ModuleSyncRoot keeps other users of the connection from
 							// running while it is unregistered and closed.
-							Monitor.Enter(lockObject = Connection.SyncRoot, ref lockTaken);
+							Monitor.Enter(lockObject = Connection.ModuleSyncRoot, ref lockTaken);
 
-							if (Connection.IsOpen)
+							if (Connection.IsLoading)
 							{
 								try
 								{
 									try
 									{
-										if (Connection.Client != null)
+										if (Connection.NoahClient != null)
 										{
 											//Release resources held by managed objects
-											Connection.Client.UnregisterModule(Connection.Handle, KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
+											Connection.NoahClient.UnregisterModule(Connection.InstanceId, KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
 										}
 									}
 									catch (Exception ex)
@@ -62,7 +62,7 @@ namespace Privevex.Noah.Modules
 								{
 									// The connection is closed even when unregistering throws;
 									// that exception is logged and rethrown after the close.
-									Connection.Close();
+									Connection.Dispose();
 								}
 							}
 

@@ -94,7 +94,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InvokeInternalSetup()
 		{
-			CPCHLIGDGOLPKNGMIJJEONNMIOLOOALLFEDA();
+			ConfigureLogging();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -383,49 +383,49 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetServiceInstance()
 		{
-			return OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG();
+			return ModuleProcessHolder.GetInstance();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool CheckClientState(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).OPGKGJCHNKKAGIIKCCFGPAFHACAJCPHBAOLM();
+			return ((ModuleNoahClientProcess)client).IsLoading;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void RegisterCallback(object client, object kind, int id, object handler)
 		{
-			((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).HIMLIMOONEBLOEKKJELHJBKPIEINLCIKDABI((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG.LFEHCKLOBEKCFPDJOOILJLAIGFNBGEEJCMFK)kind, id, (ICallbackHandler)handler);
+			((ModuleNoahClientProcess)client).Load((ModuleNoahClientProcess.INCEventArgsCallBack)kind, id, (ICallbackHandler)handler);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetClientData(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).GMLNMHNHLLFPGHPADIPFEPKFNKIHCLNIPCAJ();
+			return ((ModuleNoahClientProcess)client).EventSyncRoot;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetClientInfo(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).HKCOGCJILAGMDKBEJEIIFHOPBIMNJJGJMHDO();
+			return ((ModuleNoahClientProcess)client).NoahClient;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static int GetInstanceId(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).InstanceId;
+			return ((ModuleNoahClientProcess)client).InstanceId;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InvokeHelper(object helper)
 		{
-			((LAJOFEPEHMMEGEDKKDDNGGJHBLMEMGMAEDCK)helper).CHIEMNHIDDCBHJGIIPBCNJJJMEIMHKDPACBH();
+			((global::ModuleAPI.Core.UnboundActionTracker)helper).Reload();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void OnTimerElapsed(object client, object sender, object args)
 		{
-			((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).CKMGHLAAJBIFPANCOMIOKAGOHLBGGCDBAGHA(sender, (ElapsedEventArgs)args);
+			((ModuleNoahClientProcess)client).OnDisconnectTimerElapsed(sender, (ElapsedEventArgs)args);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -445,7 +445,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetClientState(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).LLHMBIKKLHFNEFICBHKEPCDPELEDODAKDJMH();
+			return ((ModuleNoahClientProcess)client).ModuleSyncRoot;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -483,7 +483,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static int GetModuleId(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).ModuleId;
+			return ((ModuleNoahClientProcess)client).ModuleId;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -507,7 +507,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetHelperResult(object helper)
 		{
-			return ((LAJOFEPEHMMEGEDKKDDNGGJHBLMEMGMAEDCK)helper).GGGMKNPPLGHFJPOHOPDMGNEGLLKAEFOPJLIM();
+			return ((global::ModuleAPI.Core.UnboundActionTracker)helper).Actions;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -527,19 +527,19 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object ReadRegistryValue(RegistryHive hive, object keyPath, object valueName)
 		{
-			return DCCFPOPAKKMCGIACDDJEJELFILPHLNGGCCKO.MGLDHHGNFOFDMJPCPGBKCLJGGFLGGAEDLHCO.OGKKGAGBIOGOFMELKHNHABGKJGKOIHCDCHKC(hive, keyPath, valueName);
+			return global::ModuleAPI.Common.RegistryUtility.GetRegistryValue(hive, keyPath, valueName);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetSecondServiceInstance()
 		{
-			return OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.IECKEENMOGPOKMKPJFAIEHBEDLIIKJIEHKME();
+			return ModuleProcessHolder.GetInstance().Data;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetServiceClient(object service)
 		{
-			return ((FFGAENABGNCBPGJLJCEHHNHGJOILAEBAAJCD)service).JMHKJJFMAKBINNHAJNEDPIICOPKKLOOIHLGG();
+			return ((SettingsCache)service).GetActionCategories();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -605,7 +605,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool GetEditOldActions(object client)
 		{
-			return ((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).EditOldActions;
+			return ((ModuleNoahClientProcess)client).EditOldActions;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -617,13 +617,13 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static int GetRegionId(object clientCore, int handle)
 		{
-			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).GetRegionID(handle);
+			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).GetRegionId(handle);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetServiceManufacturer(object service)
 		{
-			return ((FFGAENABGNCBPGJLJCEHHNHGJOILAEBAAJCD)service).LFFPAEMHMCOHGKHHJLBDIKPBMDFMMBCFKKJO();
+			return ((SettingsCache)service).GetManufacturers();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -637,7 +637,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetModuleId(object client, int moduleId)
 		{
-			((HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)client).ModuleId = moduleId;
+			((ModuleNoahClientProcess)client).ModuleId = moduleId;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -661,19 +661,19 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object QueryServiceFirst(object service)
 		{
-			return ((FFGAENABGNCBPGJLJCEHHNHGJOILAEBAAJCD)service).APMDOCFEEIAMOHDOJPJPMIJADMMABEKJEJII();
+			return ((SettingsCache)service).GetModuleCategories();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object QueryServiceSecond(object service)
 		{
-			return ((FFGAENABGNCBPGJLJCEHHNHGJOILAEBAAJCD)service).OFPEPKJOIJNCLGEPOGKHBEEEMBOAKPEDBLHH();
+			return ((SettingsCache)service).GetModules();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object QueryServiceThird(object service)
 		{
-			return ((FFGAENABGNCBPGJLJCEHHNHGJOILAEBAAJCD)service).AHAPDGGDDJAJPKMKMPEHLCHOCPLDONGCKHHF();
+			return ((SettingsCache)service).GetActionConverters();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -691,7 +691,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool StartNoahGui(object clientCore, int handle)
 		{
-			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).StartNoahGUI(handle);
+			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).StartGUI(handle);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -61,7 +61,7 @@ namespace Privevex.Noah.Modules
                 // A null filter also clears FilterPredicate, so no stale predicate from an earlier
                 // filter stays in use.
                 if (value != null)
-                    FilterPredicate = value.Filter;
+                    FilterPredicate = value.IsMatch;
                 else
                     FilterPredicate = null;
             }

@@ -28,24 +28,24 @@ namespace Privevex.Noah.Modules
 	public sealed partial class ModuleAPI : MarshalByRefObject, IDisposable
 	{
 		private Module module;
-		private bool isInitialized;
-		private bool isDisposed;
+		private bool GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC;
+		private bool BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC;
 		private int userId;
 		private int patientId;
 		private int languageId;
 		private EventPublisher eventPublisher;
 		private ModuleInternals.EventForwarder eventForwarder;
-		private static readonly ILog log;
-		private readonly int? actionId;
+		private static readonly ILog DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF;
+		private readonly int? FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB;
 		private readonly int? archivedActionId;
-		private readonly int? unboundActionId;
+		private readonly int? MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO;
 		private readonly int? moduleId;
 		private readonly bool? print;
 		private readonly DateTime? actionGroup;
-		private readonly LaunchInfo launchInfo;
+		private readonly LaunchInfo DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD;
 		private ModuleInternals.CallbackSink callbackSink;
-		private User currentUser;
-		private Patient currentPatient;
+		private User MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO;
+		private Patient LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ;
 
 		/// <summary>
 		/// Runs once per AppDomain before any instance exists. The process id goes into the log4net
@@ -58,7 +58,7 @@ namespace Privevex.Noah.Modules
 			ConfigureLogging();
 			// The logger is fetched only after configuration, so it binds to the repository that
 			// ConfigureAndWatch has just set up.
-			log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		}
 
 		/// <summary>
@@ -91,9 +91,9 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (log.IsDebugEnabled)
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 					{
-						log.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 					}
 					// Created lazily on first access. The forwarder is built together with the
 					// publisher so events reach it from the start.
@@ -106,14 +106,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception ex)
 				{
-					log.Error(ex);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (log.IsDebugEnabled)
+					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 					{
-						log.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -123,18 +123,18 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (log.IsDebugEnabled)
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 				{
-					log.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 				}
-				if (log.IsInfoEnabled)
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
 				{
-					log.InfoFormat("", Environment.MachineName);
-					log.InfoFormat("", Environment.UserName);
-					log.InfoFormat("", Environment.Is64BitProcess);
-					log.InfoFormat("", Environment.OSVersion);
-					log.InfoFormat("", Environment.Version);
-					log.InfoFormat("", Environment.CurrentDirectory);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.MachineName);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.UserName);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.Is64BitProcess);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.OSVersion);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.Version);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.CurrentDirectory);
 					// Each assembly block has its own catch, so a failure here costs only these
 					// log lines and does not abort construction. GetEntryAssembly can be null when
 					// the host is unmanaged, which lands in this catch.
@@ -143,69 +143,69 @@ namespace Privevex.Noah.Modules
 						Assembly entryAssembly = Assembly.GetEntryAssembly();
 						if (!string.IsNullOrEmpty(entryAssembly.Location))
 						{
-							log.InfoFormat("", entryAssembly.GetName().Version);
-							log.InfoFormat("", entryAssembly.FullName);
-							log.InfoFormat("", entryAssembly.Location);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.GetName().Version);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.FullName);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.Location);
 						}
 					}
 					catch (Exception ex)
 					{
-						log.Warn("", ex);
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
 					}
 					try
 					{
 						Assembly executingAssembly = Assembly.GetExecutingAssembly();
 						if (!string.IsNullOrEmpty(executingAssembly.Location))
 						{
-							log.InfoFormat("", executingAssembly.GetName().Version);
-							log.InfoFormat("", executingAssembly.FullName);
-							log.InfoFormat("", FileVersionInfo.GetVersionInfo(executingAssembly.Location).FileVersion);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", executingAssembly.GetName().Version);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", executingAssembly.FullName);
+							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", FileVersionInfo.GetVersionInfo(executingAssembly.Location).FileVersion);
 						}
 					}
 					catch (Exception ex)
 					{
-						log.Warn("", ex);
+						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
 					}
-					log.InfoFormat("", Environment.CommandLine);
-					log.InfoFormat("", AppDomain.CurrentDomain.FriendlyName);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.CommandLine);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", AppDomain.CurrentDomain.FriendlyName);
 				}
-				log.InfoFormat("", new object[0]);
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", new object[0]);
 				// Bad or missing launch arguments are logged as a warning and not rethrown. The
-				// readonly ids, print and actionGroup then stay null, and launchInfo stays null
+				// readonly ids, print and actionGroup then stay null, and DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD stays null
 				// too.
 				try
 				{
 					CmdLineModuleAPI commandLine = new CmdLineModuleAPI(Environment.GetCommandLineArgs());
-					actionId = commandLine.ActionID;
+					FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB = commandLine.ActionID;
 					archivedActionId = commandLine.ArchivedActionID;
-					unboundActionId = commandLine.UnboundActionID;
+					MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO = commandLine.UnboundActionID;
 					moduleId = commandLine.ModuleID;
 					actionGroup = commandLine.ActionGroup;
 					print = commandLine.Print;
 
-					launchInfo = new LaunchInfo();
-					launchInfo.ModuleId = moduleId;
-					launchInfo.ActionGroup = actionGroup;
+					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD = new LaunchInfo();
+					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ModuleId = moduleId;
+					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ActionGroup = actionGroup;
 					// A missing print flag becomes false here, while the print field itself keeps
 					// the null.
-					launchInfo.Print = print.GetValueOrDefault();
-					log.InfoFormat("", new object[] { actionId, archivedActionId, unboundActionId, moduleId, actionGroup, print });
+					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.Print = print.GetValueOrDefault();
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", new object[] { FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB, archivedActionId, MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO, moduleId, actionGroup, print });
 				}
 				catch (Exception ex)
 				{
-					log.Warn("", ex);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
 				}
 			}
 			catch (Exception ex)
 			{
-				log.Error(ex);
+				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (log.IsDebugEnabled)
+				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
 				{
-					log.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}

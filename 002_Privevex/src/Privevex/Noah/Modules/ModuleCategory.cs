@@ -22,6 +22,28 @@ namespace Privevex.Noah.Modules
 		}
 
         /// <summary>
+        /// A copy of the category, in no collection.
+        /// </summary>
+        public ModuleCategory(ModuleCategory other)
+            : this()
+        {
+            code = other.code;
+            name = other.name;
+        }
+
+        /// <summary>
+        /// A category of Noah's catalogue.
+        /// </summary>
+        internal ModuleCategory(Privevex.Noah.ClientIF.IModuleCategory category, ModuleCategories parent)
+            : this()
+        {
+            int instanceId = GetInstanceId(Create());
+            code = (short)GetCode(category, instanceId);
+            name = (string)GetName(category, instanceId);
+            this.parent = parent;
+        }
+
+        /// <summary>
         /// The setter is public, so the code can change after construction.
         /// </summary>
         public short Code
@@ -82,7 +104,7 @@ namespace Privevex.Noah.Modules
         internal static object Create()
         {
             // Returns object, so callers must cast the result themselves.
-            return LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB.OCAICIGOGOHMFCJCPPGEHCMIACJIEDCJJIBM.GOBFBGPEHAJMJPKAKNILOBCDGFMAMBOPDMFG();
+            return ModuleProcessHolder.GetInstance();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -90,7 +112,7 @@ namespace Privevex.Noah.Modules
         {
             // Throws InvalidCastException if the argument does not implement the instance-id
             // interface; a null argument gives NullReferenceException.
-            return ((LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB.HBICMCILIKGABAKIKOGLKCEBOAIJIKBMEGKG)a).InstanceId;
+            return ((ModuleNoahClientProcess)a).InstanceId;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace Privevex.Noah.Modules
 			category = null;
 			protocol = null;
 			// The fields are cleared before the list is told to drop its filter.
-			if (Parent != null) Parent.ApplyFilter(null);
+			if (Parent != null) Parent.Filter = null;
 		}
 
 

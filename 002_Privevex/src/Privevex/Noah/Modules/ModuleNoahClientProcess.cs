@@ -335,7 +335,7 @@ namespace Privevex.Noah.Modules
                 // or reconnecting Load passes them to Connect; while already connected the service
                 // keeps using the earlier ones.
                 _eventReceiver = new NoahEventReceiver();
-                _msCallBack = new ModuleCallbackHandler(callBackProcedure);
+                _msCallBack = new IMCAPIMediator(callBackProcedure);
 
                 // The event callback is replaced only when a new connection is made; a Load while
                 // connected keeps the callback from the first Load.

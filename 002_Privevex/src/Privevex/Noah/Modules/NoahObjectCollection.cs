@@ -16,7 +16,11 @@ namespace Privevex.Noah.Modules
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private Predicate<T> filterPredicate;
-        protected List<T> items;
+        protected List<T> items = new List<T>();
+        /// <summary>
+        /// Guards changes that a collection makes in several steps.
+        /// </summary>
+        protected readonly object syncRoot = new object();
         protected List<T> filteredItems;
 
         /// <summary>

@@ -24,6 +24,26 @@ namespace Privevex.Noah.Modules
         private Session _CurrentSession = null;
         #endregion
 
+        /// <summary>
+        /// The patient stored in Noah, with its sessions and their actions as Noah holds them now.
+        /// </summary>
+        internal Patient(IPatient patient)
+        {
+            _Patient = patient;
+            Id = patient.ID(NoahServer.InstanceId);
+            _Sessions = new Sessions(this);
+            foreach (ISession session in patient.SessionsIF(NoahServer.InstanceId))
+            {
+                Session s = new Session(session, _Sessions);
+                s.Actions = new Actions(s);
+                foreach (Privevex.Noah.ClientIF.IAction action in session.ActionsIF(NoahServer.InstanceId))
+                {
+                    s.Actions.AddLocal(new Action(action, s.Actions));
+                }
+                _Sessions.Add(s);
+            }
+        }
+
         #region PROPERTY
         /// <summary>
         /// Hides the base Id so that only this assembly can set it, while reads still go to the
@@ -857,7 +877,7 @@ namespace Privevex.Noah.Modules
                     {
                         // A new session whose create date matches the current server time is also
                         // made the current session.
-                        if (DateTimeHelper.IsEqual(foundSession.CreateDate(NoahServer.InstanceId), client.NoahServerTime(NoahServer.InstanceId)))
+                        if (Utility.IfDate(foundSession.CreateDate(NoahServer.InstanceId), client.NoahServerTime(NoahServer.InstanceId)))
                         {
                             bGetSessionBug = true;
                             if (_Logger.IsDebugEnabled)
@@ -913,7 +933,7 @@ namespace Privevex.Noah.Modules
                         if (addedActionId == actionID)
                         {
                             Action newAction = new Action(newActionIF, currentActions);
-                            currentActions.AddAction(newAction);
+                            currentActions.AddLocal(newAction);
                         }
                         else
                         {
@@ -970,7 +990,7 @@ namespace Privevex.Noah.Modules
                                 // bFound is overwritten on every pass. Only the last session
                                 // decides whether the placeholder is made. An earlier match may
                                 // still be assigned and then replaced by the placeholder.
-                                bFound = DateTimeHelper.IsEqual(sess.CreateDate, serverTime);
+                                bFound = Utility.IfDate(sess.CreateDate, serverTime);
                                 if (bFound)
                                 {
                                     _CurrentSession = sess;

@@ -23,6 +23,24 @@ namespace Privevex.Noah.Modules
             new System.Collections.Generic.Dictionary<string, bool>();
         private DateTime _createDate;
 
+        /// <summary>
+        /// A session stored in Noah; the caller gives it its actions.
+        /// </summary>
+        internal Session(Privevex.Noah.ClientIF.ISession session, Sessions parent)
+        {
+            _s = session;
+            _parent = parent;
+            Id = session.ID(ModuleProcessHolder.GetInstance().InstanceId);
+        }
+
+        /// <summary>
+        /// A session that Noah does not hold (yet): no id, no creation date.
+        /// </summary>
+        internal Session(Sessions parent)
+        {
+            _parent = parent;
+        }
+
         private void RemoveReferencedAction(int a)
         {
             if (_logger.IsDebugEnabled)
@@ -115,7 +133,7 @@ namespace Privevex.Noah.Modules
                                 _actions = new Actions(this);
                             }
 
-                            _actions.AddAction(new Action(_s.GetAction(Hosting.ModuleHost.GetInstance().InstanceId, args.ActionId), _actions));
+                            _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionsAdded:
@@ -135,7 +153,7 @@ namespace Privevex.Noah.Modules
                             // null ActionIds array throws here.
                             for (int i = 0; i < ids.Length; i++)
                             {
-                                _actions.AddAction(new Action(_s.GetAction(Hosting.ModuleHost.GetInstance().InstanceId, ids[i]), _actions));
+                                _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, ids[i]), _actions));
                             }
                             break;
                         }
@@ -150,7 +168,7 @@ namespace Privevex.Noah.Modules
                             {
                                 // A click on an action that is not found is only logged, and the
                                 // event still counts as handled.
-                                _actions.Get(args.ActionId, false).Click();
+                                _actions.Get(args.ActionId, false).ResetChanged();
                             }
                             catch (Exception ex)
                             {
@@ -171,7 +189,7 @@ namespace Privevex.Noah.Modules
                                 // for the removal itself. An unknown ID or a null _actions ends in
                                 // the catch below, which only logs.
                                 _actions.Get(args.ActionId, false).Parent = null;
-                                if (!_actions.RemoveAction(_actions.Get(args.ActionId, false)))
+                                if (!_actions.RemoveLocal(_actions.Get(args.ActionId, false)))
                                 {
                                     _logger.ErrorFormat("Remove action failed: {0}", args.ActionId);
                                 }
@@ -198,7 +216,7 @@ namespace Privevex.Noah.Modules
                                 _actions = new Actions(this);
                             }
 
-                            _actions.AddAction(new Action(_s.GetAction(Hosting.ModuleHost.GetInstance().InstanceId, args.ActionId), _actions));
+                            _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionMovedOut:
@@ -211,7 +229,7 @@ namespace Privevex.Noah.Modules
                             try
                             {
                                 _actions.Get(args.ActionId, false).Parent = null;
-                                if (!_actions.RemoveAction(_actions.Get(args.ActionId, false)))
+                                if (!_actions.RemoveLocal(_actions.Get(args.ActionId, false)))
                                 {
                                     _logger.ErrorFormat("Remove action failed: {0}", args.ActionId);
                                 }
@@ -235,7 +253,7 @@ namespace Privevex.Noah.Modules
 
                             // Not guarded by a try, so an unknown action or a null _actions lets
                             // the exception leave HandleRequest.
-                            _actions.Get(args.ActionId, false).SetEditState("EditStarted");
+                            _actions.Get(args.ActionId, false).RemoveChangedItem("EditStarted");
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionEditEnded:
@@ -245,7 +263,7 @@ namespace Privevex.Noah.Modules
                                 _logger.InfoFormat("Event {0}, action {1}, session {2}.", args.EventType, args.ActionId, args.SessionId);
                             }
 
-                            _actions.Get(args.ActionId, false).SetEditState("EditEnded");
+                            _actions.Get(args.ActionId, false).RemoveChangedItem("EditEnded");
                             break;
                         }
                     default:
@@ -331,7 +349,7 @@ namespace Privevex.Noah.Modules
                 // first.
                 if (_anyUpdateSinceLoad.ContainsKey("createDate") == false)
                 {
-                    _createDate = _s != null ? _s.CreateDate(Hosting.ModuleHost.GetInstance().InstanceId) : DateTime.MinValue;
+                    _createDate = _s != null ? _s.CreateDate(ModuleProcessHolder.GetInstance().InstanceId) : DateTime.MinValue;
                     _anyUpdateSinceLoad["createDate"] = true;
                 }
                 return _createDate;

@@ -87,7 +87,7 @@ namespace Privevex.Noah.Modules
 				{
 					// Any change detaches the filter from its owning Sessions, so a filter must be
 					// added again after it is edited.
-					this.Parent.Remove(this);
+					this.Parent.ApplyFilter(null);
 				}
 			}
 		}
@@ -105,7 +105,7 @@ namespace Privevex.Noah.Modules
 
 				if (this.Parent != null)
 				{
-					this.Parent.Remove(this);
+					this.Parent.ApplyFilter(null);
 				}
 			}
 		}

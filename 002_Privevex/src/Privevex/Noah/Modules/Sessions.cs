@@ -26,6 +26,11 @@ namespace Privevex.Noah.Modules
 		{
 		}
 
+		internal Sessions(Patient parent)
+			: base(parent)
+		{
+		}
+
 		/// <summary>
 		/// Copies the filter reference and a fresh list of the items, so adding or removing
 		/// sessions in the copy leaves the original list unchanged.
@@ -86,7 +91,7 @@ namespace Privevex.Noah.Modules
 						// Each action list gets the predicate bound to the Filter instance at this
 						// moment; a later filter change reaches the lists only through another
 						// call to this method.
-						aSession.Actions.FilterPredicate = Filter.Match;
+						aSession.Actions.FilterPredicate = Filter.Invoke;
 					}
 					else
 					{
@@ -129,13 +134,13 @@ namespace Privevex.Noah.Modules
 					{
 						// The filter receives this collection before any action list starts using
 						// its Match predicate.
-						value.SetSessions(this);
+						value.Parent = this;
 						this.filter = value;
 						this.ApplyFilter(value);
 					}
 					else if (value.DataTypes != null)
 					{
-						value.SetSessions(this);
+						value.Parent = this;
 						this.filter = value;
 						this.ApplyFilter(value);
 					}

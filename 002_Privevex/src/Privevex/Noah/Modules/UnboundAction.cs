@@ -249,7 +249,7 @@ namespace Privevex.Noah.Modules
 				return 0;
 			if (_unboundAction == null)
 				return 0;
-			return ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().GetClientCore()).GetArchivedActionsCount(ModuleContext.GetSettings().InstanceId, Id, true);
+			return ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().NoahClient).GetArchivedActionsCount(ModuleContext.GetSettings().InstanceId, Id, true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -258,7 +258,7 @@ namespace Privevex.Noah.Modules
 			// Connect to NOAH Server for this property.
 			if (Id == 0)
 				return null;
-			List<Privevex.Noah.ClientIF.IUnBoundAction> archivedUnboundActions = ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().GetClientCore()).GetArchivedUnBoundActions(ModuleContext.GetSettings().InstanceId, Id);
+			List<Privevex.Noah.ClientIF.IUnBoundAction> archivedUnboundActions = ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().NoahClient).GetArchivedUnBoundActions(ModuleContext.GetSettings().InstanceId, Id);
 
 			if (archivedUnboundActions != null)
 			{
@@ -406,7 +406,7 @@ namespace Privevex.Noah.Modules
 						dataFmtExt = value.FormatExt;
 					Update(null, null, _moduleId, null, null, null, dataTypeCode, dataFmtStd, dataFmtExt, null, null);
 				}
-				else if (!value.IsValid())
+				else if (!value.Exists())
 				{
 					throw new InvalidOperationException("Data type of the action is not valid");
 				}
@@ -434,7 +434,7 @@ namespace Privevex.Noah.Modules
 				if (!ValidateUnboundAction())
 					return;
 
-				if (ValidationUtil.IsNull<string>(value))
+				if (value == null)
 				{
 					_logger.Error("Action Description is Null");
 					throw new ArgumentException("Description Not Vaild");
@@ -533,9 +533,9 @@ namespace Privevex.Noah.Modules
 			{
 				// The lookup runs only while connected and a module manager exists. Until a match
 				// is found, the result stays null and the lookup is retried on the next read.
-				if (_module == null && ModuleContext.GetSettings().IsConnected() && ModuleContext.GetModuleManager() != null)
+				if (_module == null && ModuleContext.GetSettings().IsLoading && ModuleContext.GetSettings().Data != null)
 				{
-					var modules = ModuleContext.GetModuleManager().GetModules();
+					var modules = ModuleContext.GetSettings().Data.GetModules();
 					foreach (Module module in modules)
 					{
 						if (_moduleId == module.ModuleId)
@@ -681,7 +681,7 @@ namespace Privevex.Noah.Modules
 		bool HasMatchingManufacturer()
 		{
 			int localModuleId = ModuleContext.GetSettings().ModuleId;
-			List<Privevex.Noah.ClientIF.IModuleAlias> aliases = ((Privevex.Noah.ClientIF.ISettings)ModuleContext.GetSettings().GetClientCore()).GetModuleAliases(ModuleContext.GetSettings().InstanceId);
+			List<Privevex.Noah.ClientIF.IModuleAlias> aliases = ((Privevex.Noah.ClientIF.ISettings)ModuleContext.GetSettings().NoahClient).GetModuleAliases(ModuleContext.GetSettings().InstanceId);
 			if (aliases == null)
 				return false;
 
@@ -745,7 +745,7 @@ namespace Privevex.Noah.Modules
 			DateTime createDate = CreateDate;
 			// Only the calendar date is compared, using the server's clock. An action created on
 			// another day may be edited only when EditOldActions is set.
-			if (createDate.Date != ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().GetClientCore()).NoahServerTime(ModuleContext.GetSettings().InstanceId).Date && !ModuleContext.GetSettings().EditOldActions)
+			if (createDate.Date != ((Privevex.Noah.ClientIF.IClientCore)ModuleContext.GetSettings().NoahClient).NoahServerTime(ModuleContext.GetSettings().InstanceId).Date && !ModuleContext.GetSettings().EditOldActions)
 			{
 				_logger.InfoFormat("Trying to edit an unbound action that was not created today");
 				throw new InvalidOperationException("An unbound action created before today cannot be edited");

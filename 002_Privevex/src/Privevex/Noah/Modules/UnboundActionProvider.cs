@@ -1,12 +1,19 @@
 namespace Privevex.Noah.Modules
 {
-    /// <summary>
-    /// Implements IUnboundActionProvider and adds no members of its own.
-    /// </summary>
-    internal class UnboundActionProvider : IUnboundActionProvider
+    internal class UnboundActionProvider : global::ModuleAPI.Contracts.IUnboundActionSource
     {
         public UnboundActionProvider()
         {
+        }
+
+        /// <summary>
+        /// The unbound action with the id, read from Noah; null when Noah has none.
+        /// </summary>
+        public void GetUnboundAction(uint id, out UnboundAction action)
+        {
+            ModuleNoahClientProcess process = ModuleProcessHolder.GetInstance();
+            Privevex.Noah.ClientIF.IUnBoundAction found = (Privevex.Noah.ClientIF.IUnBoundAction)process.NoahClient.GetUnBoundAction(process.InstanceId, (int)id);
+            action = found == null ? null : new UnboundAction(found, null);
         }
     }
 }

@@ -204,7 +204,7 @@ namespace Privevex.Noah.Modules {
 					int ownerModuleId = base[ index ].ModuleId;
 
 					// remove unboundaction
-					if(base[ index ].CanBeRemoved()) {
+					if(base[ index ].UpdateValidModule()) {
 						// Passing true stops at the first referring action, so only zero versus
 						// non-zero is meaningful here. The remote removal below is never attempted
 						// while another action in this collection still lists this id.
@@ -216,7 +216,7 @@ namespace Privevex.Noah.Modules {
 							// The client object is removed before the local entry; if the remote
 							// call throws, the collection keeps the action and still matches the
 							// client.
-							unboundAction.NoahObject.Remove(NoahInstance.InstanceId);
+							unboundAction._unboundAction.Remove(NoahInstance.InstanceId);
 							// Index is unchanged between the lookup and here because the whole
 							// sequence runs under syncRoot.
 							base.RemoveAt(index);
@@ -256,7 +256,7 @@ namespace Privevex.Noah.Modules {
 					unboundAction = Get(actionId, false);
 					int moduleId = ClientApp.ModuleId;
 					int ownerModuleId = unboundAction.ModuleId;
-					if(unboundAction.CanBeRemoved() == false) {
+					if(unboundAction.UpdateValidModule() == false) {
 						throw new InvalidOperationException(string.Format(Defines.S_BSkCECAHBSAXKIXDADW, moduleId, ownerModuleId));
 					}
 
@@ -265,7 +265,7 @@ namespace Privevex.Noah.Modules {
 					}
 					else {
 						int id = unboundAction.Id;
-						unboundAction.NoahObject.Remove(NoahInstance.InstanceId);
+						unboundAction._unboundAction.Remove(NoahInstance.InstanceId);
 						// Removal goes by the id read before the remote removal, in case the
 						// object no longer reports it afterwards.
 						base.Remove(unboundAction.Id);

@@ -34,9 +34,9 @@ namespace Privevex.Noah.Modules
       _user = user;
     }
 
-    private static Runtime.Session CurrentSession
+    private static ModuleNoahClientProcess CurrentSession
     {
-      get { return (Runtime.Session) Runtime.SessionProvider.GetSession(); }
+      get { return ModuleProcessHolder.GetInstance(); }
     }
 
     /// <summary> 
@@ -129,7 +129,7 @@ namespace Privevex.Noah.Modules
       if (data != null)
       {
         int setupLength = data.Length;
-        if (setupLength > CurrentSession.GetNoahProperties().MaxSetupBlobSize)
+        if (setupLength > CurrentSession.NoahProperties.MaxSetupBlobSize)
         {
           Logger.Error(Resources.User_SETUP_EXCEEDED);
           throw new System.ArgumentException(Resources.User_SETUP_EXCEEDED);
