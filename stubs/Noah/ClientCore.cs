@@ -1,7 +1,7 @@
 // Stand-in for the Noah client service: the client core a connected module talks to (current
 // patient and user, sessions and actions, unbound actions, setups, patient identifications,
 // module connections) and the catalogues of its settings. Every call answers from the stand-in's
-// database (see NoahService); Noah's own screens are the host-side calls of NoahHost.
+// database (see NoahService).
 using System;
 using System.Collections.Generic;
 using System.Linq;
