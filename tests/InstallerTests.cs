@@ -6,6 +6,7 @@ using Microsoft.Win32;
 using Noah4VerCA;
 using Privevex.Noah.ClientIF;
 using Privevex.Noah.Modules;
+using Session = Microsoft.Deployment.WindowsInstaller.Session;
 using Xunit;
 
 namespace Tests {

@@ -6,6 +6,7 @@ using Noah4VerCA.My.Resources;
 using Microsoft.Win32;
 using System.ServiceProcess;
 using Privevex.Noah.Modules;
+using Session = Microsoft.Deployment.WindowsInstaller.Session;
 namespace Noah4VerCA
 {
     /// <summary>

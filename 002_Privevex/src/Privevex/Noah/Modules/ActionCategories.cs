@@ -1,8 +1,3 @@
-using Privevex.Noah.SessionInfo;
-using Privevex.Noah.Attributes;
-using Privevex.Noah.Database.ModuleConfig;
-using Privevex.Noah.Module.Resources;
-using Privevex.Noah.Himl;
 using System.Runtime.CompilerServices;
 
 namespace Privevex.Noah.Modules
@@ -26,7 +21,7 @@ namespace Privevex.Noah.Modules
         internal static void InitializeRuntime()
         {
             // Every new collection reaches this call through its constructor.
-            RuntimeGuard.Current.Initialize();
+            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,11 +1,6 @@
 using log4net;
 
 using Privevex.Noah.Common;
-using Privevex.Noah.Common.Define;
-using Privevex.Noah.Common.Properties;
-using NoahBizLogic;
-using NoahDataIdl;
-using Privevex.Data;
 using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules
@@ -27,6 +22,25 @@ namespace Privevex.Noah.Modules
         /// </summary>
         internal Manufacturer()
         { 
+        }
+
+        /// <summary>
+        /// A manufacturer of Noah's catalogue.
+        /// </summary>
+        internal Manufacturer(IManufacture manufacturer, Manufacturers parent)
+        {
+            int instanceId = ModuleProcessHolder.GetInstance().InstanceId;
+            _code = manufacturer.Code(instanceId);
+            _name = manufacturer.Name(instanceId);
+            _parent = parent;
+        }
+
+        /// <summary>
+        /// The manufacturer's part of a module id (its bits 16-31): the manufacturer's code.
+        /// </summary>
+        internal short ModuleTypeId
+        {
+            get { return _code; }
         }
 
         /// <summary>製造元コード</summary>

@@ -8,13 +8,11 @@ using System.Security.Cryptography;
 
 using log4net;
 
-using Common;
 
 
 using Privevex;
 using Privevex.Noah;
 using Privevex.Noah.ClientIF;
-using Privevex.Noah.ModuleIF;
 
 #endregion
 
@@ -63,7 +61,7 @@ namespace Privevex.Noah.Modules
                 // A null filter also clears FilterPredicate, so no stale predicate from an earlier
                 // filter stays in use.
                 if (value != null)
-                    FilterPredicate = value.Filter;
+                    FilterPredicate = value.IsMatch;
                 else
                     FilterPredicate = null;
             }
