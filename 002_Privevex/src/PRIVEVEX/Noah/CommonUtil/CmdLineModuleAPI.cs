@@ -29,16 +29,21 @@ namespace PRIVEVEX.Noah.CommonUtil
         }
 
         /// <summary>
-        /// Reads the process's arguments; the first is the program itself. An argument that is not
-        /// one of the launch values, or a value that does not parse, throws ArgumentException.
+        /// Reads the process's arguments; the first is the program itself. Arguments that do not
+        /// start with "/" are the module's own and are left alone; a "/" argument that is not one
+        /// of the launch values, or a value that does not parse, throws ArgumentException.
         /// </summary>
         public CmdLineModuleAPI(string[] argv)
         {
             for (int i = 1; i < argv.Length; i++)
             {
                 string arg = argv[i];
+                if (!arg.StartsWith("/"))
+                {
+                    continue;
+                }
                 int colon = arg.IndexOf(':');
-                if (!arg.StartsWith("/") || colon < 0)
+                if (colon < 0)
                 {
                     throw new ArgumentException("Unknown launch argument: " + arg);
                 }
