@@ -500,9 +500,8 @@ namespace Privevex.Noah.Modules
                 types[index] = action.DeviceType;
                 formats[index] = action.DataType.Format;
                 formatsExt[index] = action.DataType.FormatExt;
-                // The module id is taken from each action, unlike the single Add, which sends
-                // Client.ModuleId.
-                modules[index] = action.ModuleId;
+                // The actions are stored for the connected module, as in the single Add.
+                modules[index] = Client.ModuleId;
                 codes[index] = action.DataType.Code;
                 hiddens[index] = action.Hidden;
                 actionGroups[index] = action.ActionGroup;

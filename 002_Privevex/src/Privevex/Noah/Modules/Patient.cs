@@ -852,7 +852,7 @@ namespace Privevex.Noah.Modules
                     if (client.CurrentUser(NoahServer.InstanceId) == null)
                     {
                         _Logger.Error("necessary message removed");
-                        throw new InvalidOperationException("No current Patient");
+                        throw new InvalidOperationException("No current user");
                     }
 
                     int addedActionId;
@@ -873,7 +873,27 @@ namespace Privevex.Noah.Modules
                     ISession foundSession = obj.SessionsIF(NoahServer.InstanceId).FindLast(o => o.ID(NoahServer.InstanceId) == addedSessionId);
                     Session newSess = null;
                     Actions currentActions = null;
-                    if (changesessioninfo) // 신규로 세션이 만들어진 것이면 Sessions에 추가시킨다.
+                    if (!changesessioninfo && this.Sessions != null)
+                    {
+                        //Find the session the action was added to
+                        foreach (Session currentSess in this.Sessions)
+                        {
+                            // The loop does not stop at the first match, so the last session with
+                            // this id wins.
+                            if (currentSess.Id == addedSessionId)
+                            {
+                                currentActions = currentSess.Actions;
+                                if (_Logger.IsDebugEnabled)
+                                {
+                                    _Logger.DebugFormat("Action added to the session {0}", currentActions.Parent.Id);
+                                }
+                            }
+                        }
+                    }
+
+                    // A session Noah made now, or one it holds that is not here yet, is added to
+                    // Sessions.
+                    if (currentActions == null) // 신규로 세션이 만들어진 것이면 Sessions에 추가시킨다.
                     {
                         // A new session whose create date matches the current server time is also
                         // made the current session.
@@ -901,24 +921,6 @@ namespace Privevex.Noah.Modules
                             CurrentSession = newSess;
                         }
                     }
-                    else if (this.Sessions != null)
-                    {
-                        //Find the session the action was added to
-                        foreach (Session currentSess in this.Sessions)
-                        {
-                            // The loop does not stop at the first match, so the last session with
-                            // this id wins. If no session matches, currentActions stays null.
-                            if (currentSess.Id == addedSessionId)
-                            {
-                                currentActions = currentSess.Actions;
-                                if (_Logger.IsDebugEnabled)
-                                {
-                                    _Logger.DebugFormat("Action added to the session {0}", currentActions.Parent.Id);
-                                }
-                            }
-                        }
-                    }
-
                     //add the action info to the Actions
                     if (foundSession.ActionsIF(NoahServer.InstanceId) != null)
                     {
@@ -987,13 +989,11 @@ namespace Privevex.Noah.Modules
                             DateTime serverTime = NoahServer.CurrentNoahClient.NoahServerTime(NoahServer.InstanceId);
                             foreach (Session sess in this.Sessions)
                             {
-                                // bFound is overwritten on every pass. Only the last session
-                                // decides whether the placeholder is made. An earlier match may
-                                // still be assigned and then replaced by the placeholder.
                                 bFound = Utility.IfDate(sess.CreateDate, serverTime);
                                 if (bFound)
                                 {
                                     _CurrentSession = sess;
+                                    break;
                                 }
                             }
                             if (!bFound)
