@@ -35,7 +35,8 @@ namespace Privevex.Noah.Modules.ModuleInternals
 
 	/// <summary>
 	/// The process's registration with Noah: the first one loads the connection with the event
-	/// handler, the module id and the module's callback handler.
+	/// handler, the module id and the module's callback handler; it lasts while the connection is
+	/// loaded, so a module connects again once the connection was shut down.
 	/// </summary>
 	internal class CallbackRegistry
 	{
@@ -45,7 +46,10 @@ namespace Privevex.Noah.Modules.ModuleInternals
 
 		private readonly object syncRoot = new object();
 
-		internal bool IsRegistered { get; private set; }
+		internal bool IsRegistered
+		{
+			get { return ModuleProcessHolder.GetInstance().IsLoading; }
+		}
 
 		internal void Register(CallbackHandlerDelegate handler, int callbackId, ICallbackHandler callbackHandler)
 		{
@@ -56,7 +60,6 @@ namespace Privevex.Noah.Modules.ModuleInternals
 					return;
 				}
 				ModuleProcessHolder.GetInstance().Load(new ModuleNoahClientProcess.INCEventArgsCallBack(handler), callbackId, callbackHandler);
-				IsRegistered = true;
 			}
 		}
 	}
