@@ -5,6 +5,7 @@ using System.Reflection;
 using Privevex.Noah.ClientIF;
 using Privevex.Noah.Modules;
 using Action = Privevex.Noah.Modules.Action;
+using NoahProperties = Privevex.Noah.Modules.NoahProperties;
 
 // Plays a fitting module, started the way Noah starts one: the "/Name:value" arguments are the
 // launch command line (Util.MakeCmdLineModuleAPI's format), which ModuleAPI reads itself. The
@@ -43,6 +44,11 @@ partial class Program : ICallbackHandler
 
         var api = new Privevex.Noah.Modules.ModuleAPI();
         LaunchInfo launch = api.GetLaunchInfo();
+        if (launch == null)
+        {
+            Console.WriteLine("launch command line not understood (ModuleAPI logged it); no launch info");
+            return 1;
+        }
         int moduleId = launch.ModuleId ?? 0;
         try
         {
@@ -81,7 +87,26 @@ partial class Program : ICallbackHandler
         method.Invoke(null, new object[] { api, words.Skip(1).ToList() });
     }
 
+    /// <summary>The current patient, user and session, and the session's actions.</summary>
     static void Command_show(Privevex.Noah.Modules.ModuleAPI api, List<string> args)
     {
+        NoahProperties noah = Privevex.Noah.Modules.ModuleAPI.GetNoahProperties();
+        Console.WriteLine("Noah alive: {0}; server {1}, client {2}; blobs public {3}, private {4}, setup {5}, manufacturer {6}; modules can set patient: {7}",
+            api.IsNoahAlive(), Version(noah.ServerVersion), Version(noah.ClientVersion), noah.MaxBigBlobSize, noah.MaxSmallBlobSize,
+            noah.MaxSetupBlobSize, noah.MaxManufacturerBlobSize, noah.ModulesCanSetPatient);
+        Patient patient = api.CurrentPatient;
+        User user = api.CurrentUser;
+        Console.WriteLine("patient: {0}", patient == null ? "none" : patient.Id + " " + patient.FirstName + " " + patient.LastName);
+        Console.WriteLine("user: {0}", user == null ? "none" : user.Name + " (" + user.Initials + ")");
+        Session session = api.CurrentSession;
+        Console.WriteLine("session: {0}", session == null ? "none" : session.Id + " of " + session.CreateDate.ToString("yyyy-MM-dd"));
+        if (session != null)
+            foreach (Action action in session.Actions)
+                Console.WriteLine("  action {0}: {1} (module {2}, {3})", action.Id, action.Description, action.ModuleId, action.UserInitials);
+    }
+
+    static string Version(NoahProperties.NoahVersion version)
+    {
+        return version == null ? "-" : string.Join(".", version.FileMajorPart, version.FileMinorPart, version.FileBuildPart, version.FilePrivatePart);
     }
 }

@@ -85,8 +85,8 @@ namespace Privevex.Noah.ClientIF
     {
         private readonly int instanceId;
         private readonly NoahAppType appType;
-        private readonly NCEventDelegate eventDelegate;
-        private readonly IMSCallBack callBack;
+        internal readonly NCEventDelegate eventDelegate;
+        internal readonly IMSCallBack callBack;
 
         internal NoahClient(int instanceId, NoahAppType appType, NCEventDelegate eventDelegate, IMSCallBack callBack)
         {
