@@ -206,11 +206,13 @@ namespace Privevex.Noah.ClientIF
             return Convert(dataTypeCode, fromDataFmt, toDataFmt, data);
         }
 
-        /// <summary>Data in another format. The stand-in runs no converter program, so only the
-        /// data's own format can be had; any other answers null (no conversion).</summary>
+        /// <summary>Data in another format, through a converter registered for the data type and
+        /// both formats; null (no conversion) without one. The stand-in runs no converter program:
+        /// the data are handed on as they are.</summary>
         internal static byte[] Convert(short dataTypeCode, short fromDataFmt, short toDataFmt, byte[] data)
         {
-            return fromDataFmt == toDataFmt ? data : null;
+            bool converter = NoahService.Read(db => db.Converters.Any(c => c.DataType == dataTypeCode && c.FromDataFmt == fromDataFmt && c.ToDataFmt == toDataFmt));
+            return fromDataFmt == toDataFmt || converter ? data : null;
         }
 
         public bool ValidateXMLAudiogramFormat(int instanceId, byte[] data, ref string errorText)

@@ -568,6 +568,8 @@ namespace Privevex.Noah.Modules
         {
             try
             {
+                // The getter loads the stored data type into _dataType the first time.
+                DataType loaded = DataType;
                 if (_logger.IsDebugEnabled)
                     _logger.DebugFormat("Converting action {0} with data type {1} from format {2} to format {3}", Id, _dataType.Code, _dataType.Format, convertToFormat);
 
@@ -595,9 +597,9 @@ namespace Privevex.Noah.Modules
                     DataType convertedType = new DataType();
                     convertedType.Code = _dataType.Code;
                     convertedType.Format = convertToFormat;
-                    // Assigning the DataType calls the setter on the copy, which runs CanModify
-                    // and, when the copy has a parent, sends an update to the server.
-                    convertedAction.DataType = convertedType;
+                    // The type is set on the copy only; the stored action keeps its own.
+                    convertedAction._dataType = convertedType;
+                    convertedAction._isValueAvailableMap[NoahProperty.UserActionDataType.Key] = true;
                     return convertedAction;
                 }
 
@@ -643,8 +645,7 @@ namespace Privevex.Noah.Modules
                 // through the general XML action check.
                 if (DataType.Format == 500 && DataType.Code == 1)
                 {
-                    // This branch reads _publicData without loading it first, so data not yet
-                    // fetched is passed as null.
+                    GetPublicData();
                     isValid = clientCoreIF.ValidateXMLAudiogramFormat(ModuleContext.ClientCore.InstanceId, _publicData, ref errorText);
                 }
                 else
@@ -768,7 +769,8 @@ namespace Privevex.Noah.Modules
                 if (Parent != null)
                 {
                     // Only the parts that differ are sent. Null means "leave unchanged" on the
-                    // server.
+                    // server. The getter loads the stored data type into _dataType first.
+                    DataType loaded = DataType;
                     short? dataTypeCode = _dataType.Code != value.Code ? value.Code : (short?)null;
                     short? dataFormatStd = _dataType.Format != value.Format ? value.Format : (short?)null;
                     short? dataFormatExt = _dataType.FormatExt != value.FormatExt ? value.FormatExt : (short?)null;
@@ -914,7 +916,7 @@ namespace Privevex.Noah.Modules
                     {
                         foreach (Module m in ModuleContext.ClientCore.Data.GetModules())
                         {
-                            if (_moduleId == m.ModuleId)
+                            if (ModuleId == m.ModuleId)
                             {
                                 _module = new Module(m);
                                 break;

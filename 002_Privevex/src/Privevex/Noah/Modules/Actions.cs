@@ -652,9 +652,10 @@ namespace Privevex.Noah.Modules
                     // afterwards.
                     int actionId = base[index].Id;
                     // The action is removed on the server first and from the local list second, so
-                    // if the server call throws the local list is left unchanged.
+                    // if the server call throws the local list is left unchanged. The index counts
+                    // the shown actions, so the action is removed from the whole list by its id.
                     base[index].ClientActionIF.Remove(Client.InstanceId);
-                    base.RemoveAt(index);
+                    base.Remove(actionId);
                     if (log.IsInfoEnabled) log.InfoFormat("Deleted action id : {0}", actionId);
                     return;
                 }

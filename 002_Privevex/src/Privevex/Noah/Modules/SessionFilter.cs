@@ -31,19 +31,14 @@ namespace Privevex.Noah.Modules
 		/// </summary>
 		public void Reset()
 		{
-			// A filter whose data types are null is treated as already in its default state, so
-			// the module is not cleared either.
-			if (dataTypes == null)
-				return;
-
-			this.dataTypes.Clear();
+			if (dataTypes != null)
+				this.dataTypes.Clear();
 			this.module = null;
 
 			if (this.Parent != null && this.Parent.Parent != null)
 			{
-				// Passes null rather than this filter, so which entry the parent drops is decided
-				// by the parent.
-				this.Parent.Remove(null);
+				// The sessions drop the filter, so every action shows again.
+				this.Parent.ApplyFilter(null);
 			}
 		}
 
