@@ -54,6 +54,9 @@ namespace Tests {
 			stored = Stored( action.Id );
 			Assert.Equal( "Checked False", stored.Description + " " + stored.Hidden );
 			Assert.Equal( "Checked", action.Description );
+			Action second = Add( "Second" );
+			second.Update( new Action { DataType = new DataType( 1, 501, 0 ) } );
+			Assert.Equal( 501, Stored( second.Id ).DataFmtStd );
 		}
 
 		[Fact]
@@ -65,6 +68,10 @@ namespace Tests {
 			Assert.False( module.Api.EditOldActionsAllowed );
 
 			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == others ).Description = "Mine" );
+			NoahScreens.AddDataType( 1, 501 );
+			var changes = new Action { DataType = new DataType( 1, 501, 0 ) };
+			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == others ).Update( changes ) );
+			Assert.Equal( 500, Stored( others ).DataFmtStd );
 			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == old ).Description = "Changed" );
 			Assert.Equal( "Other's Old", Stored( others ).Description + " " + Stored( old ).Description );
 			Assert.Throws<InvalidOperationException>( () => new Action().DataType = new DataType( 99, 1, 0 ) );

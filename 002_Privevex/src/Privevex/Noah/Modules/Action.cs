@@ -124,6 +124,8 @@ namespace Privevex.Noah.Modules
             oldReferencedActions = _referencedActions != null ? (int[])_referencedActions.Clone() : null;
             oldActionGroup = _actionGroup;
             oldDeviceType = _deviceType;
+            // The getter loads the stored data type into _dataType before it is kept.
+            DataType loaded = DataType;
             oldDataType = _dataType != null ? (DataType)_dataType.Copy() : null;
             oldHidden = _hidden;
 
@@ -186,8 +188,9 @@ namespace Privevex.Noah.Modules
                 if ((object)_dataType != (object)item._dataType && item._isValueAvailableMap.TryGetValue("UserActionDataType", out mapVal) && item._dataType != null)
                 {
                     // The data type parts are written straight into the field instead of through
-                    // the DataType setter. That skips the permission and IsValid checks, so they
-                    // are checked here only through the other setters already run in this method.
+                    // the DataType setter, so the permission check is made here. IsValid is
+                    // checked only through the other setters already run in this method.
+                    CanModify();
                     if (_dataType.Code != item._dataType.Code)
                     {
                         dataTypeCode = item._dataType.Code;
