@@ -1,7 +1,7 @@
 // Stand-in for the Noah client service: actions (bound to a session) and unbound actions (bound
 // to a user), as the client objects IAction and IUnBoundAction. Each object holds only its id and
 // reads or changes the stand-in's database on every call (see NoahService). An update keeps the
-// earlier version in the action's archive.
+// earlier version in the action's archive; a removed action is not updated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -168,6 +168,10 @@ namespace Privevex.Noah.ClientIF
             NoahService.Change(db =>
             {
                 ActionRecord a = Find(db);
+                if (a.Removed)
+                {
+                    throw new InvalidOperationException("Action " + this.id + " is removed.");
+                }
                 ActionRecord before = a.Copy();
                 before.Archived = true;
                 a.Archive.Add(before);

@@ -13,22 +13,23 @@ namespace Privevex.Noah.Modules
 		}
 
 		/// <summary>
-		/// An unbound action stored in Noah; its fields are read from Noah when first asked for.
+		/// An unbound action stored in Noah: its fields are read in one call, its data when first
+		/// asked for.
 		/// </summary>
 		internal UnboundAction(IUnBoundAction unboundAction, UnboundActions parent)
 		{
 			_unboundAction = unboundAction;
 			_parent = parent;
-			Id = unboundAction.ID(ModuleContext.GetSettings().InstanceId);
+			RetrieveProperties();
 		}
 
 		/// <summary>
-		/// A copy of the unbound action, with the same stored action and parent.
+		/// A copy of the unbound action, with the same stored action but in no collection, so its
+		/// setters change only the copy; Update then stores the changes in one call.
 		/// </summary>
 		internal UnboundAction(UnboundAction other)
 		{
 			_unboundAction = other._unboundAction;
-			_parent = other._parent;
 			Id = other.Id;
 			_isArchived = other._isArchived;
 			_createDate = other._createDate;

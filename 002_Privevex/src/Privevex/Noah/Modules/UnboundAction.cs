@@ -106,7 +106,7 @@ namespace Privevex.Noah.Modules
 			int[] referencedUnboundActions = _referencedUnboundActions != null ? (int[])_referencedUnboundActions.Clone() : null;
 			DateTime actionGroup = _actionGroup;
 			short deviceType = _deviceType;
-			DataType dataType = _dataType;
+			DataType dataType = _dataType != null ? _dataType.Copy() : null;
 			bool bIsHidden = _bIsHidden;
 			string description1 = null;
 			byte[] publicData1 = null;
@@ -225,7 +225,9 @@ namespace Privevex.Noah.Modules
 					_deviceType = deviceType;
 				if (updatedProperties.Contains("DeviceType"))
 					_deviceType = deviceType;
-				if (updatedProperties.Contains("DataType"))
+				// The three data type parts are changed on the same object, so a change to any one
+				// of them restores the whole copy taken before the update.
+				if (updatedProperties.Contains("DataTypeCode") || updatedProperties.Contains("DataFmtStd") || updatedProperties.Contains("DataFmtExt"))
 					_dataType = dataType;
 				if (updatedProperties.Contains("Hidden"))
 					_bIsHidden = bIsHidden;
