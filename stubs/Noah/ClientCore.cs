@@ -318,11 +318,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == patientId && s.ModuleId == moduleId).Select(ToPatientSetup).ToArray());
         }
 
-        /// <summary>Every patient's setups stored by modules of the module's manufacturer.</summary>
+        /// <summary>The current patient's setups stored by modules of the module's manufacturer.</summary>
         public object GetPatientSetupForCompanyModules(int instanceId, int moduleId, bool obsolete)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.PatientSetups.Where(s => s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
+            return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == db.CurrentPatientId && s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
         }
 
         private static PatientSetup ToPatientSetup(SetupRecord setup)

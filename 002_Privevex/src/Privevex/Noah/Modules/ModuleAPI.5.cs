@@ -114,7 +114,7 @@ namespace Privevex.Noah.Modules
             {
                 if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
-                // No patient is passed here, so the result is not limited to the current patient.
+                // No patient is passed here; Noah answers for its current patient.
                 // The last argument is true, as in the other obsolete variant.
                 Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientSetupForCompanyModules(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
                 return Convert(setupData);
