@@ -462,10 +462,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.UnboundActions.Any(a => a.Id == unboundActionId)) ? new ActionIF(unboundActionId, true) : null;
         }
 
+        /// <summary>The aliases the connected module was registered with: the modules it may work as.</summary>
         public List<IModuleAlias> GetModuleAliases(int instanceId)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.Modules.Where(m => m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
+            return NoahService.Read(db => db.Modules.Where(m => m.Id == this.connectedModuleId && m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
             {
                 Module = new ManufacModulIds { ManufacturerId = m.ManufacturerId, ModuleId = m.ManufacturerModuleId },
                 Replaces = m.Aliases

@@ -104,7 +104,7 @@ namespace Privevex.Noah.ClientIF
     /// <summary>What the Noah stand-in keeps. Each list is one table; examples and tests read it
     /// through NoahService.Read, as Noah's own screens show it.</summary>
     [Serializable]
-    public class NoahDatabase
+    public partial class NoahDatabase
     {
         public bool ServiceUp;
         public int LastId;

@@ -20,6 +20,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			this.manufacturers = null;
 			this.moduleCategories = null;
 			this.modules = null;
+			this.actionConverters = null;
 			this.dataTypes = null;
 		}
 

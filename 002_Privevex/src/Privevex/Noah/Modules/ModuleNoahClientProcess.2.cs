@@ -15,7 +15,7 @@ namespace Privevex.Noah.Modules
         internal event EventHandler ErrorOccurred;
 
         /// <summary>
-        /// Noah's catalogues, read once per process.
+        /// Noah's catalogues, read once per connection.
         /// </summary>
         internal SettingsCache Data
         {

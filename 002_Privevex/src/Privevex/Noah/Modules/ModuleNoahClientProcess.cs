@@ -294,9 +294,10 @@ namespace Privevex.Noah.Modules
                         throw new InvalidOperationException("Client Connect Error");
                     }
 
-                    // Properties cached from an earlier connection are discarded so the next read
-                    // fetches them from the new one.
+                    // Properties and catalogues cached from an earlier connection are discarded so
+                    // the next read fetches them from the new one.
                     _noahProperties = null;
+                    _data.Clear();
                     _connected = true;
                 }
                 catch (Exception ex)
