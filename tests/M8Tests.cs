@@ -32,7 +32,7 @@ namespace Tests {
 		}
 
 		/// <summary>The test module connected anew, so that it reads Noah's catalogues as they are now.</summary>
-		static Privevex.Noah.Modules.ModuleAPI Reconnect( TestModule module ) {
+		internal static Privevex.Noah.Modules.ModuleAPI Reconnect( TestModule module ) {
 			module.Api.Dispose();
 			var api = new Privevex.Noah.Modules.ModuleAPI();
 			api.Connect( TestModule.ModuleId, module );

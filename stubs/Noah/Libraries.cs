@@ -50,11 +50,13 @@ namespace IMCLauncher
     {
         private Process server;
 
+        /// <summary>Starts the server program with the module's launch command line, as Noah starts
+        /// a module, so that a server using ModuleAPI connects as that module.</summary>
         public bool LaunchIMC(string server, Privevex.Noah.ClientIF.NoahVersionType versionType, int moduleId)
         {
             try
             {
-                this.server = Process.Start(new ProcessStartInfo(server, moduleId.ToString()) { UseShellExecute = false });
+                this.server = Process.Start(new ProcessStartInfo(server, "/ModuleID:" + moduleId) { UseShellExecute = false });
                 return this.server != null;
             }
             catch (System.ComponentModel.Win32Exception)
