@@ -8,16 +8,6 @@ namespace Tests {
 	public class M7Tests {
 		const int OtherModule = ( 48 << 16 ) + 26;
 
-		/// <summary>Noah knows the data type the tests' unbound actions have (a fresh Noah may
-		/// already hold it); NoahService.Read stores what its query changes.</summary>
-		static void KnowDataType() {
-			NoahService.Read( db => {
-				if( !db.DataTypes.Any( d => d.Code == 129 ) )
-					db.DataTypes.Add( new DataTypeEntry { Code = 129, Formats = new short[] { 100 } } );
-				return true;
-			} );
-		}
-
 		/// <summary>The module started again, finding the unbound actions Noah holds now.</summary>
 		static Privevex.Noah.Modules.ModuleAPI Restart( TestModule module ) {
 			module.Api.Dispose();
@@ -35,7 +25,6 @@ namespace Tests {
 		[Fact]
 		public void ModuleAddsEditsAndRemovesUnboundActions() {
 			using( var module = new TestModule() ) {
-				KnowDataType();
 				UnboundActions actions = module.Api.UnboundActionCollection;
 				actions.Add( NewAction( "Fitted" ) );
 				UnboundAction added = actions.Single();
@@ -89,7 +78,6 @@ namespace Tests {
 		[Fact]
 		public void AddingWithoutCurrentUserIsRefused() {
 			using( var module = new TestModule() ) {
-				KnowDataType();
 				NoahScreens.SelectUser( 0 );
 				Assert.Throws<InvalidOperationException>( () => module.Api.UnboundActionCollection.Add( NewAction( "Fitted" ) ) );
 				Assert.Empty( NoahService.Read( db => db.UnboundActions ) );
@@ -99,7 +87,6 @@ namespace Tests {
 		[Fact]
 		public void FailedUpdateLeavesTheOldValues() {
 			using( var module = new TestModule() ) {
-				KnowDataType();
 				module.Api.UnboundActionCollection.Add( NewAction( "Fitted" ) );
 				UnboundAction action = module.Api.UnboundActionCollection.Single();
 				UnboundAction changed = action.Copy();

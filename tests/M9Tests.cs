@@ -6,20 +6,9 @@ using Xunit;
 
 namespace Tests {
 	public class M9Tests {
-		/// <summary>Noah knows the module's manufacturer (a fresh Noah may already hold it);
-		/// NoahService.Read stores what its query changes.</summary>
-		static void KnowManufacturer() {
-			NoahService.Read( db => {
-				if( !db.Manufacturers.Any( m => m.Code == 48 ) )
-					db.Manufacturers.Add( new CatalogueEntry { Code = 48, Name = "Dalvarel" } );
-				return true;
-			} );
-		}
-
 		[Fact]
 		public void ModuleIdentifiesAndSelectsPatients() {
 			using( var module = new TestModule() ) {
-				KnowManufacturer();
 				int other = NoahScreens.CreatePatient( "John", "Roe", new DateTime( 1960, 2, 2 ) );
 				module.Api.PutInfoByPatientID( "VP-0001" );
 				int[] ids, byName;
@@ -39,7 +28,6 @@ namespace Tests {
 		[Fact]
 		public void UnknownOrDeletedIdentificationFindsNoPatient() {
 			using( var module = new TestModule() ) {
-				KnowManufacturer();
 				module.Api.PutInfoByPatientID( "VP-0001" );
 				module.Api.PutInfoByPatientID( "VP-0002" );
 				module.Api.DeleteInfoByPatientID( "VP-0001" );
