@@ -30,11 +30,12 @@ namespace Tests {
 			NoahScreens.SelectPatient( NoahScreens.CreatePatient( "Jane", "Doe", new DateTime( 1950, 1, 1 ) ) );
 			NoahScreens.SelectUser( NoahScreens.CreateUser( "Ann Smith", "AS" ) );
 			int actionId = NoahScreens.AddAction( TestModule.ModuleId, "Audiogram" );
-			string commandLine = Util.MakeCmdLineModuleAPI( new CmdLineModuleAPI( TestModule.ModuleId, actionId, null, null, null, null ) );
+			// An unbound action that Noah no longer holds leaves the launch info without one.
+			string commandLine = Util.MakeCmdLineModuleAPI( new CmdLineModuleAPI( TestModule.ModuleId, actionId, actionId + 1, null, null, null ) );
 
 			string output = Launch( commandLine );
 
-			Assert.Contains( "connected as module " + TestModule.ModuleId + "; launch info: action " + actionId + ",", output );
+			Assert.Contains( "connected as module " + TestModule.ModuleId + "; launch info: action " + actionId + ", unbound action -,", output );
 			Assert.Contains( "disconnected", output );
 		}
 

@@ -136,9 +136,9 @@ namespace Privevex.Noah.Modules
         {
 
             // A null id, or no current patient, gives null without reading
-            // UnboundActionCollection.
+            // UnboundActionCollection; so does an id the collection does not hold.
             return actionId != null && CurrentPatient != null
-                   ? UnboundActionCollection.First(unboundAction => unboundAction.Id == actionId)
+                   ? UnboundActionCollection.FirstOrDefault(unboundAction => unboundAction.Id == actionId)
                    : null;
         }
 
