@@ -165,7 +165,7 @@ namespace Privevex.Noah.ClientIF
             {
                 throw new InvalidOperationException("An archived action cannot be changed.");
             }
-            NoahService.Change(db =>
+            int sessionId = NoahService.Change(db =>
             {
                 ActionRecord a = Find(db);
                 ActionRecord before = a.Copy();
@@ -183,7 +183,9 @@ namespace Privevex.Noah.ClientIF
                 a.Hidden = hidden ?? a.Hidden;
                 a.ActionGroup = actionGroup ?? a.ActionGroup;
                 a.LastModifiedDate = DateTime.Now;
+                return a.SessionId;
             });
+            NoahService.Raise(instanceId, this.unbound ? NCEventType.OrderStatus : NCEventType.ActionUpdated, sessionId, 0, this.id);
         }
 
         public DateTime LastModifiedDate(int instanceId) { return Get(a => a.LastModifiedDate); }
@@ -211,12 +213,14 @@ namespace Privevex.Noah.ClientIF
 
         public void Remove(int instanceId)
         {
-            NoahService.Change(db =>
+            int sessionId = NoahService.Change(db =>
             {
                 ActionRecord a = Find(db);
                 a.Removed = true;
                 a.LastModifiedDate = DateTime.Now;
+                return a.SessionId;
             });
+            NoahService.Raise(instanceId, this.unbound ? NCEventType.OnlineOrderStatus : NCEventType.ActionDeleted, sessionId, 0, this.id);
         }
     }
 }

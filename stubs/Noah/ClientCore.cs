@@ -255,6 +255,10 @@ namespace Privevex.Noah.ClientIF
                 return id;
             });
             patientId = found;
+            if (found != 0)
+            {
+                NoahService.Raise(instanceId, NCEventType.PatientChanged, 0, 0);
+            }
             return found != 0;
         }
 
@@ -359,6 +363,10 @@ namespace Privevex.Noah.ClientIF
                     db.ManufacturerSetups.Add(setup);
                 }
             });
+            foreach (int manufacturerId in setups.Select(s => ((ManufacturerSetupRecord)s).ManufacturerId).Distinct())
+            {
+                NoahService.Raise(instanceId, NCEventType.ManufacturerSetupChanged, 0, manufacturerId);
+            }
         }
 
         /// <summary>Records that the calling module asks the module for an IMC session.</summary>
@@ -424,6 +432,11 @@ namespace Privevex.Noah.ClientIF
             });
             actionId = ids[0];
             sessionId = ids[1];
+            if (ids[2] == 1)
+            {
+                NoahService.Raise(instanceId, NCEventType.NewSession, sessionId, 0);
+            }
+            NoahService.Raise(instanceId, NCEventType.ActionAdded, sessionId, 0, actionId);
             return ids[2] == 1;
         }
 
@@ -447,6 +460,7 @@ namespace Privevex.Noah.ClientIF
                 db.UnboundActions.Add(action);
                 return action.Id;
             });
+            NoahService.Raise(instanceId, NCEventType.NCSubmitOrderRequest, 0, 0, unboundActionId);
         }
 
         /// <summary>The current user's unbound actions, removed ones included.</summary>

@@ -36,15 +36,46 @@ namespace Privevex.Noah.ClientIF
         }
 
         /// <summary>Another module adds an action to the current patient's session of today.</summary>
-        public static int AddAction(int moduleId, string description)
+        public static int AddAction(int moduleId, string description, params int[] referencedActionIds)
         {
-            int instanceId, actionId, sessionId;
+            return AsOtherModule((client, instanceId) =>
+            {
+                int actionId, sessionId;
+                client.AddAction(instanceId, description, 0, 0, 0, moduleId, 0, null, null, referencedActionIds, false, DateTime.Now, out actionId, out sessionId);
+                return actionId;
+            });
+        }
+
+        /// <summary>Another module adds an unbound action for the current user.</summary>
+        public static int AddUnboundAction(int moduleId, string description, params int[] referencedActionIds)
+        {
+            return AsOtherModule((client, instanceId) =>
+            {
+                int actionId;
+                client.AddUnBoundAction(instanceId, description, 0, 0, 0, moduleId, 0, null, null, referencedActionIds, false, DateTime.Now, out actionId);
+                return actionId;
+            });
+        }
+
+        /// <summary>Another module removes an action (unbound: an unbound action).</summary>
+        public static void RemoveAction(int actionId, bool unbound)
+        {
+            AsOtherModule((client, instanceId) =>
+            {
+                new ActionIF(actionId, unbound).Remove(instanceId);
+                return 0;
+            });
+        }
+
+        /// <summary>Runs the work through a client connection of its own, as another module's.</summary>
+        private static int AsOtherModule(Func<INoahClient, int, int> work)
+        {
+            int instanceId;
             var connect = new NoahClientConnect();
             INoahClient client = connect.Connect(null, NoahAppType.NOAH_MODULE, out instanceId);
             try
             {
-                client.AddAction(instanceId, description, 0, 0, 0, moduleId, 0, null, null, null, false, DateTime.Now, out actionId, out sessionId);
-                return actionId;
+                return work(client, instanceId);
             }
             finally
             {

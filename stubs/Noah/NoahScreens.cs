@@ -29,11 +29,13 @@ namespace Privevex.Noah.ClientIF
         public static void SelectPatient(int patientId)
         {
             NoahService.Change(db => db.CurrentPatientId = patientId);
+            NoahService.Raise(0, NCEventType.PatientChanged, 0, 0);
         }
 
         public static void SelectUser(int userId)
         {
             NoahService.Change(db => db.CurrentUserId = userId);
+            NoahService.Raise(0, NCEventType.UserChanged, 0, 0);
         }
     }
 }

@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace Privevex.Noah.ClientIF
 {
-    public static class NoahService
+    public static partial class NoahService
     {
         private static readonly object fileLock = new object();
 

@@ -56,7 +56,7 @@ namespace ModuleAPI.Core
                     // keep their array instance; an emptied list becomes null rather than a
                     // zero-length array.
                     if (found)
-                        action.ReferencedActions = kept.Count > 0 ? kept.ToArray() : null;
+                        action.SetReferencedActionsLocally(kept.Count > 0 ? kept.ToArray() : null);
                 }
             }
         }

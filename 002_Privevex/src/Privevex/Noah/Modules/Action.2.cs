@@ -48,5 +48,15 @@ namespace Privevex.Noah.Modules
 			_dataType = other._dataType == null ? null : other._dataType.Copy();
 			_userInitials = other._userInitials;
 		}
+
+		/// <summary>
+		/// The references as Noah left them after removing a referenced action: only the local
+		/// value follows, nothing is written to Noah.
+		/// </summary>
+		internal void SetReferencedActionsLocally(int[] referencedActions)
+		{
+			_referencedActions = referencedActions;
+			_isValueAvailableMap[NoahProperty.UserActionReferencedActionIDs.Key] = true;
+		}
 	}
 }

@@ -92,7 +92,7 @@ namespace Privevex.Noah.Modules
                         {
                             // Only actions that held the ID are rewritten; a list left empty
                             // becomes null, not an empty array, so an empty list is never stored.
-                            action.ReferencedActions = l != null && l.Count != 0 ? l.ToArray() : null;
+                            action.SetReferencedActionsLocally(l != null && l.Count != 0 ? l.ToArray() : null);
                         }
                     }
                 }

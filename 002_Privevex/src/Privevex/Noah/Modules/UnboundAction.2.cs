@@ -49,5 +49,15 @@ namespace Privevex.Noah.Modules
 				loadedProperties[property] = true;
 			}
 		}
+
+		/// <summary>
+		/// The references as Noah left them after removing a referenced unbound action: only the
+		/// local value follows, nothing is written to Noah.
+		/// </summary>
+		internal void SetReferencedActionsLocally(int[] referencedActions)
+		{
+			_referencedUnboundActions = referencedActions;
+			loadedProperties["ReferencedActions"] = true;
+		}
 	}
 }
