@@ -322,11 +322,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == patientId && s.ModuleId == moduleId).Select(ToPatientSetup).ToArray());
         }
 
-        /// <summary>Every patient's setups stored by modules of the module's manufacturer.</summary>
+        /// <summary>The current patient's setups stored by modules of the module's manufacturer.</summary>
         public object GetPatientSetupForCompanyModules(int instanceId, int moduleId, bool obsolete)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.PatientSetups.Where(s => s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
+            return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == db.CurrentPatientId && s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
         }
 
         private static PatientSetup ToPatientSetup(SetupRecord setup)
@@ -476,10 +476,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.UnboundActions.Any(a => a.Id == unboundActionId)) ? new ActionIF(unboundActionId, true) : null;
         }
 
+        /// <summary>The aliases the connected module was registered with: the modules it may work as.</summary>
         public List<IModuleAlias> GetModuleAliases(int instanceId)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.Modules.Where(m => m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
+            return NoahService.Read(db => db.Modules.Where(m => m.Id == this.connectedModuleId && m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
             {
                 Module = new ManufacModulIds { ManufacturerId = m.ManufacturerId, ModuleId = m.ManufacturerModuleId },
                 Replaces = m.Aliases
