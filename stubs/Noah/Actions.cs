@@ -1,7 +1,7 @@
 // Stand-in for the Noah client service: actions (bound to a session) and unbound actions (bound
 // to a user), as the client objects IAction and IUnBoundAction. Each object holds only its id and
 // reads or changes the stand-in's database on every call (see NoahService). An update keeps the
-// earlier version in the action's archive.
+// earlier version in the action's archive; a removed action is not updated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -165,9 +165,13 @@ namespace Privevex.Noah.ClientIF
             {
                 throw new InvalidOperationException("An archived action cannot be changed.");
             }
-            NoahService.Change(db =>
+            int sessionId = NoahService.Change(db =>
             {
                 ActionRecord a = Find(db);
+                if (a.Removed)
+                {
+                    throw new InvalidOperationException("Action " + this.id + " is removed.");
+                }
                 ActionRecord before = a.Copy();
                 before.Archived = true;
                 a.Archive.Add(before);
@@ -183,7 +187,9 @@ namespace Privevex.Noah.ClientIF
                 a.Hidden = hidden ?? a.Hidden;
                 a.ActionGroup = actionGroup ?? a.ActionGroup;
                 a.LastModifiedDate = DateTime.Now;
+                return a.SessionId;
             });
+            NoahService.Raise(instanceId, this.unbound ? NCEventType.OrderStatus : NCEventType.ActionUpdated, sessionId, 0, this.id);
         }
 
         public DateTime LastModifiedDate(int instanceId) { return Get(a => a.LastModifiedDate); }
@@ -211,12 +217,14 @@ namespace Privevex.Noah.ClientIF
 
         public void Remove(int instanceId)
         {
-            NoahService.Change(db =>
+            int sessionId = NoahService.Change(db =>
             {
                 ActionRecord a = Find(db);
                 a.Removed = true;
                 a.LastModifiedDate = DateTime.Now;
+                return a.SessionId;
             });
+            NoahService.Raise(instanceId, this.unbound ? NCEventType.OnlineOrderStatus : NCEventType.ActionDeleted, sessionId, 0, this.id);
         }
     }
 }

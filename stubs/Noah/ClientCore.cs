@@ -257,6 +257,10 @@ namespace Privevex.Noah.ClientIF
                 return id;
             });
             patientId = found;
+            if (found != 0)
+            {
+                NoahService.Raise(instanceId, NCEventType.PatientChanged, 0, 0);
+            }
             return found != 0;
         }
 
@@ -320,11 +324,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == patientId && s.ModuleId == moduleId).Select(ToPatientSetup).ToArray());
         }
 
-        /// <summary>Every patient's setups stored by modules of the module's manufacturer.</summary>
+        /// <summary>The current patient's setups stored by modules of the module's manufacturer.</summary>
         public object GetPatientSetupForCompanyModules(int instanceId, int moduleId, bool obsolete)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.PatientSetups.Where(s => s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
+            return NoahService.Read(db => db.PatientSetups.Where(s => s.OwnerId == db.CurrentPatientId && s.ModuleId >> 16 == moduleId >> 16).Select(ToPatientSetup).ToArray());
         }
 
         private static PatientSetup ToPatientSetup(SetupRecord setup)
@@ -361,6 +365,10 @@ namespace Privevex.Noah.ClientIF
                     db.ManufacturerSetups.Add(setup);
                 }
             });
+            foreach (int manufacturerId in setups.Select(s => ((ManufacturerSetupRecord)s).ManufacturerId).Distinct())
+            {
+                NoahService.Raise(instanceId, NCEventType.ManufacturerSetupChanged, 0, manufacturerId);
+            }
         }
 
         /// <summary>Records that the calling module asks the module for an IMC session.</summary>
@@ -426,6 +434,11 @@ namespace Privevex.Noah.ClientIF
             });
             actionId = ids[0];
             sessionId = ids[1];
+            if (ids[2] == 1)
+            {
+                NoahService.Raise(instanceId, NCEventType.NewSession, sessionId, 0);
+            }
+            NoahService.Raise(instanceId, NCEventType.ActionAdded, sessionId, 0, actionId);
             return ids[2] == 1;
         }
 
@@ -449,6 +462,7 @@ namespace Privevex.Noah.ClientIF
                 db.UnboundActions.Add(action);
                 return action.Id;
             });
+            NoahService.Raise(instanceId, NCEventType.NCSubmitOrderRequest, 0, 0, unboundActionId);
         }
 
         /// <summary>The current user's unbound actions, removed ones included.</summary>
@@ -464,10 +478,11 @@ namespace Privevex.Noah.ClientIF
             return NoahService.Read(db => db.UnboundActions.Any(a => a.Id == unboundActionId)) ? new ActionIF(unboundActionId, true) : null;
         }
 
+        /// <summary>The aliases the connected module was registered with: the modules it may work as.</summary>
         public List<IModuleAlias> GetModuleAliases(int instanceId)
         {
             this.CheckInstance(instanceId);
-            return NoahService.Read(db => db.Modules.Where(m => m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
+            return NoahService.Read(db => db.Modules.Where(m => m.Id == this.connectedModuleId && m.Aliases != null && m.Aliases.Count > 0).Select(m => (IModuleAlias)new ModuleAlias
             {
                 Module = new ManufacModulIds { ManufacturerId = m.ManufacturerId, ModuleId = m.ManufacturerModuleId },
                 Replaces = m.Aliases
