@@ -16,8 +16,7 @@ namespace Tests {
 		}
 
 		internal static Action NewAction( string description ) {
-			NoahScreens.AddDataType( 1, 500 );
-			var action = new Action { Description = description, DataType = new DataType( 1, 500, 0 ) };
+			var action = new Action { Description = description, DataType = new DataType( 129, 100, 0 ) };
 			action.SetPublicData( Encoding.UTF8.GetBytes( "<d>" + description + "</d>" ) );
 			return action;
 		}
@@ -67,7 +66,7 @@ namespace Tests {
 			Assert.Equal( DateTime.Now.AddDays( -3 ).Date, sessions[0].CreateDate.Date );
 			Action action = sessions[0].Actions.Single();
 			Assert.Equal( old, action.Id );
-			Assert.Equal( "Old fit AS 1/500", action.Description + " " + action.UserInitials + " " + action.DataType.Code + "/" + action.DataType.Format );
+			Assert.Equal( "Old fit AS 129/100", action.Description + " " + action.UserInitials + " " + action.DataType.Code + "/" + action.DataType.Format );
 			Assert.Equal( "<old/>", Encoding.UTF8.GetString( action.GetPublicData() ) );
 			Assert.Equal( TestModule.ModuleId, action.ModuleId );
 			Assert.Same( sessions[1], module.Api.CurrentSession );
@@ -125,11 +124,12 @@ namespace Tests {
 			patient.AddNonCurrentAction( earlier, NewAction( "Earlier too" ) );
 			Assert.Equal( new[] { "Earlier", "Earlier too" }, patient.Sessions.First().Actions.Select( a => a.Description ) );
 
-			// A session Noah opened (another module's action) after the module read the patient.
+			// Another module opens a session of an earlier day; Noah's event adds it, today's stays current.
 			int other = NoahScreens.StoreAction( 7, earlier.AddDays( -1 ), "Other's", null );
 			patient.AddNonCurrentAction( earlier.AddDays( -1 ), NewAction( "Beside it" ) );
 			Assert.Equal( SessionOf( other ), patient.Sessions.First().Id );
-			Assert.Equal( "Beside it", patient.Sessions.First().Actions.Last().Description );
+			Assert.Equal( new[] { "Other's", "Beside it" }, patient.Sessions.First().Actions.Select( a => a.Description ) );
+			Assert.Same( sessions[1], patient.CurrentSession );
 		}
 
 		[Fact]

@@ -32,19 +32,19 @@ namespace Tests {
 
 		[Fact]
 		public void EditsItsActionInNoah() {
-			NoahScreens.AddDataType( 1, 501 );
+			NoahScreens.AddDataType( 129, 101 );
 			Action action = Add( "Fitted" );
 			var group = new DateTime( 2026, 1, 2 );
 			action.Description = "Refitted";
 			action.DeviceType = 3;
 			action.Hidden = true;
 			action.ActionGroup = group;
-			action.DataType = new DataType( 1, 501, 0 );
+			action.DataType = new DataType( 129, 101, 0 );
 			action.SetPublicData( Encoding.UTF8.GetBytes( "<new/>" ) );
 			action.SetPrivateData( new byte[] { 9 } );
 
 			ActionRecord stored = Stored( action.Id );
-			Assert.Equal( "Refitted 3 True 501", stored.Description + " " + stored.DeviceType + " " + stored.Hidden + " " + stored.DataFmtStd );
+			Assert.Equal( "Refitted 3 True 101", stored.Description + " " + stored.DeviceType + " " + stored.Hidden + " " + stored.DataFmtStd );
 			Assert.Equal( group, stored.ActionGroup );
 			Assert.Equal( "<new/>", Encoding.UTF8.GetString( stored.PublicData ) );
 			Assert.Equal( new byte[] { 9 }, stored.PrivateData );
@@ -55,8 +55,8 @@ namespace Tests {
 			Assert.Equal( "Checked False", stored.Description + " " + stored.Hidden );
 			Assert.Equal( "Checked", action.Description );
 			Action second = Add( "Second" );
-			second.Update( new Action { DataType = new DataType( 1, 501, 0 ) } );
-			Assert.Equal( 501, Stored( second.Id ).DataFmtStd );
+			second.Update( new Action { DataType = new DataType( 129, 101, 0 ) } );
+			Assert.Equal( 101, Stored( second.Id ).DataFmtStd );
 		}
 
 		[Fact]
@@ -68,10 +68,10 @@ namespace Tests {
 			Assert.False( module.Api.EditOldActionsAllowed );
 
 			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == others ).Description = "Mine" );
-			NoahScreens.AddDataType( 1, 501 );
-			var changes = new Action { DataType = new DataType( 1, 501, 0 ) };
+			NoahScreens.AddDataType( 129, 101 );
+			var changes = new Action { DataType = new DataType( 129, 101, 0 ) };
 			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == others ).Update( changes ) );
-			Assert.Equal( 500, Stored( others ).DataFmtStd );
+			Assert.Equal( 100, Stored( others ).DataFmtStd );
 			Assert.Throws<InvalidOperationException>( () => actions.Single( a => a.Id == old ).Description = "Changed" );
 			Assert.Equal( "Other's Old", Stored( others ).Description + " " + Stored( old ).Description );
 			Assert.Throws<InvalidOperationException>( () => new Action().DataType = new DataType( 99, 1, 0 ) );
@@ -134,24 +134,27 @@ namespace Tests {
 			Action action = Add( "Fitted" );
 			Action copy = action.Copy();
 			Assert.Equal( action.Id + " Fitted <d>Fitted</d>", copy.Id + " " + copy.Description + " " + Encoding.UTF8.GetString( copy.GetPublicData() ) );
-			action.ValidateData();
 
-			Assert.Null( action.ConvertData( 501 ) );
+			Assert.Null( action.ConvertData( 101 ) );
 			using( var registration = new Registration() ) {
-				registration.RegisterActionConverter( "converter.dll", 1, 500, 501, false );
+				registration.RegisterActionConverter( "converter.dll", 129, 100, 101, false );
 			}
-			Action converted = action.ConvertData( 501 );
-			Assert.Equal( "501 <d>Fitted</d>", converted.DataType.Format + " " + Encoding.UTF8.GetString( converted.GetPublicData() ) );
-			Assert.Equal( 500, Stored( action.Id ).DataFmtStd );
-			Assert.Equal( 500, action.DataType.Format );
+			Action converted = action.ConvertData( 101 );
+			Assert.Equal( "101 <d>Fitted</d>", converted.DataType.Format + " " + Encoding.UTF8.GetString( converted.GetPublicData() ) );
+			Assert.Equal( 100, Stored( action.Id ).DataFmtStd );
+			Assert.Equal( 100, action.DataType.Format );
 
+			action.ValidateData();
 			action.SetPublicData( Encoding.UTF8.GetBytes( "<d>" ) );
 			Assert.Throws<FormatException>( () => action.ValidateData() );
+			Action audiogram = Add( "Audiogram" );
+			audiogram.DataType = new DataType( 1, 500, 0 );
+			audiogram.ValidateData();
 		}
 
 		[Fact]
 		public void TheFilterHidesAndShows() {
-			NoahScreens.AddDataType( 1, 501 );
+			NoahScreens.AddDataType( 129, 101 );
 			NoahScreens.StoreAction( OtherModule, DateTime.Now, "Other's", null );
 			Action mine = Add( "Mine" );
 			Sessions sessions = module.Api.CurrentPatient.Sessions;
@@ -159,7 +162,7 @@ namespace Tests {
 			sessions.Filter = new SessionFilter { Module = mine.Module };
 			Assert.Equal( new[] { "Mine" }, Today.Select( a => a.Description ) );
 			var byType = new SessionFilter { DataTypes = new DataTypes() };
-			byType.DataTypes.Add( new DataType( 1, 501, 0 ) );
+			byType.DataTypes.Add( new DataType( 129, 101, 0 ) );
 			sessions.Filter = byType.Copy();
 			Assert.Empty( Today );
 			sessions.Filter = null;

@@ -43,7 +43,7 @@ partial class Program
             action.CreateDate, data == null ? "" : Encoding.UTF8.GetString(data));
     }
 
-    /// <summary>add DESCRIPTION [DATA ...]: stores an action in today's session (data type 1, format 500: XML).</summary>
+    /// <summary>add DESCRIPTION [DATA ...]: stores an action in today's session (data type 129, format 100, as the module registers it).</summary>
     static void Command_add(Privevex.Noah.Modules.ModuleAPI api, List<string> args)
     {
         int id = api.CurrentSession.Actions.Add(NewAction(args));
@@ -61,10 +61,9 @@ partial class Program
 
     static Action NewAction(List<string> args)
     {
-        NoahScreens.AddDataType(1, 500);
         var action = new Action();
         action.Description = args.FirstOrDefault();
-        action.DataType = new DataType(1, 500, 0);
+        action.DataType = new DataType(129, 100, 0);
         action.SetPublicData(Encoding.UTF8.GetBytes("<data>" + string.Join(" ", args.Skip(1)) + "</data>"));
         return action;
     }

@@ -294,9 +294,10 @@ namespace Privevex.Noah.Modules
                         throw new InvalidOperationException("Client Connect Error");
                     }
 
-                    // Properties and catalogues cached from an earlier connection are discarded so
-                    // the next read fetches them from the new one.
+                    // Properties, settings and catalogues cached from an earlier connection are
+                    // discarded so the next read fetches them from the new one.
                     _noahProperties = null;
+                    _editOldActions = null;
                     _data.Clear();
                     _connected = true;
                 }

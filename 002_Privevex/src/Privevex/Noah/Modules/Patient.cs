@@ -873,27 +873,7 @@ namespace Privevex.Noah.Modules
                     ISession foundSession = obj.SessionsIF(NoahServer.InstanceId).FindLast(o => o.ID(NoahServer.InstanceId) == addedSessionId);
                     Session newSess = null;
                     Actions currentActions = null;
-                    if (!changesessioninfo && this.Sessions != null)
-                    {
-                        //Find the session the action was added to
-                        foreach (Session currentSess in this.Sessions)
-                        {
-                            // The loop does not stop at the first match, so the last session with
-                            // this id wins.
-                            if (currentSess.Id == addedSessionId)
-                            {
-                                currentActions = currentSess.Actions;
-                                if (_Logger.IsDebugEnabled)
-                                {
-                                    _Logger.DebugFormat("Action added to the session {0}", currentActions.Parent.Id);
-                                }
-                            }
-                        }
-                    }
-
-                    // A session Noah made now, or one it holds that is not here yet, is added to
-                    // Sessions.
-                    if (currentActions == null) // 신규로 세션이 만들어진 것이면 Sessions에 추가시킨다.
+                    if (changesessioninfo) // 신규로 세션이 만들어진 것이면 Sessions에 추가시킨다.
                     {
                         // A new session whose create date matches the current server time is also
                         // made the current session.
@@ -921,6 +901,24 @@ namespace Privevex.Noah.Modules
                             CurrentSession = newSess;
                         }
                     }
+                    else if (this.Sessions != null)
+                    {
+                        //Find the session the action was added to
+                        foreach (Session currentSess in this.Sessions)
+                        {
+                            // The loop does not stop at the first match, so the last session with
+                            // this id wins. If no session matches, currentActions stays null.
+                            if (currentSess.Id == addedSessionId)
+                            {
+                                currentActions = currentSess.Actions;
+                                if (_Logger.IsDebugEnabled)
+                                {
+                                    _Logger.DebugFormat("Action added to the session {0}", currentActions.Parent.Id);
+                                }
+                            }
+                        }
+                    }
+
                     //add the action info to the Actions
                     if (foundSession.ActionsIF(NoahServer.InstanceId) != null)
                     {
@@ -1055,9 +1053,8 @@ namespace Privevex.Noah.Modules
                 // notification payload.
                 Session s = new Session((ISession)this.Sessions.Parent._Patient.GetSession(NoahServer.InstanceId, args.SessionId), this.Sessions);
                 this.Sessions.Add(s);
-                // This compares the patient's create date, not the session's, with today's server
-                // date. The new session becomes current only when that condition holds.
-                if (this.CreateDate.Date == NoahServer.CurrentNoahClient.NoahServerTime(NoahServer.InstanceId).Date)
+                // A new session of today's server date becomes the current session.
+                if (s.CreateDate.Date == NoahServer.CurrentNoahClient.NoahServerTime(NoahServer.InstanceId).Date)
                 {
                     this._CurrentSession = s;
                 }
