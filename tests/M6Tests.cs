@@ -134,6 +134,10 @@ namespace Tests {
 			Action action = Add( "Fitted" );
 			Action copy = action.Copy();
 			Assert.Equal( action.Id + " Fitted <d>Fitted</d>", copy.Id + " " + copy.Description + " " + Encoding.UTF8.GetString( copy.GetPublicData() ) );
+			copy.Description = "Copied";
+			Assert.Equal( "Fitted", Stored( action.Id ).Description );
+			action.Update( copy );
+			Assert.Equal( "Copied", Stored( action.Id ).Description );
 
 			Assert.Null( action.ConvertData( 101 ) );
 			using( var registration = new Registration() ) {

@@ -25,13 +25,13 @@ namespace Privevex.Noah.Modules
 		}
 
 		/// <summary>
-		/// A copy of the action, with the same stored action and parent.
+		/// A copy of the action, with the same stored action but in no collection: its setters
+		/// change only the copy, and Update(copy) stores it.
 		/// </summary>
 		internal Action(Action other)
 		{
 			_isValueAvailableMap = new Dictionary<string, bool>(other._isValueAvailableMap);
 			_action = other._action;
-			_parent = other._parent;
 			Id = other.Id;
 			_isFromClientArchive = other._isFromClientArchive;
 			_actionGroup = other._actionGroup;
