@@ -76,16 +76,21 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void ActionRemovedInNoahLeavesTheLocalSession() {
+		public void ActionEditedOrRemovedInNoahFollowsInTheLocalSession() {
 			using( var module = new TestModule() ) {
 				int removed = NoahScreens.AddAction( OtherModuleId, "Audiogram" );
 				int referring = NoahScreens.AddAction( OtherModuleId, "Fitting", removed );
 				Session session = module.Api.CurrentSession;
+				Assert.Equal( "Fitting", session.Actions.Single( a => a.Id == referring ).Description );
 				var heard = new Heard( module.Api );
+
+				NoahScreens.DescribeAction( referring, "Refitted" );
+				Assert.Equal( NotificationType.ActionUpdated, heard.WaitFor( 1 ).Single().Notification );
+				Assert.Equal( "Refitted", session.Actions.Single( a => a.Id == referring ).Description );
 
 				NoahScreens.RemoveAction( removed, false );
 
-				Assert.Equal( NotificationType.ActionRemoved, heard.WaitFor( 1 ).Single().Notification );
+				Assert.Equal( NotificationType.ActionRemoved, heard.WaitFor( 2 ).Last().Notification );
 				Assert.Equal( new[] { referring }, session.Actions.Select( a => a.Id ) );
 				Assert.Null( session.Actions.Single().ReferencedActions );
 			}

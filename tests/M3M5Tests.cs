@@ -149,10 +149,9 @@ namespace Tests {
 			Action action = module.Api.CurrentSession.Actions.Single();
 			Assert.Equal( "<one/>", Encoding.UTF8.GetString( action.GetPublicData() ) );
 
-			// Another Noah client changes the stored data; the module's action keeps what it read.
-			int other;
-			INoahClient noah = new NoahClientConnect().Connect( null, NoahAppType.NOAH_MODULE, out other );
-			noah.GetActionCollection( other, TestModule.ModuleId ).Single().Update( other, null, null, null, Encoding.UTF8.GetBytes( "<two/>" ), null, null, null, null, null, null, null );
+			// The stored data changes in Noah's database, unannounced; the module's action keeps what
+			// it read.
+			NoahService.Change( db => db.Actions.Single().PublicData = Encoding.UTF8.GetBytes( "<two/>" ) );
 			Assert.Equal( "<one/>", Encoding.UTF8.GetString( action.GetPublicData() ) );
 			Assert.Equal( "<two/>", Encoding.UTF8.GetString( module.Api.ActionCollection.Single().GetPublicData() ) );
 		}

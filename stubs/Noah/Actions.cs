@@ -190,6 +190,10 @@ namespace Privevex.Noah.ClientIF
                 return a.SessionId;
             });
             NoahService.Raise(instanceId, this.unbound ? NCEventType.OrderStatus : NCEventType.ActionUpdated, sessionId, 0, this.id);
+            if (!this.unbound)
+            {
+                NoahService.Raise(instanceId, NCEventType.ActionEditEnded, sessionId, 0, this.id);
+            }
         }
 
         public DateTime LastModifiedDate(int instanceId) { return Get(a => a.LastModifiedDate); }

@@ -57,6 +57,16 @@ namespace Privevex.Noah.ClientIF
             });
         }
 
+        /// <summary>Another module changes an action's description.</summary>
+        public static void DescribeAction(int actionId, string description)
+        {
+            AsOtherModule((client, instanceId) =>
+            {
+                new ActionIF(actionId, false).Update(instanceId, description, null, null, null, null, null, null, null, null, null, null);
+                return 0;
+            });
+        }
+
         /// <summary>Another module removes an action (unbound: an unbound action).</summary>
         public static void RemoveAction(int actionId, bool unbound)
         {

@@ -62,7 +62,7 @@ namespace Privevex.Noah.ClientIF
             return Change(query);
         }
 
-        internal static void Change(Action<NoahDatabase> change)
+        public static void Change(Action<NoahDatabase> change)
         {
             Change<object>(db => { change(db); return null; });
         }

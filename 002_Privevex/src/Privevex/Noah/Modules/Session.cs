@@ -253,7 +253,7 @@ namespace Privevex.Noah.Modules
 
                             // Not guarded by a try, so an unknown action or a null _actions lets
                             // the exception leave HandleRequest.
-                            _actions.Get(args.ActionId, false).RemoveChangedItem("EditStarted");
+                            _actions.Get(args.ActionId, false).ResetChanged();
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionEditEnded:
@@ -263,7 +263,7 @@ namespace Privevex.Noah.Modules
                                 _logger.InfoFormat("Event {0}, action {1}, session {2}.", args.EventType, args.ActionId, args.SessionId);
                             }
 
-                            _actions.Get(args.ActionId, false).RemoveChangedItem("EditEnded");
+                            _actions.Get(args.ActionId, false).ResetChanged();
                             break;
                         }
                     default:
