@@ -41,27 +41,6 @@ namespace Privevex.Noah.Modules
 		}
 	}
 
-	internal static class ClientApp
-	{
-		internal static object NoahData
-		{
-			get { return ModuleProcessHolder.GetInstance().NoahClient; }
-		}
-
-		internal static int ModuleId
-		{
-			get { return ModuleProcessHolder.GetInstance().ModuleId; }
-		}
-	}
-
-	internal static class NoahInstance
-	{
-		internal static int InstanceId
-		{
-			get { return ModuleProcessHolder.GetInstance().InstanceId; }
-		}
-	}
-
 	internal static class NoahServer
 	{
 		internal static int InstanceId

@@ -76,12 +76,12 @@ namespace Privevex.Noah.Modules {
 
 				// Creation needs a client and a current user for this instance; either missing
 				// raises InvalidOperationException before any remote call.
-				Privevex.Noah.ClientIF.INoahClient client = (INoahClient)ClientApp.NoahData;
+				Privevex.Noah.ClientIF.INoahClient client = (INoahClient)ModuleProcessHolder.GetInstance().NoahClient;
 				if(client == null) {
 					_log.Error(Defines.S_BSkCECAHBSAXKIUEXkORe);
 					throw new InvalidOperationException(Defines.S_BSkCECAHBSAXKIUEXkOSA);
 				}
-				if(client.CurrentUser(NoahInstance.InstanceId) == null) {
+				if(client.CurrentUser(ModuleProcessHolder.GetInstance().InstanceId) == null) {
 					_log.Error(Defines.S_BSkCECAHBSAXKIUEXkOSS);
 					throw new InvalidOperationException(Defines.S_BSkCECAHBSAXKIUEXkOTW);
 				}
@@ -91,7 +91,7 @@ namespace Privevex.Noah.Modules {
 				// ModuleId comes from the running module, not from the item, so the new action is
 				// always owned by the caller; that owner is what CanBeRemoved is later checked
 				// against.
-				client.AddUnBoundAction(NoahInstance.InstanceId, item.Description, item.DeviceType, item.DataType.Format, item.DataType.FormatExt, ClientApp.ModuleId, item.DataType.Code, item.GetPublicData(),
+				client.AddUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, item.Description, item.DeviceType, item.DataType.Format, item.DataType.FormatExt, ModuleProcessHolder.GetInstance().ModuleId, item.DataType.Code, item.GetPublicData(),
 				                        item.GetPrivateData(), item.ReferencedActions, item.Hidden, item.ActionGroup, out addedUnboundActionId);
 				if(_log.IsInfoEnabled)
 					_log.InfoFormat(Defines.S_BSkCECAHBSAXKIUUYZM, addedUnboundActionId);
@@ -100,8 +100,8 @@ namespace Privevex.Noah.Modules {
 				// id, so the local object wraps the client's stored action rather than the
 				// caller's item. If no match is found, FindLast yields null and the next line
 				// throws, which the catch below logs and rethrows.
-				IUnBoundAction noahObject = client.GetUnBoundActions(NoahInstance.InstanceId).FindLast(noahObject_ => addedUnboundActionId == noahObject_.ID(NoahInstance.InstanceId));
-				int id = noahObject.ID(NoahInstance.InstanceId);
+				IUnBoundAction noahObject = client.GetUnBoundActions(ModuleProcessHolder.GetInstance().InstanceId).FindLast(noahObject_ => addedUnboundActionId == noahObject_.ID(ModuleProcessHolder.GetInstance().InstanceId));
+				int id = noahObject.ID(ModuleProcessHolder.GetInstance().InstanceId);
 				// The wrapper is appended only when the found id equals the one the client
 				// reported; any mismatch is logged with both ids and raised as an error.
 				if(addedUnboundActionId == id) {
@@ -200,7 +200,7 @@ namespace Privevex.Noah.Modules {
 					_log.DebugFormat(Defines.S_BSkCEbAGHDBgAIQLHhbRIK, MethodInfo.GetCurrentMethod().Name);
 
 				lock(syncRoot) {
-					int moduleId = ClientApp.ModuleId;
+					int moduleId = ModuleProcessHolder.GetInstance().ModuleId;
 					int ownerModuleId = base[ index ].ModuleId;
 
 					// remove unboundaction
@@ -216,7 +216,7 @@ namespace Privevex.Noah.Modules {
 							// The client object is removed before the local entry; if the remote
 							// call throws, the collection keeps the action and still matches the
 							// client.
-							unboundAction._unboundAction.Remove(NoahInstance.InstanceId);
+							unboundAction._unboundAction.Remove(ModuleProcessHolder.GetInstance().InstanceId);
 							// Index is unchanged between the lookup and here because the whole
 							// sequence runs under syncRoot.
 							base.RemoveAt(index);
@@ -254,7 +254,7 @@ namespace Privevex.Noah.Modules {
 					// Looks up the action and runs the owner and dependent checks under the same
 					// lock, so no other thread can add a referrer in between.
 					unboundAction = Get(actionId, false);
-					int moduleId = ClientApp.ModuleId;
+					int moduleId = ModuleProcessHolder.GetInstance().ModuleId;
 					int ownerModuleId = unboundAction.ModuleId;
 					if(unboundAction.UpdateValidModule() == false) {
 						throw new InvalidOperationException(string.Format(Defines.S_BSkCECAHBSAXKIXDADW, moduleId, ownerModuleId));
@@ -265,7 +265,7 @@ namespace Privevex.Noah.Modules {
 					}
 					else {
 						int id = unboundAction.Id;
-						unboundAction._unboundAction.Remove(NoahInstance.InstanceId);
+						unboundAction._unboundAction.Remove(ModuleProcessHolder.GetInstance().InstanceId);
 						// Removal goes by the id read before the remote removal, in case the
 						// object no longer reports it afterwards.
 						base.Remove(unboundAction.Id);
