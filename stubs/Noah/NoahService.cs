@@ -50,10 +50,12 @@ namespace Privevex.Noah.ClientIF
         /// <summary>Forgets every record: a fresh Noah installation, service down.</summary>
         public static void Reset()
         {
-            Change(db => { });
             lock (fileLock)
             {
-                File.Delete(DatabasePath);
+                using (FileStream stream = OpenLocked())
+                {
+                    stream.SetLength(0);
+                }
             }
         }
 
@@ -67,8 +69,8 @@ namespace Privevex.Noah.ClientIF
             Change<object>(db => { change(db); return null; });
         }
 
-        /// <summary>Loads the database, runs the change and stores the result, holding the file
-        /// open so that no other process changes it meanwhile.</summary>
+        /// <summary>Loads the database, runs the change and stores the result, holding a lock on the
+        /// file so that no other process reads or changes it meanwhile.</summary>
         internal static T Change<T>(Func<NoahDatabase, T> change)
         {
             lock (fileLock)
@@ -89,12 +91,18 @@ namespace Privevex.Noah.ClientIF
         {
             for (int attempt = 0; ; attempt++)
             {
+                FileStream stream = null;
                 try
                 {
-                    return new FileStream(DatabasePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                    stream = new FileStream(DatabasePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+                    // FileShare holds only inside this process under Mono; the lock holds across
+                    // processes until the stream is closed, after its last write.
+                    stream.Lock(0, long.MaxValue);
+                    return stream;
                 }
                 catch (IOException) when (attempt < 200)
                 {
+                    stream?.Dispose();
                     Thread.Sleep(25);
                 }
             }
