@@ -71,19 +71,15 @@ namespace Microsoft.Deployment.WindowsInstaller
         public Session(string customActionData)
         {
             this.CustomActionData = new CustomActionData(customActionData);
-            this.Logged = new List<string>();
             this.Shown = new List<string>();
         }
 
         public CustomActionData CustomActionData { get; private set; }
 
-        public List<string> Logged { get; private set; }
-
         public List<string> Shown { get; private set; }
 
         public void Log(string msg)
         {
-            this.Logged.Add(msg);
             Console.WriteLine("log: " + msg);
         }
 

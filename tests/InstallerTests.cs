@@ -61,7 +61,9 @@ namespace Tests {
 			ModuleRegistration module = Modules().Single();
 			Assert.Equal( (48 << 16) + 25, module.Id );
 			Assert.Equal( new[] { "Fitting", "1.2", "/m/fit.exe", "/m/button.dll" }, new[] { module.Name, module.Version, module.ExePath, module.ButtonDllPath } );
-			Assert.Equal( new short[] { 129, 130, 131, 132, 136, 137 }, module.ActionShow.Select( d => d.TypeCode ) );
+			var types = new[] { "129/100", "130/100", "131/100", "132/100", "136/0", "137/0" };
+			Assert.Equal( types, module.ActionMake.Select( d => d.TypeCode + "/" + d.FmtStd ) );
+			Assert.Equal( types, module.ActionShow.Select( d => d.TypeCode + "/" + d.FmtStd ) );
 			Assert.Equal( ActionResult.Success, CustomActions.UnRegisterModule( new Session( "" ) ) );
 			Assert.Empty( Modules() );
 		}

@@ -13,8 +13,7 @@ namespace Privevex.Noah.ClientIF
     public enum NCRCode
     {
         OK = 0,
-        ModuleNotRegistered = 1,
-        NoCurrentUser = 2
+        ModuleNotRegistered = 1
     }
 
     public interface IClientCore
@@ -127,12 +126,6 @@ namespace Privevex.Noah.ClientIF
         {
             this.CheckInstance(instanceId);
             this.moduleAlias = moduleId;
-        }
-
-        /// <summary>The module id the connection works under: its alias when one is set.</summary>
-        private int EffectiveModuleId
-        {
-            get { return this.moduleAlias != 0 ? this.moduleAlias : this.connectedModuleId; }
         }
 
         public bool IsNoahAlive(int instanceId)

@@ -84,14 +84,12 @@ namespace Privevex.Noah.ClientIF
     internal partial class NoahClient : INoahClient
     {
         private readonly int instanceId;
-        private readonly NoahAppType appType;
         internal readonly NCEventDelegate eventDelegate;
         internal readonly IMSCallBack callBack;
 
-        internal NoahClient(int instanceId, NoahAppType appType, NCEventDelegate eventDelegate, IMSCallBack callBack)
+        internal NoahClient(int instanceId, NCEventDelegate eventDelegate, IMSCallBack callBack)
         {
             this.instanceId = instanceId;
-            this.appType = appType;
             this.eventDelegate = eventDelegate;
             this.callBack = callBack;
         }

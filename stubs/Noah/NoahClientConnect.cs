@@ -7,8 +7,7 @@ namespace Privevex.Noah.ClientIF
     public enum NoahAppType
     {
         NOAH_MODULE = 0x01,
-        NOAH_MANAGEMENT = 0x40,
-        NOAH_MODULE_API = 0x80
+        NOAH_MANAGEMENT = 0x40
     }
 
     public enum NoahVersionType
@@ -51,7 +50,7 @@ namespace Privevex.Noah.ClientIF
                 throw new InvalidOperationException("The Noah client service is not running.");
             }
             int id = NoahService.Change(db => db.NextId());
-            var client = new NoahClient(id, appType, eventDelegate, callBack);
+            var client = new NoahClient(id, eventDelegate, callBack);
             lock (NoahService.Clients)
             {
                 NoahService.Clients[id] = client;

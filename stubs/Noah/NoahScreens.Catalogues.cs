@@ -23,11 +23,6 @@ namespace Privevex.Noah.ClientIF
 
     public static partial class NoahScreens
     {
-        public static void AddManufacturer(short code, string name)
-        {
-            NoahService.Change(db => db.Manufacturers.Add(new CatalogueEntry { Code = code, Name = name }));
-        }
-
         public static void AddModuleCategory(short code, string name)
         {
             NoahService.Change(db => db.ModuleCategories.Add(new CatalogueEntry { Code = code, Name = name }));

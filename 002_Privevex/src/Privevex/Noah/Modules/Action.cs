@@ -188,7 +188,7 @@ namespace Privevex.Noah.Modules
                 if ((object)_dataType != (object)item._dataType && item._isValueAvailableMap.TryGetValue("UserActionDataType", out mapVal) && item._dataType != null)
                 {
                     // The data type parts are written straight into the field instead of through
-                    // the DataType setter, so the permission check is made here. IsValid is
+                    // the DataType setter, so the permission check is made here. Exists is
                     // checked only through the other setters already run in this method.
                     CanModify();
                     if (_dataType.Code != item._dataType.Code)
@@ -783,7 +783,7 @@ namespace Privevex.Noah.Modules
                 }
                 else
                 {
-                    // The IsValid check runs only for detached actions. For an action with a
+                    // The Exists check runs only for detached actions. For an action with a
                     // parent, the value goes straight to the server.
                     if (!value.Exists())
                     {

@@ -48,10 +48,7 @@ namespace Privevex.Noah.Modules
             }
 
         }
-        /// <summary>
-		/// 	<para>Actions 클래스 인스턴스를 복제 생성하는 역할을 하는 생성자입니다.</para>
-		/// </summary>
-        /// <param name="clone">복사 대상이 되는 Actions 인스턴스입니다.</param>
+
         /// <summary>
         /// The actions of a session.
         /// </summary>
@@ -59,7 +56,10 @@ namespace Privevex.Noah.Modules
             : base(parent)
         {
         }
-
+        /// <summary>
+		/// 	<para>Actions 클래스 인스턴스를 복제 생성하는 역할을 하는 생성자입니다.</para>
+		/// </summary>
+        /// <param name="clone">복사 대상이 되는 Actions 인스턴스입니다.</param>
         internal Actions(Actions clone)
         {
             try

@@ -24,7 +24,7 @@ namespace Privevex.Noah.Modules
 					{
 						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30242), MethodBase.GetCurrentMethod().Name);
 					}
-					// Every public member calls CheckConnected before using Connection, and any
+					// Every public member calls ThrowIfNotInitialized before using Connection, and any
 					// exception is logged and rethrown unchanged.
 					this.ThrowIfNotInitialized();
 					return ((IClientCore)this.Connection.NoahClient).GetRegionId(this.Connection.InstanceId);

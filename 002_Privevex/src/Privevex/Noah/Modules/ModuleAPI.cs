@@ -171,8 +171,8 @@ namespace Privevex.Noah.Modules
 				}
 				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", new object[0]);
 				// Bad or missing launch arguments are logged as a warning and not rethrown. The
-				// readonly ids, print and actionGroup then stay null, and DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD stays null
-				// too.
+				// readonly ids, print and actionGroup then stay null, and
+				// DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD stays null too.
 				try
 				{
 					CmdLineModuleAPI commandLine = new CmdLineModuleAPI(Environment.GetCommandLineArgs());

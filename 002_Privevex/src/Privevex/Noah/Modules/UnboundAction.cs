@@ -397,7 +397,7 @@ namespace Privevex.Noah.Modules
 					return;
 
 				// With a parent, only the parts that differ are sent; unchanged parts go as null.
-				// Without a parent the value must pass IsValid instead.
+				// Without a parent the value must pass Exists instead.
 				if (Parent != null)
 				{
 					if (_dataType.Code != value.Code)
