@@ -36,6 +36,7 @@ namespace Tests {
 		[InlineData( "4.3.0.1935", ActionResult.UserExit )]
 		[InlineData( "4.3.0.1936", ActionResult.Success )]
 		[InlineData( "4.10.0.0", ActionResult.Success )]
+		[InlineData( "4.3", ActionResult.UserExit )]
 		[InlineData( null, ActionResult.UserExit )]
 		public void VersionCheckAgainstMinimum( string version, ActionResult expected ) {
 			RecordNoah( version );

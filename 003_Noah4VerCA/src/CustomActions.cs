@@ -120,7 +120,7 @@ namespace Noah4VerCA
 
             // We check for the minimum version, bail if install may fail later on from not having required Noah 4 stuff
             var installedVersion = GetNOAHVersion(session);
-            session.Log($"Found Noah version {installedVersion.ToString(4)}");
+            session.Log($"Found Noah version {installedVersion}");
             if (installedVersion.CompareTo(new Version(NoahMinVersion)) < 0)
             {
                 string displayMsg = string.Format(Resources.MAG_NOAH4_OLD, NoahMinVersion);
@@ -147,9 +147,10 @@ namespace Noah4VerCA
             try
             {
                 // "NoahClient" is the service name the running check depends on.
-                var sc = new ServiceController("NoahClient");
-                ServiceIsRunning = sc.Status == ServiceControllerStatus.Running;
-                sc.Dispose();
+                using (var sc = new ServiceController("NoahClient"))
+                {
+                    ServiceIsRunning = sc.Status == ServiceControllerStatus.Running;
+                }
             }
             catch (InvalidOperationException ioEx)
             {
@@ -283,6 +284,7 @@ namespace Noah4VerCA
             catch (Exception ex)
             {
                 var msg = "Exception in UnRegisterModule: " + ex.Message;
+                session.Log(msg);
             }
 
             // Uninstall always reports success, so a failed unregistration never blocks removal of
