@@ -42,5 +42,12 @@ namespace Tests {
 			other.Dispose();
 			plain.Dispose();
 		}
+
+		[Fact]
+		public void EachMdaNameReachesItsOwnSlot() {
+			for( int slot = 0; slot <= 112; slot++ ) {
+				Assert.Equal( "MDA_" + slot, typeof( G_Audion16_Common.MdaParameters ).GetField( "MDA" + slot ).GetValue( null ) );
+			}
+		}
 	}
 }

@@ -205,18 +205,18 @@ namespace GenericAudion16 {
             public const string LayoutVersion = "LayoutVersion";
             public const string ModelID = "ModelID";
             /// <summary>
-            /// The MDA_n identifiers and string values are separate sets. Always pass the string
-            /// the profile defines, not a number built from the identifier.
+            /// Each MDAn names the profile's manufacturer data slot MDA_n.
             /// </summary>
             public const string MDA0 = "MDA_0";
             public const string MDA1 = "MDA_1";
-            public const string MDA2 = "MDA_3";
-            public const string MDA3 = "MDA_4";
-            public const string MDA4 = "MDA_5";
-            public const string MDA5 = "MDA_6";
-            public const string MDA6 = "MDA_7";
-            public const string MDA7 = "MDA_8";
-            public const string MDA8 = "MDA_9";
+            public const string MDA2 = "MDA_2";
+            public const string MDA3 = "MDA_3";
+            public const string MDA4 = "MDA_4";
+            public const string MDA5 = "MDA_5";
+            public const string MDA6 = "MDA_6";
+            public const string MDA7 = "MDA_7";
+            public const string MDA8 = "MDA_8";
+            public const string MDA9 = "MDA_9";
             public const string MDA10 = "MDA_10";
             public const string MDA11 = "MDA_11";
             public const string MDA12 = "MDA_12";
