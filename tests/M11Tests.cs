@@ -81,6 +81,7 @@ namespace Tests {
 				int removed = NoahScreens.AddAction( OtherModuleId, "Audiogram" );
 				int referring = NoahScreens.AddAction( OtherModuleId, "Fitting", removed );
 				Session session = module.Api.CurrentSession;
+				TestModule.AnnounceEmptySession( DateTime.Now.AddDays( -1 ) );
 				Assert.Equal( "Fitting", session.Actions.Single( a => a.Id == referring ).Description );
 				var heard = new Heard( module.Api );
 

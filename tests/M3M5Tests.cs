@@ -49,7 +49,8 @@ namespace Tests {
 
 		[Fact]
 		public void SetupsLargerThanNoahAllowsAreRefused() {
-			int limit = (int)NoahService.Read( db => db.Properties.DatabaseBlobs.UserSetupSize );
+			int limit = (int)NoahService.Read( db => db.Properties.DatabaseBlobs.ClientSetupSize );
+			NoahService.Change( db => db.Properties.DatabaseBlobs.UserSetupSize = limit * 2 );
 			var error = Assert.Throws<ArgumentException>( () => module.Api.CurrentUser.SetSetupData( new byte[limit + 1] ) );
 			Assert.Contains( "setup", error.Message );
 			Assert.Throws<ArgumentException>( () => module.Api.CurrentPatient.SetSetupData( new byte[limit + 1] ) );

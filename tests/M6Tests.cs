@@ -120,6 +120,7 @@ namespace Tests {
 		[Fact]
 		public void RemovingAReferencedActionIsRefused() {
 			Action measured = Add( "Measured" );
+			TestModule.AnnounceEmptySession( DateTime.Now.AddDays( -1 ) );
 			Action fitted = Add( "Fitted" );
 			fitted.ReferencedActions = new[] { measured.Id };
 			Assert.Equal( new[] { measured.Id }, Stored( fitted.Id ).ReferencedActionIds );
@@ -178,6 +179,9 @@ namespace Tests {
 				filter.Reset();
 				Assert.Equal( 2, Today.Count );
 			}
+			byType.Module = mine.Module;
+			sessions.Filter = byType;
+			Assert.Equal( new[] { "Mine" }, Today.Select( a => a.Description ) );
 		}
 
 		[Fact]

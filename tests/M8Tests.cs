@@ -71,7 +71,7 @@ namespace Tests {
 					Modules modules = api.Modules;
 					Protocol protocol1 = modules.Single( m => m.ModuleId == Manufacturer48 + 26 ).Protocols.Single();
 					var filter = new ModuleFilter { Category = api.ModuleCategories.Single( c => c.Code == 1 ) };
-					modules.Filter = filter;
+					modules.Filter = filter.Copy();
 					Assert.Equal( new[] { 27 }, modules.Select( m => m.ModuleId - Manufacturer48 ) );
 					modules.Filter = new ModuleFilter { Protocol = protocol1 };
 					Assert.Equal( new[] { 26 }, modules.Select( m => m.ModuleId - Manufacturer48 ) );

@@ -28,6 +28,13 @@ namespace Tests {
 			Api.Connect( ModuleId, this );
 		}
 
+		/// <summary>Noah announces a new session of the current patient that holds no actions yet.</summary>
+		public static void AnnounceEmptySession( DateTime createDate ) {
+			var session = new SessionRecord { CreateDate = createDate };
+			NoahService.Change( db => { session.Id = db.NextId(); session.PatientId = db.CurrentPatientId; db.Sessions.Add( session ); } );
+			NoahService.Raise( 0, NCEventType.NewSession, session.Id, 0 );
+		}
+
 		public bool CanSwitchPatient() { return SwitchAnswer; }
 
 		public bool AcceptToDisconnect() { return DisconnectAnswer; }

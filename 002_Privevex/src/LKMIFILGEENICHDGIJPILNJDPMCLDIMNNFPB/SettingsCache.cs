@@ -290,7 +290,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object GetCurrentMethod()
 		{
-			return MethodBase.GetCurrentMethod();
+			return new System.Diagnostics.StackFrame(1).GetMethod();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -194,7 +194,7 @@ namespace ModuleAPI.Common
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetCurrentMethod()
         {
-            return global::System.Reflection.MethodBase.GetCurrentMethod();
+            return new global::System.Diagnostics.StackFrame(1).GetMethod();
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

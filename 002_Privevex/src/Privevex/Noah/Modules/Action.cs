@@ -366,10 +366,10 @@ namespace Privevex.Noah.Modules
 
             foreach (Session patientSession in patient.Sessions)
             {
-                // The search stops here with "not referenced" as soon as one session has no action
-                // list, and any later sessions are never checked.
+                // A session with no action list holds no references; the later sessions are still
+                // checked.
                 if (patientSession.Actions == null)
-                    return false;
+                    continue;
 
                 foreach (Action act in patientSession.Actions)
                 {

@@ -28,9 +28,8 @@ namespace Privevex.Noah.Modules
         private Launch _launcher;
 
         /// <summary>
-        /// The launcher is passed this field, which only a constructor could set; the VerType
-        /// property below keeps its own value and setting it does not change what is sent to the
-        /// launcher.
+        /// The version type Noah registered the module with; the launcher is passed the VerType
+        /// property below, which starts with this value.
         /// </summary>
         private readonly Privevex.Noah.ClientIF.NoahVersionType _verType;
         internal Privevex.Noah.ClientIF.NoahVersionType VerType { get; set; }
@@ -270,7 +269,7 @@ namespace Privevex.Noah.Modules
                 // Only the launcher's return value signals failure here; on false the request
                 // registered just above is withdrawn before throwing, so the client core is not
                 // left holding a request for a module that never started.
-                if (!this._launcher.LaunchIMC(this.IMCServer, this._verType, this.ModuleId))
+                if (!this._launcher.LaunchIMC(this.IMCServer, this.VerType, this.ModuleId))
                 {
                     client.RevokeIMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId);
                     throw new InvalidOperationException("モジュールの起動に失敗しました。");

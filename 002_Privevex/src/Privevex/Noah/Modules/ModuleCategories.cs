@@ -79,7 +79,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
             /// Static and readonly: the value can only be set in Holder's static initialisation and
             /// is fixed afterwards.
             /// </summary>
-            internal static readonly T Instance;
+            internal static readonly T Instance = new T();
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             internal static bool AlwaysTrue()
             {

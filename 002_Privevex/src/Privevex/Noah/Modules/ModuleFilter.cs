@@ -46,8 +46,8 @@ namespace Privevex.Noah.Modules
 			// The copy gets no Parent, so calling Reset on it clears only the copy and never
 			// notifies a module list.
 			ModuleFilter copy = new ModuleFilter();
-			copy.category = new ModuleCategory(category);
-			copy.protocol = new Protocol(protocol);
+			copy.category = category != null ? new ModuleCategory(category) : null;
+			copy.protocol = protocol != null ? new Protocol(protocol) : null;
 			return copy;
 		}
 

@@ -51,11 +51,10 @@ namespace Privevex.Noah.Modules
                     return items[index];
             }
 
-            // Writes only to items and does not rebuild the filtered copy, so a set filter hides
-            // this change until the next update.
             internal set
             {
                 items[index] = value;
+                this.UpdateFilteredCollection();
             }
         }
 

@@ -120,9 +120,7 @@ namespace Privevex.Noah.Modules
             {
                 MaxBigBlobSize = np.DatabaseBlobs.PublicDataSize;
                 MaxSmallBlobSize = np.DatabaseBlobs.PrivateDataSize;
-                // The setup limit is seeded here from UserSetupSize; the getter falls back to
-                // ClientSetupSize only while no value has been stored.
-                MaxSetupBlobSize = np.DatabaseBlobs.UserSetupSize;
+                MaxSetupBlobSize = np.DatabaseBlobs.ClientSetupSize;
             }
             // Copied once, so this value is fixed at construction time.
             ModulesCanSetPatient = np.ModulesCanSetPatient;

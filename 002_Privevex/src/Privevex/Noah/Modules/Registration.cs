@@ -43,7 +43,7 @@ namespace Privevex.Noah.Modules
                 this.EnsureConnected();
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("Registering Converter for {0} - datatype {1}, in Fmt {2}, out Fmt {3}, validate {4}", new object[] { this.userId, path, dataType, fromDataFmt, fromDataFmt, validateFlag });
+                    Log.DebugFormat("Registering Converter for {0} - path {1}, datatype {2}, in Fmt {3}, out Fmt {4}, validate {5}", new object[] { this.userId, path, dataType, fromDataFmt, toDataFmt, validateFlag });
                 }
 
                 // Converters are registered with NOAH_EXTERN. The unregister call takes no version
@@ -92,7 +92,7 @@ namespace Privevex.Noah.Modules
                 this.EnsureConnected();
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("Registering Module Manu {0}, Module {1}, Name {2}, Version {3}, Category {4}, Path {5}, DLL {6}, Help {7}, Print {8}, IMCServer {9}, UninstallCmd {10}",
+                    Log.DebugFormat("Registering Module for {0} - Manu {1}, Module {2}, Name {3}, Version {4}, Category {5}, Path {6}, DLL {7}, Help {8}, Print {9}, Show {10}, IMCServer {11}, UninstallCmd {12}",
                         new object[] { 
                             this.userId, regData.ManufacturerId, regData.ManufacturerModuleId, regData.ModuleName, regData.Version, regData.ModuleCategory, regData.ExePath, regData.ButtonDLLPath, regData.HelpPath, regData.PrintHandler, regData.Show, regData.IMCServer, regData.UninstallCmd
                          });

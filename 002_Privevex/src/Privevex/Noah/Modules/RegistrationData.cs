@@ -103,7 +103,7 @@ namespace Privevex.Noah.Modules
             {
 
                 if (log.IsDebugEnabled)
-                    log.DebugFormat("[{0}] - With [{1}] Protocols..", System.Reflection.MethodBase.GetCurrentMethod().Name);
+                    log.DebugFormat("[{0}] - With [{1}] Protocols..", System.Reflection.MethodBase.GetCurrentMethod().Name, Protocols != null ? Protocols.Count : 0);
 
                 Dispose(true);
                 // Dispose(true) has already done the cleanup, so no finalizer run is needed

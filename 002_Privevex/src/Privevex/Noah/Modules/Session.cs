@@ -56,9 +56,8 @@ namespace Privevex.Noah.Modules
                 int n = _parent != null ? _parent.Count : 0;
                 for (int i = 0; i < n; i++)
                 {
-                    // A null session in the parent is skipped; its _actions is assumed non-null
-                    // whenever the session itself is.
-                    int m = _parent[i] != null ? _parent[i]._actions.Count : 0;
+                    // A null session in the parent, or one with no action list yet, is skipped.
+                    int m = _parent[i] != null && _parent[i]._actions != null ? _parent[i]._actions.Count : 0;
                     for (int j = 0; j < m; j++)
                     {
                         Action action = _parent[i]._actions[j];

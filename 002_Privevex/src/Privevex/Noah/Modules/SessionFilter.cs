@@ -31,8 +31,7 @@ namespace Privevex.Noah.Modules
 		/// </summary>
 		public void Reset()
 		{
-			if (dataTypes != null)
-				this.dataTypes.Clear();
+			this.dataTypes = null;
 			this.module = null;
 
 			if (this.Parent != null && this.Parent.Parent != null)
