@@ -239,6 +239,8 @@ namespace Privevex.Noah.Modules
         public void LaunchIMCModule(object imcClient)
         {
             if (Log.IsDebugEnabled) Log.DebugFormat("{0} Start", System.Reflection.MethodBase.GetCurrentMethod().Name);
+            // True while the IMC request below is registered and not yet withdrawn.
+            bool requested = false;
             try
             {
                 if (imcClient == null)
@@ -265,6 +267,7 @@ namespace Privevex.Noah.Modules
                 // The request is registered with the client core before the launcher runs, so it
                 // already exists by the time the launched module could connect back.
                 client.IMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId, ModuleProcessHolder.GetInstance().ModuleId, imcClient);
+                requested = true;
 
                 // Only the launcher's return value signals failure here; on false the request
                 // registered just above is withdrawn before throwing, so the client core is not
@@ -272,6 +275,7 @@ namespace Privevex.Noah.Modules
                 if (!this._launcher.LaunchIMC(this.IMCServer, this.VerType, this.ModuleId))
                 {
                     client.RevokeIMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId);
+                    requested = false;
                     throw new InvalidOperationException("モジュールの起動に失敗しました。");
                 }
             }
@@ -280,7 +284,11 @@ namespace Privevex.Noah.Modules
                 // Every failure path, including the argument and server checks, releases and drops
                 // the launcher, so the next call builds a new one. The exception is logged and
                 // rethrown unchanged. If the launcher threw after the request was registered, that
-                // request is not withdrawn here.
+                // request is withdrawn here.
+                if (requested)
+                {
+                    ModuleProcessHolder.GetInstance().NoahClient.RevokeIMCRequest(ModuleProcessHolder.GetInstance().InstanceId, this.ModuleId);
+                }
                 if (this._launcher != null)
                 {
                     _launcher.ReleaseIMCServer();

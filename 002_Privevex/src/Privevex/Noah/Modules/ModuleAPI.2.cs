@@ -405,10 +405,12 @@ namespace Privevex.Noah.Modules
                         DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[Execute:\"{0}\"].", p.StartInfo.Arguments);
 
                     // Start returns false when no new process is started; the result is only
-                    // logged, and the launch is not checked further.
+                    // logged, and the launch is not checked further. Disposing only releases the
+                    // process handle; the started module runs on.
                     var la = p.Start();
                     if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
                         DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[Executed] {0}", la);
+                    p.Dispose();
                     break;
                 default:
                     // Any version type not handled above throws, so a new NoahVersionType needs
