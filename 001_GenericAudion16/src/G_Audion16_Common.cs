@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
@@ -500,11 +499,11 @@ namespace GenericAudion16 {
 		/// code, to be seen in this method rather than bypassing it.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose( [MarshalAs(UnmanagedType.U1)] bool A_0 ) {
+		protected override void Dispose( [MarshalAs(UnmanagedType.U1)] bool disposing ) {
 			// A true argument means explicit disposal, when managed objects may still be touched.
 			// A false argument means finalizer cleanup, where only unmanaged state may be
 			// released.
-			if( A_0 ) {
+			if( disposing ) {
 				try {
 					this.ReleaseManaged();
 				}

@@ -106,8 +106,8 @@ namespace GenericAudion16 {
 		/// through finally.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose( [MarshalAs(UnmanagedType.U1)] bool A_0 ) {
-			if( A_0 ) {
+		protected override void Dispose( [MarshalAs(UnmanagedType.U1)] bool disposing ) {
+			if( disposing ) {
 				try {
 					this.ReleaseManaged();
 				}

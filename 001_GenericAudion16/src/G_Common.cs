@@ -10,7 +10,7 @@ namespace GenericCommon {
 			this.Dispose( true );
 			GC.SuppressFinalize( this );
 		}
-		protected virtual void Dispose( bool A_0 ) {
+		protected virtual void Dispose( bool disposing ) {
 		}
 		~G_Common() {
 			this.Dispose( false );
