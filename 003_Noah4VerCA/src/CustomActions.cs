@@ -1,7 +1,6 @@
 using Microsoft.Deployment.WindowsInstaller;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Noah4VerCA.My.Resources;
 using Microsoft.Win32;
 using System.ServiceProcess;
@@ -152,7 +151,7 @@ namespace Noah4VerCA
                     ServiceIsRunning = sc.Status == ServiceControllerStatus.Running;
                 }
             }
-            catch (InvalidOperationException ioEx)
+            catch (InvalidOperationException)
             {
                 // usually triggered when the service is not installed
                 session.Log("Noah Client service apparently not installed");
@@ -186,7 +185,7 @@ namespace Noah4VerCA
             session.Log("RegisterModule entered.  Attempting to register module with Noah4");
 
             RegistrationData RegData = null;
-            var rv = (int)ActionResult.Success;
+            var rv = ActionResult.Success;
 
             try
             {
@@ -204,7 +203,7 @@ namespace Noah4VerCA
                 RegData = new RegistrationData
                 {
                     ModuleName = MODNAME,
-                    ModuleCategory = (short)0,
+                    ModuleCategory = 0,
                     Version = VERSION,
                     ExePath = EXE,
                     ManufacturerId = DalvarelManIDNoah,
@@ -218,12 +217,12 @@ namespace Noah4VerCA
                 List<Privevex.Noah.Modules.Registration.DataType> actionMake = new List<Privevex.Noah.Modules.Registration.DataType>
             {
 
-                new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 129, DataFmtStd = 100}, // dtcHISelection_L
-                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 130, DataFmtStd = 100}, // dtcHISelection_R
-                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 131, DataFmtStd = 100}, // dtcHIFitting_L
-                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 132, DataFmtStd = 100}, // dtcHIFitting_R
-                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 136, DataFmtStd = 0}, // dtcOtherFitting_L
-                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = 137, DataFmtStd = 0} // dtcOtherFitting_R
+                new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcHISelection_L, DataFmtStd = csNoahFittingDataFormat},
+                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcHISelection_R, DataFmtStd = csNoahFittingDataFormat},
+                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcHIFitting_L, DataFmtStd = csNoahFittingDataFormat},
+                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcHIFitting_R, DataFmtStd = csNoahFittingDataFormat},
+                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcOtherFitting_L, DataFmtStd = csNoahOtherFitDataFormat},
+                    new Privevex.Noah.Modules.Registration.DataType {DataTypeCode = (short)NOAHDataTypeCodes.dtcOtherFitting_R, DataFmtStd = csNoahOtherFitDataFormat}
             };
                 RegData.ActionMake = actionMake;
 
@@ -249,9 +248,8 @@ namespace Noah4VerCA
             catch (Exception ex)
             {
                 var msg = "Exception in RegisterModule: " + ex.Message;
-                // The result is held as an int and cast back on return. Any exception in the block
-                // turns the action into Failure after the error is shown.
-                rv = (int)Microsoft.Deployment.WindowsInstaller.ActionResult.Failure;
+                // Any exception in the block turns the action into Failure after the error is shown.
+                rv = ActionResult.Failure;
                 DisplayMSIError(session, msg);
             }
             finally
@@ -262,7 +260,7 @@ namespace Noah4VerCA
                 RegData = null;
             }
 
-            return (Microsoft.Deployment.WindowsInstaller.ActionResult)rv;
+            return rv;
         }
 
         /// <summary>
