@@ -126,7 +126,7 @@ namespace Privevex.Noah.Modules
             oldDeviceType = _deviceType;
             // The getter loads the stored data type into _dataType before it is kept.
             DataType loaded = DataType;
-            oldDataType = _dataType != null ? (DataType)_dataType.Copy() : null;
+            oldDataType = _dataType != null ? _dataType.Copy() : null;
             oldHidden = _hidden;
 
             try
@@ -185,7 +185,7 @@ namespace Privevex.Noah.Modules
 
                 // This compares references, not values. A different DataType instance with equal
                 // values still enters the block, but the per-part checks below add nothing for it.
-                if ((object)_dataType != (object)item._dataType && item._isValueAvailableMap.TryGetValue("UserActionDataType", out mapVal) && item._dataType != null)
+                if (_dataType != item._dataType && item._isValueAvailableMap.TryGetValue("UserActionDataType", out mapVal) && item._dataType != null)
                 {
                     // The data type parts are written straight into the field instead of through
                     // the DataType setter, so the permission check is made here. Exists is
@@ -287,7 +287,7 @@ namespace Privevex.Noah.Modules
         private static int GetUniqueModuleId(IManufacModulIds ids)
         {
             // The manufacturer id takes the upper 16 bits and the module id the lower ones. For
-            // example, manufacturer 3 and module 7 give 3 << 16 + 7 = 196615.
+            // example, manufacturer 3 and module 7 give (3 << 16) + 7 = 196615.
             int manufacturerPart = ids.ManufactureID(ModuleContext.ClientCore.InstanceId) << 16;
             int modulePart = ids.ManufactureModuleID(ModuleContext.ClientCore.InstanceId);
             // The checked addition throws OverflowException when the sum passes int.MaxValue
@@ -395,7 +395,7 @@ namespace Privevex.Noah.Modules
             if (referencedActions == null || referencedActions.Length == 0)
                 return true;
 
-            INoahClient noahClient = (INoahClient)ModuleContext.ClientCore.NoahClient;
+            INoahClient noahClient = ModuleContext.ClientCore.NoahClient;
             if (noahClient == null)
             {
                 _logger.Error("No connection to the Noah client.");
@@ -410,7 +410,7 @@ namespace Privevex.Noah.Modules
                 {
                     foreach (IAction action in session.ActionsIF(instanceId))
                     {
-                        patientActionIds.Add(((IBaseObject)action).ID(instanceId));
+                        patientActionIds.Add(action.ID(instanceId));
                     }
                 }
             }
@@ -552,7 +552,7 @@ namespace Privevex.Noah.Modules
                 {
                     // The archive copies get no parent and are marked so that CanModify rejects
                     // every edit on them.
-                    result.Add(new Action(archived, (Actions)null) { _isFromClientArchive = true });
+                    result.Add(new Action(archived, null) { _isFromClientArchive = true });
                 }
                 return result.AsReadOnly();
             }
@@ -562,8 +562,7 @@ namespace Privevex.Noah.Modules
         //! Returns a copy of the action.
         public Action Copy()
         {
-            Action copy = new Action(this);
-            return copy;
+            return new Action(this);
         }
 
         //! Returns a copy of the action with its public data converted to the given format.
@@ -762,7 +761,7 @@ namespace Privevex.Noah.Modules
                         _dataType = new DataType();
                     }
                 }
-                return (DataType)_dataType.Copy();
+                return _dataType.Copy();
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
@@ -1201,7 +1200,7 @@ namespace Privevex.Noah.Modules
         bool IChain.HandleRequest(INCEventArgs args)
         {
             // Returning true lets the rest of the chain continue, while false stops it here.
-            return true;  // Return true allows the rest of the chain to continue (i.e. the Noah Framework), while false stops here.
+            return true;
         }
 
         #endregion

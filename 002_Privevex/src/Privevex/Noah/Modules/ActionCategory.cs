@@ -1,6 +1,3 @@
-using Privevex.Noah.ClientIF;
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
-
 namespace Privevex.Noah.Modules
 {
 	/// <summary>
@@ -31,7 +28,7 @@ namespace Privevex.Noah.Modules
         internal ActionCategory(Privevex.Noah.ClientIF.IActionCategory category, ActionCategories parent)
             : this()
         {
-            int instanceId = GetInstanceId(Create());
+            int instanceId = GetInstanceId(GetProcess());
             code = (short)GetCode(category, instanceId);
             description = (string)GetDescription(category, instanceId);
             ear = (short)GetEar(category, instanceId);
@@ -107,7 +104,7 @@ namespace Privevex.Noah.Modules
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object Create()
+        internal static object GetProcess()
         {
             return ModuleProcessHolder.GetInstance();
         }
@@ -117,47 +114,47 @@ namespace Privevex.Noah.Modules
         /// interface; a null argument gives NullReferenceException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetInstanceId(object a)
+        internal static int GetInstanceId(object process)
         {
-            return ((ModuleNoahClientProcess)a).InstanceId;
+            return ((ModuleNoahClientProcess)process).InstanceId;
         }
 
         /// <summary>
-        /// These readers cast the argument to IActionCategory and pass l through unchanged.
+        /// These readers cast the argument to IActionCategory and pass instanceId through unchanged.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetCode(object a, int l)
+        internal static int GetCode(object category, int instanceId)
         {
             // Code and Ear come back as int, while the fields are short; values outside
             // -32768..32767 do not fit without truncation.
-            return ((Privevex.Noah.ClientIF.IActionCategory)a).Code(l);
+            return ((Privevex.Noah.ClientIF.IActionCategory)category).Code(instanceId);
         }
 
         /// <summary>
         /// String-valued members come back as object, so callers must cast them to string.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetDescription(object a, int l)
+        internal static object GetDescription(object category, int instanceId)
         {
-            return ((Privevex.Noah.ClientIF.IActionCategory)a).Description(l);
+            return ((Privevex.Noah.ClientIF.IActionCategory)category).Description(instanceId);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetEar(object a, int l)
+        internal static int GetEar(object category, int instanceId)
         {
-            return ((Privevex.Noah.ClientIF.IActionCategory)a).Ear(l);
+            return ((Privevex.Noah.ClientIF.IActionCategory)category).Ear(instanceId);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetIconPath(object a, int l)
+        internal static object GetIconPath(object category, int instanceId)
         {
-            return ((Privevex.Noah.ClientIF.IActionCategory)a).IconPath(l);
+            return ((Privevex.Noah.ClientIF.IActionCategory)category).IconPath(instanceId);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetName(object a, int l)
+        internal static object GetName(object category, int instanceId)
         {
-            return ((Privevex.Noah.ClientIF.IActionCategory)a).Name(l);
+            return ((Privevex.Noah.ClientIF.IActionCategory)category).Name(instanceId);
         }
     }
 }

@@ -93,11 +93,11 @@ namespace Privevex.Noah.Modules
         /// </summary>
         private static void ValidateAction(Action action)
         {
-            if (string.IsNullOrEmpty((string) action.Description))
+            if (string.IsNullOrEmpty(action.Description))
                 throw new InvalidOperationException("Description cannot be null or empty.");
             // The lower bound is already covered by the empty check above; the upper bound of 64
             // is the rule that matters here.
-            if (((string) action.Description).Length < 1 || ((string) action.Description).Length > 64)
+            if (action.Description.Length < 1 || action.Description.Length > 64)
                 throw new InvalidOperationException("Length of description must be between 1 and 64.");
             if (action.DataType == null)
                 throw new InvalidOperationException("DataType cannot be null.");
@@ -129,7 +129,6 @@ namespace Privevex.Noah.Modules
                                                     System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                Predicate<IAction> predicateActions = null;
                 // All work runs under the shared message broker lock, so server calls and changes
                 // to the local collections do not interleave with other calls that take the same
                 // lock.
@@ -161,15 +160,15 @@ namespace Privevex.Noah.Modules
                     int addedSessionId = 0;
                     int instanceId = Client.InstanceId;
                     bool result = noah.AddAction(instanceId,
-                                                   (string) item.Description,
+                                                   item.Description,
                                                    item.DeviceType,
                                                    item.DataType.Format,
                                                    item.DataType.FormatExt,
                                                    Client.ModuleId,
                                                    item.DataType.Code,
-                                                   (byte[]) item.GetPublicData(),
-                                                   (byte[]) item.GetPrivateData(),
-                                                   (int[]) item.ReferencedActions,
+                                                   item.GetPublicData(),
+                                                   item.GetPrivateData(),
+                                                   item.ReferencedActions,
                                                    item.Hidden,
                                                    item.ActionGroup,
                                                    out addedActionId,
@@ -188,14 +187,14 @@ namespace Privevex.Noah.Modules
                     // collection belongs to a saved session (Id not 0), the server filed the
                     // action under a different session, and that session is already loaded
                     // locally; the action is then kept with the session that actually holds it.
-                    var _this = this;
+                    var targetActions = this;
                     if (Parent.Id != 0
                         && Parent.Id != session.ID(instanceId)
                         && Parent.Parent.Get(session.ID(instanceId), false) != null)
                     {
-                        _this = Parent.Parent.Get(session.ID(instanceId), false).Actions;
+                        targetActions = Parent.Parent.Get(session.ID(instanceId), false).Actions;
                     }
-                    if (log.IsDebugEnabled) log.DebugFormat("Session id of the actions : {0}", _this.Parent.Id);
+                    if (log.IsDebugEnabled) log.DebugFormat("Session id of the actions : {0}", targetActions.Parent.Id);
 
                     // A true result from the server is treated here as meaning the action opened a
                     // session; that session is wrapped, added to the patient's sessions and given
@@ -216,10 +215,10 @@ namespace Privevex.Noah.Modules
                         {
                             if (log.IsDebugEnabled) log.Debug("The session is not created at the server date.");
                         }
-                        Session addedSession = new Session(session, (Sessions)Parent.Parent);
+                        Session addedSession = new Session(session, Parent.Parent);
                         Parent.Parent.Add(addedSession);
-                        _this = new Actions(addedSession);
-                        addedSession.Actions = _this;
+                        targetActions = new Actions(addedSession);
+                        addedSession.Actions = targetActions;
                         if (isNewSession)
                             Parent.Parent.Parent.CurrentSession = addedSession;
                     }
@@ -233,8 +232,7 @@ namespace Privevex.Noah.Modules
                     // The new action is read back from the server session so that the local Action
                     // wraps the server object and carries the server-assigned Id.
                     IAction addedIAction =
-                        currentActions.FindLast(predicateActions
-                                                = delegate (IAction noahObject) { return addedActionId == noahObject.ID(instanceId); });
+                        currentActions.FindLast(delegate (IAction noahObject) { return addedActionId == noahObject.ID(instanceId); });
                     int foundActionId = addedIAction.ID(instanceId);
                     // A mismatch between the returned id and the id of the found object aborts the
                     // add with an exception before anything is stored locally.
@@ -245,10 +243,10 @@ namespace Privevex.Noah.Modules
                         throw new InvalidOperationException("Add action failed ! Invalid action id !");
                     }
 
-                    Action addedAction = new Action(addedIAction, _this);
+                    Action addedAction = new Action(addedIAction, targetActions);
                     // The action is stored in the chosen collection, which may be another
                     // session's Actions and not this instance.
-                    _this.AddLocal(addedAction);
+                    targetActions.AddLocal(addedAction);
                     return addedActionId;
                 }
             }
@@ -390,7 +388,7 @@ namespace Privevex.Noah.Modules
                     var session = ((IPatient)noah.CurrentPatient(Client.InstanceId)).SessionsIF(Client.InstanceId).FindLast(
                         delegate(ISession noahObject) { return noahObject.ID(Client.InstanceId) == addedSessionId; });
 
-                    var _this = this;
+                    var targetActions = this;
                     // Uses the same rule for choosing the target collection as the single Add:
                     // redirect only when this collection belongs to a saved session and the server
                     // used another session that is loaded locally.
@@ -398,9 +396,9 @@ namespace Privevex.Noah.Modules
                         && Parent.Id != session.ID(Client.InstanceId)
                         && Parent.Parent.Get(session.ID(Client.InstanceId), false) != null)
                     {
-                        _this = Parent.Parent.Get(session.ID(Client.InstanceId), false).Actions;
+                        targetActions = Parent.Parent.Get(session.ID(Client.InstanceId), false).Actions;
                     }
-                    if (log.IsDebugEnabled) log.DebugFormat("Session id of the actions : {0}", _this.Parent.Id);
+                    if (log.IsDebugEnabled) log.DebugFormat("Session id of the actions : {0}", targetActions.Parent.Id);
 
                     if (result)
                     {
@@ -414,10 +412,10 @@ namespace Privevex.Noah.Modules
                         {
                             if (log.IsDebugEnabled) log.Debug("The session is not created at the server date.");
                         }
-                        Session addedSession = new Session(session, (Sessions)Parent.Parent);
+                        Session addedSession = new Session(session, Parent.Parent);
                         Parent.Parent.Add(addedSession);
-                        _this = new Actions(addedSession);
-                        addedSession.Actions = _this;
+                        targetActions = new Actions(addedSession);
+                        addedSession.Actions = targetActions;
                         if (isNewSession)
                             Parent.Parent.Parent.CurrentSession = addedSession;
                     }
@@ -450,8 +448,8 @@ namespace Privevex.Noah.Modules
                                             addedActionId, foundActionId);
                             throw new InvalidOperationException("Add action failed ! Invalid action id !");
                         }
-                        Action addedAction = new Action(addedIAction, _this);
-                        _this.AddLocal(addedAction);
+                        Action addedAction = new Action(addedIAction, targetActions);
+                        targetActions.AddLocal(addedAction);
                     }
                     return;
                 }
@@ -496,7 +494,7 @@ namespace Privevex.Noah.Modules
             int index = 0;
             foreach (Action action in items)
             {
-                descriptions[index] = (string) action.Description;
+                descriptions[index] = action.Description;
                 types[index] = action.DeviceType;
                 formats[index] = action.DataType.Format;
                 formatsExt[index] = action.DataType.FormatExt;
@@ -505,8 +503,8 @@ namespace Privevex.Noah.Modules
                 codes[index] = action.DataType.Code;
                 hiddens[index] = action.Hidden;
                 actionGroups[index] = action.ActionGroup;
-                publicData[index] = (byte[]) action.GetPublicData();
-                privateData[index] = (byte[]) action.GetPrivateData();
+                publicData[index] = action.GetPublicData();
+                privateData[index] = action.GetPrivateData();
                 int indexRef = 0;
                 // An action with no references leaves its slot null rather than an empty array, so
                 // the server receives null for that entry.
@@ -514,7 +512,7 @@ namespace Privevex.Noah.Modules
                 {
                     // The references are copied into a new array so the array that is sent is
                     // separate from the action's own array.
-                    int[] actionReferences = (int[]) action.ReferencedActions;
+                    int[] actionReferences = action.ReferencedActions;
                     referencedActions[index] = new int[actionReferences.Length];
                     foreach (int i in actionReferences)
                         referencedActions[index][indexRef++] = i;
@@ -584,25 +582,25 @@ namespace Privevex.Noah.Modules
                 return returnValue;
             
             var numSessions = currentPatient.Sessions.Count;
-            for (int i2 = 0; i2 < numSessions; ++i2)
+            for (int sessionIndex = 0; sessionIndex < numSessions; ++sessionIndex)
             {
-                Session session = currentPatient.Sessions[i2];
+                Session session = currentPatient.Sessions[sessionIndex];
                 if (session.Actions != null && session.Actions.Count != 0)
                 {
                         var sessionActionsCount = session.Actions.Count;
-                        for (int i4 = 0; i4 < sessionActionsCount; i4++)
+                        for (int actionIndex = 0; actionIndex < sessionActionsCount; actionIndex++)
                     {
-                        Action action2 = session.Actions[i4];
+                        Action otherAction = session.Actions[actionIndex];
                         // Actions with no references, or the action itself, are skipped, so a
                         // self-reference never blocks removal.
-                        if (!(action2.ReferencedActions == null || action2.ReferencedActions.Length == 0
-                            || action.Id == action2.Id))
+                        if (!(otherAction.ReferencedActions == null || otherAction.ReferencedActions.Length == 0
+                            || action.Id == otherAction.Id))
                         {
-                            foreach (var j in action2.ReferencedActions)
+                            foreach (var referencedId in otherAction.ReferencedActions)
                             {
-                                if (action.Id == j)
+                                if (action.Id == referencedId)
                                 {
-                                    returnValue.Add(action2);
+                                    returnValue.Add(otherAction);
                                     if (returnAtFirst)
                                         return returnValue;
                                 }
@@ -639,13 +637,13 @@ namespace Privevex.Noah.Modules
                 lock (Client.GetMessageBrokerLockObj())
                 {
                     int moduleId = Client.ModuleId;
-                    int typeId = base[index].ModuleId;
+                    int ownerModuleId = base[index].ModuleId;
                     // Removal needs two checks in order: the module must be allowed to remove the
                     // action, and no other action in the patient may reference it; either failure
                     // throws before the server is contacted.
                     if (!base[index].BelongsToCurrentModule())
                         throw new InvalidOperationException(string.Format(
-                            "Module({0}) cannot remove the action of module({1}).", moduleId, typeId));
+                            "Module({0}) cannot remove the action of module({1}).", moduleId, ownerModuleId));
                     if (FindReferencingActions(base[index], true).Count > 0)
                         throw new InvalidOperationException("The action is referenced by other actions.");
                     // The Id is saved before the entry is removed so it can still be logged
@@ -699,10 +697,10 @@ namespace Privevex.Noah.Modules
                     // reference checks as RemoveAt follow.
                     Action action = Get(actionId, false);
                     int moduleId = Client.ModuleId;
-                    int typeId = action.ModuleId;
+                    int ownerModuleId = action.ModuleId;
                     if (!action.BelongsToCurrentModule())
                         throw new InvalidOperationException(string.Format(
-                            "Module({0}) cannot remove the action of module({1}).", moduleId, typeId));
+                            "Module({0}) cannot remove the action of module({1}).", moduleId, ownerModuleId));
                     if (FindReferencingActions(action, true).Count > 0)
                         throw new InvalidOperationException("The action is referenced by other actions.");
                     int removedActionId = action.Id;

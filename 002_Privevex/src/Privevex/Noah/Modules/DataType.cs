@@ -1,5 +1,3 @@
-using Privevex.Noah.ClientIF;
-
 namespace Privevex.Noah.Modules
 {
     public partial class DataType : NoahObjectBase
@@ -33,8 +31,7 @@ namespace Privevex.Noah.Modules
         public DataType Copy()
         {
             // Delegates to the copy constructor, which takes this instance as its source.
-            DataType retVal = new DataType(this);
-            return retVal;
+            return new DataType(this);
         }
 
         public void Set(DataType dataType)

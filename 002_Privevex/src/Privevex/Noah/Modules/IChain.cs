@@ -1,7 +1,4 @@
-using Privevex.Noah.Common;
 using Privevex.Noah.ClientIF;
-using TRA = System.Globalization.CultureInfo;
-using log4net;
 
 namespace Privevex.Noah.Modules
 {

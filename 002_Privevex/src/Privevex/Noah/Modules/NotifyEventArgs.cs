@@ -1,5 +1,3 @@
-using System;
-
 namespace Privevex.Noah.Modules
 {
 	/// <summary>

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Privevex.Noah;
-using Privevex.Noah.Modules;
 using Privevex.Noah.ClientIF;
 using NoahDataInterfaces;
-using System.Runtime.InteropServices;
 using log4net;
 using System.Reflection;
 
@@ -20,7 +17,7 @@ namespace Privevex.Noah.Modules
         /// field is final and the database is never read for it again; the bool value is never
         /// consulted.
         /// </summary>
-        private readonly Dictionary<string, bool> _DeletedProperties = new Dictionary<string, bool>();
+        private readonly Dictionary<string, bool> _LoadedProperties = new Dictionary<string, bool>();
         private Session _CurrentSession = null;
         #endregion
 
@@ -62,20 +59,20 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Active"))
+                if (!_LoadedProperties.ContainsKey("Active"))
                 {
                     // Each lazy property reads from the database once, on first access, and then
                     // serves the cached value. An internal setter marks the field as loaded, so a
                     // value set locally is never replaced by a database read.
                     _Active = _Patient.ActivePatient(NoahServer.InstanceId);
-                    _DeletedProperties["Active"] = true;
+                    _LoadedProperties["Active"] = true;
                 }
                 return _Active;
             }
             internal set
             {
                 _Active = value;
-                _DeletedProperties["Active"] = true;
+                _LoadedProperties["Active"] = true;
             }
         }
         #endregion
@@ -87,17 +84,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Address1"))
+                if (!_LoadedProperties.ContainsKey("Address1"))
                 {
                     _Address1 = (string)_Patient.Address1(NoahServer.InstanceId);
-                    _DeletedProperties["Address1"] = true;
+                    _LoadedProperties["Address1"] = true;
                 }
                 return _Address1;
             }
             internal set
             {
-                _Address1 = (string)value;
-                _DeletedProperties["Address1"] = true;
+                _Address1 = value;
+                _LoadedProperties["Address1"] = true;
             }
         }
         #endregion
@@ -109,17 +106,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Address2"))
+                if (!_LoadedProperties.ContainsKey("Address2"))
                 {
                     _Address2 = (string)_Patient.Address2(NoahServer.InstanceId);
-                    _DeletedProperties["Address2"] = true;
+                    _LoadedProperties["Address2"] = true;
                 }
                 return _Address2;
             }
             internal set
             {
-                _Address2 = (string)value;
-                _DeletedProperties["Address2"] = true;
+                _Address2 = value;
+                _LoadedProperties["Address2"] = true;
             }
         }
         #endregion
@@ -131,17 +128,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Address3"))
+                if (!_LoadedProperties.ContainsKey("Address3"))
                 {
                     _Address3 = (string)_Patient.Address3(NoahServer.InstanceId);
-                    _DeletedProperties["Address3"] = true;
+                    _LoadedProperties["Address3"] = true;
                 }
                 return _Address3;
             }
             internal set
             {
-                _Address3 = (string)value;
-                _DeletedProperties["Address3"] = true;
+                _Address3 = value;
+                _LoadedProperties["Address3"] = true;
             }
         }
         #endregion
@@ -153,17 +150,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("BirthDate"))
+                if (!_LoadedProperties.ContainsKey("BirthDate"))
                 {
                     _BirthDate = _Patient.BirthDate(NoahServer.InstanceId);
-                    _DeletedProperties["BirthDate"] = true;
+                    _LoadedProperties["BirthDate"] = true;
                 }
                 return _BirthDate;
             }
             internal set
             {
-                _BirthDate = (DateTime)value;
-                _DeletedProperties["BirthDate"] = true;
+                _BirthDate = value;
+                _LoadedProperties["BirthDate"] = true;
             }
         }
         #endregion
@@ -175,17 +172,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("City"))
+                if (!_LoadedProperties.ContainsKey("City"))
                 {
                     _City = (string)_Patient.City(NoahServer.InstanceId);
-                    _DeletedProperties["City"] = true;
+                    _LoadedProperties["City"] = true;
                 }
                 return _City;
             }
             internal set
             {
-                _City = (string)value;
-                _DeletedProperties["City"] = true;
+                _City = value;
+                _LoadedProperties["City"] = true;
             }
         }
         #endregion
@@ -197,17 +194,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Country"))
+                if (!_LoadedProperties.ContainsKey("Country"))
                 {
                     _Country = (string)_Patient.Country(NoahServer.InstanceId);
-                    _DeletedProperties["Country"] = true;
+                    _LoadedProperties["Country"] = true;
                 }
                 return _Country;
             }
             internal set
             {
-                _Country = (string)value;
-                _DeletedProperties["Country"] = true;
+                _Country = value;
+                _LoadedProperties["Country"] = true;
             }
         }
         #endregion
@@ -219,17 +216,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("CreateDate"))
+                if (!_LoadedProperties.ContainsKey("CreateDate"))
                 {
                     _CreateDate = _Patient.CreateDate(NoahServer.InstanceId);
-                    _DeletedProperties["CreateDate"] = true;
+                    _LoadedProperties["CreateDate"] = true;
                 }
                 return _CreateDate;
             }
             internal set
             {
-                _CreateDate = (DateTime)value;
-                _DeletedProperties["CreateDate"] = true;
+                _CreateDate = value;
+                _LoadedProperties["CreateDate"] = true;
             }
         }
         #endregion
@@ -241,17 +238,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("CreatedBy"))
+                if (!_LoadedProperties.ContainsKey("CreatedBy"))
                 {
                     _CreatedBy = (string)_Patient.CreatedBy(NoahServer.InstanceId);
-                    _DeletedProperties["CreatedBy"] = true;
+                    _LoadedProperties["CreatedBy"] = true;
                 }
                 return _CreatedBy;
             }
             internal set
             {
-                _CreatedBy = (string)value;
-                _DeletedProperties["CreatedBy"] = true;
+                _CreatedBy = value;
+                _LoadedProperties["CreatedBy"] = true;
             }
         }
         #endregion
@@ -263,17 +260,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Email"))
+                if (!_LoadedProperties.ContainsKey("Email"))
                 {
                     _Email = (string)_Patient.EMail(NoahServer.InstanceId);
-                    _DeletedProperties["Email"] = true;
+                    _LoadedProperties["Email"] = true;
                 }
                 return _Email;
             }
             internal set
             {
-                _Email = (string)value;
-                _DeletedProperties["Email"] = true;
+                _Email = value;
+                _LoadedProperties["Email"] = true;
             }
         }
         #endregion
@@ -285,17 +282,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("FirstName"))
+                if (!_LoadedProperties.ContainsKey("FirstName"))
                 {
                     _FirstName = (string)_Patient.FirstName(NoahServer.InstanceId);
-                    _DeletedProperties["FirstName"] = true;
+                    _LoadedProperties["FirstName"] = true;
                 }
                 return _FirstName;
             }
             internal set
             {
-                _FirstName = (string)value;
-                _DeletedProperties["FirstName"] = true;
+                _FirstName = value;
+                _LoadedProperties["FirstName"] = true;
             }
         }
         #endregion
@@ -307,17 +304,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Gender"))
+                if (!_LoadedProperties.ContainsKey("Gender"))
                 {
                     _Gender = _Patient.Gender(NoahServer.InstanceId);
-                    _DeletedProperties["Gender"] = true;
+                    _LoadedProperties["Gender"] = true;
                 }
                 return _Gender;
             }
             internal set
             {
-                _Gender = (short)value;
-                _DeletedProperties["Gender"] = true;
+                _Gender = value;
+                _LoadedProperties["Gender"] = true;
             }
         }
         #endregion
@@ -329,16 +326,16 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Guid")) {
+                if (!_LoadedProperties.ContainsKey("Guid")) {
                     _Guid = _Patient.PatientGUID(NoahServer.InstanceId);
-                    _DeletedProperties["Guid"] = true;
+                    _LoadedProperties["Guid"] = true;
                 }
                 return _Guid;
             }
             internal set
             {
-                _Guid = (Guid)value;
-                _DeletedProperties["Guid"] = true;
+                _Guid = value;
+                _LoadedProperties["Guid"] = true;
             }
         }
         #endregion
@@ -350,17 +347,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("HomeTelephone"))
+                if (!_LoadedProperties.ContainsKey("HomeTelephone"))
                 {
                     _HomeTelephone = (string)_Patient.HomeTelephone(NoahServer.InstanceId);
-                    _DeletedProperties["HomeTelephone"] = true;
+                    _LoadedProperties["HomeTelephone"] = true;
                 }
                 return _HomeTelephone;
             }
             internal set
             {
-                _HomeTelephone = (string)value;
-                _DeletedProperties["HomeTelephone"] = true;
+                _HomeTelephone = value;
+                _LoadedProperties["HomeTelephone"] = true;
             }
         }
         #endregion
@@ -372,17 +369,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Insurance1"))
+                if (!_LoadedProperties.ContainsKey("Insurance1"))
                 {
                     _Insurance1 = (string)_Patient.Insurance1(NoahServer.InstanceId);
-                    _DeletedProperties["Insurance1"] = true;
+                    _LoadedProperties["Insurance1"] = true;
                 }
                 return _Insurance1;
             }
             internal set
             {
-                _Insurance1 = (string)value;
-                _DeletedProperties["Insurance1"] = true;
+                _Insurance1 = value;
+                _LoadedProperties["Insurance1"] = true;
             }
         }
         #endregion
@@ -394,17 +391,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Insurance2"))
+                if (!_LoadedProperties.ContainsKey("Insurance2"))
                 {
                     _Insurance2 = (string)_Patient.Insurance2(NoahServer.InstanceId);
-                    _DeletedProperties["Insurance2"] = true;
+                    _LoadedProperties["Insurance2"] = true;
                 }
                 return _Insurance2;
             }
             internal set
             {
-                _Insurance2 = (string)value;
-                _DeletedProperties["Insurance2"] = true;
+                _Insurance2 = value;
+                _LoadedProperties["Insurance2"] = true;
             }
         }
         #endregion
@@ -416,17 +413,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("LastName"))
+                if (!_LoadedProperties.ContainsKey("LastName"))
                 {
                     _LastName = (string)_Patient.LastName(NoahServer.InstanceId);
-                    _DeletedProperties["LastName"] = true;
+                    _LoadedProperties["LastName"] = true;
                 }
                 return _LastName;
             }
             internal set
             {
-                _LastName = (string)value;
-                _DeletedProperties["LastName"] = true;
+                _LastName = value;
+                _LoadedProperties["LastName"] = true;
             }
         }
         #endregion
@@ -438,17 +435,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("MiddleName"))
+                if (!_LoadedProperties.ContainsKey("MiddleName"))
                 {
                     _MiddleName = (string)_Patient.MiddleName(NoahServer.InstanceId);
-                    _DeletedProperties["MiddleName"] = true;
+                    _LoadedProperties["MiddleName"] = true;
                 }
                 return _MiddleName;
             }
             internal set
             {
-                _MiddleName = (string)value;
-                _DeletedProperties["MiddleName"] = true;
+                _MiddleName = value;
+                _LoadedProperties["MiddleName"] = true;
             }
         }
         #endregion
@@ -460,17 +457,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("MobileTelephone"))
+                if (!_LoadedProperties.ContainsKey("MobileTelephone"))
                 {
                     _MobileTelephone = (string)_Patient.MobilePhone(NoahServer.InstanceId);
-                    _DeletedProperties["MobileTelephone"] = true;
+                    _LoadedProperties["MobileTelephone"] = true;
                 }
                 return _MobileTelephone;
             }
             internal set
             {
-                _MobileTelephone = (string)value;
-                _DeletedProperties["MobileTelephone"] = true;
+                _MobileTelephone = value;
+                _LoadedProperties["MobileTelephone"] = true;
             }
         }
         #endregion
@@ -482,17 +479,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Number"))
+                if (!_LoadedProperties.ContainsKey("Number"))
                 {
                     _Number = (string)_Patient.PatientNo(NoahServer.InstanceId);
-                    _DeletedProperties["Number"] = true;
+                    _LoadedProperties["Number"] = true;
                 }
                 return _Number;
             }
             internal set
             {
-                _Number = (string)value;
-                _DeletedProperties["Number"] = true;
+                _Number = value;
+                _LoadedProperties["Number"] = true;
             }
         }
         #endregion
@@ -504,17 +501,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Other1"))
+                if (!_LoadedProperties.ContainsKey("Other1"))
                 {
                     _Other1 = (string)_Patient.Other1(NoahServer.InstanceId);
-                    _DeletedProperties["Other1"] = true;
+                    _LoadedProperties["Other1"] = true;
                 }
                 return _Other1;
             }
             internal set
             {
-                _Other1 = (string)value;
-                _DeletedProperties["Other1"] = true;
+                _Other1 = value;
+                _LoadedProperties["Other1"] = true;
             }
         }
         #endregion
@@ -526,17 +523,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Other2"))
+                if (!_LoadedProperties.ContainsKey("Other2"))
                 {
                     _Other2 = (string)_Patient.Other2(NoahServer.InstanceId);
-                    _DeletedProperties["Other2"] = true;
+                    _LoadedProperties["Other2"] = true;
                 }
                 return _Other2;
             }
             internal set
             {
-                _Other2 = (string)value;
-                _DeletedProperties["Other2"] = true;
+                _Other2 = value;
+                _LoadedProperties["Other2"] = true;
             }
         }
         #endregion
@@ -548,17 +545,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Physician"))
+                if (!_LoadedProperties.ContainsKey("Physician"))
                 {
                     _Physician = (string)_Patient.Physician(NoahServer.InstanceId);
-                    _DeletedProperties["Physician"] = true;
+                    _LoadedProperties["Physician"] = true;
                 }
                 return _Physician;
             }
             internal set
             {
-                _Physician = (string)value;
-                _DeletedProperties["Physician"] = true;
+                _Physician = value;
+                _LoadedProperties["Physician"] = true;
             }
         }
         #endregion
@@ -570,17 +567,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("PostalCode"))
+                if (!_LoadedProperties.ContainsKey("PostalCode"))
                 {
                     _PostalCode = (string)_Patient.PostalCode(NoahServer.InstanceId);
-                    _DeletedProperties["PostalCode"] = true;
+                    _LoadedProperties["PostalCode"] = true;
                 }
                 return _PostalCode;
             }
             internal set
             {
-                _PostalCode = (string)value;
-                _DeletedProperties["PostalCode"] = true;
+                _PostalCode = value;
+                _LoadedProperties["PostalCode"] = true;
             }
         }
         #endregion
@@ -592,17 +589,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Province"))
+                if (!_LoadedProperties.ContainsKey("Province"))
                 {
                     _Province = (string)_Patient.Province(NoahServer.InstanceId);
-                    _DeletedProperties["Province"] = true;
+                    _LoadedProperties["Province"] = true;
                 }
                 return _Province;
             }
             internal set
             {
-                _Province = (string)value;
-                _DeletedProperties["Province"] = true;
+                _Province = value;
+                _LoadedProperties["Province"] = true;
             }
         }
         #endregion
@@ -614,17 +611,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Referral"))
+                if (!_LoadedProperties.ContainsKey("Referral"))
                 {
                     _Referral = (string)_Patient.Referral(NoahServer.InstanceId);
-                    _DeletedProperties["Referral"] = true;
+                    _LoadedProperties["Referral"] = true;
                 }
                 return _Referral;
             }
             internal set
             {
-                _Referral = (string)value;
-                _DeletedProperties["Referral"] = true;
+                _Referral = value;
+                _LoadedProperties["Referral"] = true;
             }
         }
         #endregion
@@ -636,17 +633,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Salutation"))
+                if (!_LoadedProperties.ContainsKey("Salutation"))
                 {
                     _Salutation = (string)_Patient.Salutation(NoahServer.InstanceId);
-                    _DeletedProperties["Salutation"] = true;
+                    _LoadedProperties["Salutation"] = true;
                 }
                 return _Salutation;
             }
             internal set
             {
-                _Salutation = (string)value;
-                _DeletedProperties["Salutation"] = true;
+                _Salutation = value;
+                _LoadedProperties["Salutation"] = true;
             }
         }
         #endregion
@@ -666,23 +663,23 @@ namespace Privevex.Noah.Modules
 
         public byte[] GetSetupData()
         {
-            if (!_DeletedProperties.ContainsKey("SetupData"))
+            if (!_LoadedProperties.ContainsKey("SetupData"))
             {
                 try
                 {
                     // Setup data is stored per module, keyed by both the instance and the module
                     // id.
                     _SetupData = (byte[])_Patient.GetPatientSetup(NoahServer.InstanceId, NoahServer.ModuleId);
-                    _DeletedProperties["SetupData"] = true;
+                    _LoadedProperties["SetupData"] = true;
                 }
                 catch (NoahDatabaseException exc)
                 {
                     // Only this one database error code is treated as "no setup stored for this
                     // module". It is cached as null so later calls do not query again. Any other
                     // database error propagates and leaves the cache unloaded.
-                    if ((int)exc.Error == -2147220954)
+                    if ((int)exc.Error == (int)NOAHErrorLib.NOAHErrorType.PATIENT_NO_SETUP)
                     {
-                        _DeletedProperties["SetupData"] = true;
+                        _LoadedProperties["SetupData"] = true;
                         _SetupData = null;
                     }
                     else
@@ -714,7 +711,7 @@ namespace Privevex.Noah.Modules
         /// </summary>
         internal void SetSetupData(byte[] data, bool localOnly)
         {
-            byte[] m;
+            byte[] setup;
             if (data != null)
             {
                 int size = data.Length;
@@ -732,22 +729,22 @@ namespace Privevex.Noah.Modules
             // blob. After this, GetSetupData returns an empty array rather than null.
             if (data == null)
             {
-                m = new byte[0];
+                setup = new byte[0];
             }
             else
             {
                 // Clones the input so that later changes by the caller do not alter what was
                 // written or cached.
-                m = (byte[])data.Clone();
+                setup = (byte[])data.Clone();
             }
             if (!localOnly)
             {
                 // The database write comes before the cache update. If it throws, the cache keeps
                 // its previous value.
-                _Patient.SetPatientSetup(NoahServer.InstanceId, NoahServer.ModuleId, m);
+                _Patient.SetPatientSetup(NoahServer.InstanceId, NoahServer.ModuleId, setup);
             }
-            _SetupData = m;
-            _DeletedProperties["SetupData"] = true;
+            _SetupData = setup;
+            _LoadedProperties["SetupData"] = true;
         }
         #endregion
 
@@ -758,17 +755,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("SSNumber"))
+                if (!_LoadedProperties.ContainsKey("SSNumber"))
                 {
                     _SSNumber = (string)_Patient.SSNumber(NoahServer.InstanceId);
-                    _DeletedProperties["SSNumber"] = true;
+                    _LoadedProperties["SSNumber"] = true;
                 }
                 return _SSNumber;
             }
             internal set
             {
-                _SSNumber = (string)value;
-                _DeletedProperties["SSNumber"] = true;
+                _SSNumber = value;
+                _LoadedProperties["SSNumber"] = true;
             }
         }
         #endregion
@@ -780,17 +777,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("Title"))
+                if (!_LoadedProperties.ContainsKey("Title"))
                 {
                     _Title = (string)_Patient.Title(NoahServer.InstanceId);
-                    _DeletedProperties["Title"] = true;
+                    _LoadedProperties["Title"] = true;
                 }
                 return _Title;
             }
             internal set
             {
-                _Title = (string)value;
-                _DeletedProperties["Title"] = true;
+                _Title = value;
+                _LoadedProperties["Title"] = true;
             }
         }
         #endregion
@@ -802,17 +799,17 @@ namespace Privevex.Noah.Modules
         {
             get
             {
-                if (!_DeletedProperties.ContainsKey("WorkTelephone"))
+                if (!_LoadedProperties.ContainsKey("WorkTelephone"))
                 {
                     _WorkTelephone = (string)_Patient.WorkTelephone(NoahServer.InstanceId);
-                    _DeletedProperties["WorkTelephone"] = true;
+                    _LoadedProperties["WorkTelephone"] = true;
                 }
                 return _WorkTelephone;
             }
             internal set
             {
-                _WorkTelephone = (string)value;
-                _DeletedProperties["WorkTelephone"] = true;
+                _WorkTelephone = value;
+                _LoadedProperties["WorkTelephone"] = true;
             }
         }
         #endregion
@@ -857,7 +854,7 @@ namespace Privevex.Noah.Modules
 
                     int addedActionId;
                     int addedSessionId;
-                    bool bGetSessionBug = false;
+                    bool isNewSession = false;
                     // The return value reports whether the server created a new session for this
                     // action. The out parameters give the ids used to find the new session and
                     // action in the server lists.
@@ -867,10 +864,10 @@ namespace Privevex.Noah.Modules
                         _Logger.InfoFormat("Added CA(a-{0}, s-{1})", addedActionId, addedSessionId);
                     }
 
-                    IPatient obj = (IPatient)client.CurrentPatient(NoahServer.InstanceId);
+                    IPatient currentPatient = (IPatient)client.CurrentPatient(NoahServer.InstanceId);
                     // FindLast picks the most recent match when more than one session has the same
                     // id. If none matches, foundSession is null and the next calls on it throw.
-                    ISession foundSession = obj.SessionsIF(NoahServer.InstanceId).FindLast(o => o.ID(NoahServer.InstanceId) == addedSessionId);
+                    ISession foundSession = currentPatient.SessionsIF(NoahServer.InstanceId).FindLast(o => o.ID(NoahServer.InstanceId) == addedSessionId);
                     Session newSess = null;
                     Actions currentActions = null;
                     if (changesessioninfo) // 신규로 세션이 만들어진 것이면 Sessions에 추가시킨다.
@@ -879,7 +876,7 @@ namespace Privevex.Noah.Modules
                         // made the current session.
                         if (Utility.IfDate(foundSession.CreateDate(NoahServer.InstanceId), client.NoahServerTime(NoahServer.InstanceId)))
                         {
-                            bGetSessionBug = true;
+                            isNewSession = true;
                             if (_Logger.IsDebugEnabled)
                             {
                                 _Logger.Debug(" getSession().Change just session info");
@@ -896,7 +893,7 @@ namespace Privevex.Noah.Modules
                         currentActions = new Actions(newSess);
                         newSess.Actions = currentActions;
 
-                        if (bGetSessionBug)
+                        if (isNewSession)
                         {
                             CurrentSession = newSess;
                         }

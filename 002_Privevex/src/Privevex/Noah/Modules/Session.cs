@@ -12,14 +12,14 @@ namespace Privevex.Noah.Modules
         /// </summary>
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        private Privevex.Noah.ClientIF.ISession _s;
+        private Privevex.Noah.ClientIF.ISession _session;
         private Sessions _parent;
 
         private Actions _actions;
         /// <summary>
         /// Keys are property names that hold a loaded or set value; only "createDate" is used here.
         /// </summary>
-        private readonly System.Collections.Generic.Dictionary<string, bool> _anyUpdateSinceLoad =
+        private readonly System.Collections.Generic.Dictionary<string, bool> _loadedProperties =
             new System.Collections.Generic.Dictionary<string, bool>();
         private DateTime _createDate;
 
@@ -28,7 +28,7 @@ namespace Privevex.Noah.Modules
         /// </summary>
         internal Session(Privevex.Noah.ClientIF.ISession session, Sessions parent)
         {
-            _s = session;
+            _session = session;
             _parent = parent;
             Id = session.ID(ModuleProcessHolder.GetInstance().InstanceId);
         }
@@ -41,7 +41,7 @@ namespace Privevex.Noah.Modules
             _parent = parent;
         }
 
-        private void RemoveReferencedAction(int a)
+        private void RemoveReferencedAction(int actionId)
         {
             if (_logger.IsDebugEnabled)
             {
@@ -50,48 +50,48 @@ namespace Privevex.Noah.Modules
 
             try
             {
-                /// for the sessions of the parent
-                /// for the actions owned by a session
-                /// drop action a from the referenced actions
-                int n = _parent != null ? _parent.Count : 0;
-                for (int i = 0; i < n; i++)
+                // for the sessions of the parent
+                // for the actions owned by a session
+                // drop actionId from the referenced actions
+                int sessionCount = _parent != null ? _parent.Count : 0;
+                for (int i = 0; i < sessionCount; i++)
                 {
                     // A null session in the parent, or one with no action list yet, is skipped.
-                    int m = _parent[i] != null && _parent[i]._actions != null ? _parent[i]._actions.Count : 0;
-                    for (int j = 0; j < m; j++)
+                    int actionCount = _parent[i] != null && _parent[i]._actions != null ? _parent[i]._actions.Count : 0;
+                    for (int j = 0; j < actionCount; j++)
                     {
                         Action action = _parent[i]._actions[j];
-                        int k = action.ReferencedActions != null ? action.ReferencedActions.Length : 0;
-                        if (k <= 0)
+                        int referenceCount = action.ReferencedActions != null ? action.ReferencedActions.Length : 0;
+                        if (referenceCount <= 0)
                         {
                             continue;
                         }
 
-                        bool b = false;
-                        System.Collections.Generic.List<int> l = null;
+                        bool isReferenced = false;
+                        System.Collections.Generic.List<int> remainingReferences = null;
 
-                        for (int r = 0; r < k; r++)
+                        for (int r = 0; r < referenceCount; r++)
                         {
-                            if (a == action.ReferencedActions[r])
+                            if (actionId == action.ReferencedActions[r])
                             {
-                                b = true;
+                                isReferenced = true;
                             }
                             else
                             {
-                                if (l == null)
+                                if (remainingReferences == null)
                                 {
-                                    l = new System.Collections.Generic.List<int>();
+                                    remainingReferences = new System.Collections.Generic.List<int>();
                                 }
 
-                                l.Add(action.ReferencedActions[r]);
+                                remainingReferences.Add(action.ReferencedActions[r]);
                             }
                         }
 
-                        if (b)
+                        if (isReferenced)
                         {
                             // Only actions that held the ID are rewritten; a list left empty
                             // becomes null, not an empty array, so an empty list is never stored.
-                            action.SetReferencedActionsLocally(l != null && l.Count != 0 ? l.ToArray() : null);
+                            action.SetReferencedActionsLocally(remainingReferences != null && remainingReferences.Count != 0 ? remainingReferences.ToArray() : null);
                         }
                     }
                 }
@@ -111,11 +111,11 @@ namespace Privevex.Noah.Modules
         {
             // Returns true only for an event whose SessionId is this session's Id and whose type
             // is handled below; any other event gives false, so the chain can pass it on.
-            bool b = false;
+            bool handled = false;
 
             if (Id == args.SessionId)
             {
-                b = true;
+                handled = true;
                 switch (args.EventType)
                 {
                     case Privevex.Noah.ClientIF.NCEventType.ActionAdded:
@@ -132,7 +132,7 @@ namespace Privevex.Noah.Modules
                                 _actions = new Actions(this);
                             }
 
-                            _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
+                            _actions.AddLocal(new Action(_session.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionsAdded:
@@ -152,7 +152,7 @@ namespace Privevex.Noah.Modules
                             // null ActionIds array throws here.
                             for (int i = 0; i < ids.Length; i++)
                             {
-                                _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, ids[i]), _actions));
+                                _actions.AddLocal(new Action(_session.GetAction(ModuleProcessHolder.GetInstance().InstanceId, ids[i]), _actions));
                             }
                             break;
                         }
@@ -215,7 +215,7 @@ namespace Privevex.Noah.Modules
                                 _actions = new Actions(this);
                             }
 
-                            _actions.AddLocal(new Action(_s.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
+                            _actions.AddLocal(new Action(_session.GetAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), _actions));
                             break;
                         }
                     case Privevex.Noah.ClientIF.NCEventType.ActionMovedOut:
@@ -275,7 +275,7 @@ namespace Privevex.Noah.Modules
                 _logger.DebugFormat("Session {0} ignores event for session {1}.", Id, args.SessionId);
             }
 
-            return b;
+            return handled;
         }
 
         #endregion
@@ -346,10 +346,10 @@ namespace Privevex.Noah.Modules
                 // The creation date is read from the host once and then cached. Without a host
                 // session it is DateTime.MinValue, which is also cached, so such sessions sort
                 // first.
-                if (_anyUpdateSinceLoad.ContainsKey("createDate") == false)
+                if (_loadedProperties.ContainsKey("createDate") == false)
                 {
-                    _createDate = _s != null ? _s.CreateDate(ModuleProcessHolder.GetInstance().InstanceId) : DateTime.MinValue;
-                    _anyUpdateSinceLoad["createDate"] = true;
+                    _createDate = _session != null ? _session.CreateDate(ModuleProcessHolder.GetInstance().InstanceId) : DateTime.MinValue;
+                    _loadedProperties["createDate"] = true;
                 }
                 return _createDate;
             }
@@ -359,7 +359,7 @@ namespace Privevex.Noah.Modules
                 _createDate = value;
                 // Marks the value as loaded so the getter never overwrites a value set here with
                 // one read from the host.
-                _anyUpdateSinceLoad["createDate"] = true;
+                _loadedProperties["createDate"] = true;
             }
         }
 

@@ -1,6 +1,4 @@
-using System;
 using log4net;
-using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules
 {
@@ -129,7 +127,7 @@ namespace Privevex.Noah.Modules
 						continue;
 
 					// An entry with format zero never matches, even when its code does.
-					if (dataType.Format == (short)0)
+					if (dataType.Format == 0)
 						continue;
 
 					result = (action.DataType.Format == dataType.Format);

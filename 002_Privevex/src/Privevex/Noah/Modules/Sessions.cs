@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Reflection;
 using log4net;
 
@@ -133,7 +130,7 @@ namespace Privevex.Noah.Modules
 					else if (value.Module != null)
 					{
 						// The filter receives this collection before any action list starts using
-						// its Match predicate.
+						// its Invoke predicate.
 						value.Parent = this;
 						this.filter = value;
 						this.ApplyFilter(value);

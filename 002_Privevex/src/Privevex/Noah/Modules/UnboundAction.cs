@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using log4net;
@@ -11,6 +10,10 @@ namespace Privevex.Noah.Modules
 	{
 		private readonly static ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
+		/// <summary>
+		/// The edit guard. While it is true, the internal Update returns without a server call, so
+		/// property setters change only local fields during a combined update.
+		/// </summary>
 		bool _editInProgress;
 		bool _isArchived;
 		DateTime _createDate;
@@ -22,10 +25,6 @@ namespace Privevex.Noah.Modules
 		int _moduleId;
 		DataType _dataType;
 		Module _module;
-		/// <summary>
-		/// The edit guard. While it is true, the internal Update returns without a server call, so
-		/// property setters change only local fields during a combined update.
-		/// </summary>
 		internal readonly Privevex.Noah.ClientIF.IUnBoundAction _unboundAction;
 		UnboundActions _parent;
 		byte[] _privateData;
@@ -98,22 +97,22 @@ namespace Privevex.Noah.Modules
 			// Names of the changed properties. The catch block uses this list to decide which
 			// snapshots to restore.
 			List<string> updatedProperties = new List<string>();
-			string description = _description;
+			string oldDescription = _description;
 			// The arrays are cloned so the snapshot keeps the old contents even if a setter
 			// replaces or alters the live array.
-			byte[] publicData = _publicData != null ? (byte[])_publicData.Clone() : null;
-			byte[] privateData = _privateData != null ? (byte[])_privateData.Clone() : null;
-			int[] referencedUnboundActions = _referencedUnboundActions != null ? (int[])_referencedUnboundActions.Clone() : null;
-			DateTime actionGroup = _actionGroup;
-			short deviceType = _deviceType;
-			DataType dataType = _dataType != null ? _dataType.Copy() : null;
-			bool bIsHidden = _bIsHidden;
-			string description1 = null;
-			byte[] publicData1 = null;
-			byte[] privateData1 = null;
-			int[] referencedUnboundActions1 = null;
-			DateTime? actionGroup1 = null;
-			short? deviceType1 = null;
+			byte[] oldPublicData = _publicData != null ? (byte[])_publicData.Clone() : null;
+			byte[] oldPrivateData = _privateData != null ? (byte[])_privateData.Clone() : null;
+			int[] oldReferencedUnboundActions = _referencedUnboundActions != null ? (int[])_referencedUnboundActions.Clone() : null;
+			DateTime oldActionGroup = _actionGroup;
+			short oldDeviceType = _deviceType;
+			DataType oldDataType = _dataType != null ? _dataType.Copy() : null;
+			bool oldHidden = _bIsHidden;
+			string description = null;
+			byte[] publicData = null;
+			byte[] privateData = null;
+			int[] referencedUnboundActions = null;
+			DateTime? actionGroup = null;
+			short? deviceType = null;
 			short? dataTypeCode = null;
 			short? dataFmtStd = null;
 			short? dataFmtExt = null;
@@ -131,62 +130,62 @@ namespace Privevex.Noah.Modules
 				if (_description != item._description && item.loadedProperties.TryGetValue("Description", out loaded))
 				{
 					Description = item._description;
-					description1 = _description;
+					description = _description;
 					updatedProperties.Add("Description");
 				}
 				if (EnumerableChanged<byte>(_publicData, item._publicData) && item.loadedProperties.TryGetValue("PublicData", out loaded))
 				{
 					SetPublicData(item._publicData);
-					publicData1 = _publicData;
+					publicData = _publicData;
 					updatedProperties.Add("PublicData");
 				}
 				if (EnumerableChanged<byte>(_privateData, item._privateData) && item.loadedProperties.TryGetValue("PrivateData", out loaded))
 				{
 					SetPrivateData(item._privateData);
-					privateData1 = _privateData;
+					privateData = _privateData;
 					updatedProperties.Add("PrivateData");
 				}
 				if (EnumerableChanged<int>(_referencedUnboundActions, item._referencedUnboundActions) && item.loadedProperties.TryGetValue("ReferencedActions", out loaded))
 				{
 					ReferencedActions = item._referencedUnboundActions;
-					referencedUnboundActions1 = _referencedUnboundActions;
+					referencedUnboundActions = _referencedUnboundActions;
 					updatedProperties.Add("ReferencedActions");
 				}
 				if (_actionGroup != item._actionGroup && item.loadedProperties.TryGetValue("ActionGroup", out loaded))
 				{
 					ActionGroup = item._actionGroup;
-					actionGroup1 = item._actionGroup;
+					actionGroup = item._actionGroup;
 					updatedProperties.Add("ActionGroup");
 				}
 				if (_deviceType != item._deviceType && item.loadedProperties.TryGetValue("DeviceType", out loaded))
 				{
 					DeviceType = item._deviceType;
-					deviceType1 = item._deviceType;
+					deviceType = item._deviceType;
 					updatedProperties.Add("DeviceType");
 				}
 				// The comparison is by reference, so an equal but separate DataType object still
 				// enters this block. Each part is then compared on its own and only changed parts
 				// are sent. A null DataType on the item is ignored.
-				if ((object)_dataType != (object)item._dataType && item.loadedProperties.TryGetValue("DataType", out loaded) && item._dataType != null)
+				if (_dataType != item._dataType && item.loadedProperties.TryGetValue("DataType", out loaded) && item._dataType != null)
 				{
-					DataType dataType2 = item._dataType;
-					if (_dataType.Code != dataType2.Code)
+					DataType itemDataType = item._dataType;
+					if (_dataType.Code != itemDataType.Code)
 					{
-						dataTypeCode = dataType2.Code;
+						dataTypeCode = itemDataType.Code;
 						// This changes the shared DataType object in place rather than replacing
 						// the field.
 						_dataType.Code = dataTypeCode.Value;
 						updatedProperties.Add("DataTypeCode");
 					}
-					if (_dataType.Format != dataType2.Format)
+					if (_dataType.Format != itemDataType.Format)
 					{
-						dataFmtStd = dataType2.Format;
+						dataFmtStd = itemDataType.Format;
 						_dataType.Format = dataFmtStd.Value;
 						updatedProperties.Add("DataFmtStd");
 					}
-					if (_dataType.FormatExt != dataType2.FormatExt)
+					if (_dataType.FormatExt != itemDataType.FormatExt)
 					{
-						dataFmtExt = dataType2.FormatExt;
+						dataFmtExt = itemDataType.FormatExt;
 						_dataType.FormatExt = dataFmtExt.Value;
 						updatedProperties.Add("DataFmtExt");
 					}
@@ -206,31 +205,29 @@ namespace Privevex.Noah.Modules
 				// Cleared before the combined call, otherwise the internal Update would return at
 				// once and nothing would reach the server.
 				_editInProgress = false;
-				Update(description1, deviceType1, _moduleId, publicData1, privateData1, referencedUnboundActions1, dataTypeCode, dataFmtStd, dataFmtExt, hidden, actionGroup1);
+				Update(description, deviceType, _moduleId, publicData, privateData, referencedUnboundActions, dataTypeCode, dataFmtStd, dataFmtExt, hidden, actionGroup);
 			}
 			catch (Exception ex)
 			{
 				_logger.Error(ex);
 				if (updatedProperties.Contains("Description"))
-					_description = description;
+					_description = oldDescription;
 				if (updatedProperties.Contains("PublicData"))
-					_publicData = publicData;
+					_publicData = oldPublicData;
 				if (updatedProperties.Contains("PrivateData"))
-					_privateData = privateData;
+					_privateData = oldPrivateData;
 				if (updatedProperties.Contains("ReferencedActions"))
-					_referencedUnboundActions = referencedUnboundActions;
+					_referencedUnboundActions = oldReferencedUnboundActions;
 				if (updatedProperties.Contains("ActionGroup"))
-					_actionGroup = actionGroup;
+					_actionGroup = oldActionGroup;
 				if (updatedProperties.Contains("DeviceType"))
-					_deviceType = deviceType;
-				if (updatedProperties.Contains("DeviceType"))
-					_deviceType = deviceType;
+					_deviceType = oldDeviceType;
 				// The three data type parts are changed on the same object, so a change to any one
 				// of them restores the whole copy taken before the update.
 				if (updatedProperties.Contains("DataTypeCode") || updatedProperties.Contains("DataFmtStd") || updatedProperties.Contains("DataFmtExt"))
-					_dataType = dataType;
+					_dataType = oldDataType;
 				if (updatedProperties.Contains("Hidden"))
-					_bIsHidden = bIsHidden;
+					_bIsHidden = oldHidden;
 				// The original exception is rethrown after the rollback, so callers still see the
 				// failure.
 				throw;
@@ -264,10 +261,10 @@ namespace Privevex.Noah.Modules
 
 			if (archivedUnboundActions != null)
 			{
-				List<UnboundAction> sActions = new List<UnboundAction>();
+				List<UnboundAction> result = new List<UnboundAction>();
 				foreach (Privevex.Noah.ClientIF.IUnBoundAction action in archivedUnboundActions)
-					sActions.Add(new UnboundAction(action, null) { _isArchived = true });
-				return sActions.AsReadOnly();
+					result.Add(new UnboundAction(action, null) { _isArchived = true });
+				return result.AsReadOnly();
 			}
 			return null;
 		}
@@ -309,8 +306,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public UnboundAction Copy()
 		{
-			UnboundAction action = new UnboundAction(this);
-			return action;
+			return new UnboundAction(this);
 		}
 
 		public DateTime ActionGroup
@@ -377,8 +373,7 @@ namespace Privevex.Noah.Modules
 				{
 					if (_unboundAction != null)
 					{
-						DataType dataType1 = new DataType(_unboundAction.DataTypeCode(ModuleContext.GetSettings().InstanceId), _unboundAction.DataFmtStd(ModuleContext.GetSettings().InstanceId), _unboundAction.DataFmtExt(ModuleContext.GetSettings().InstanceId));
-						_dataType = dataType1;
+						_dataType = new DataType(_unboundAction.DataTypeCode(ModuleContext.GetSettings().InstanceId), _unboundAction.DataFmtStd(ModuleContext.GetSettings().InstanceId), _unboundAction.DataFmtExt(ModuleContext.GetSettings().InstanceId));
 						loadedProperties["DataType"] = true;
 					}
 					else if (_dataType == null)
@@ -386,7 +381,7 @@ namespace Privevex.Noah.Modules
 						_dataType = new DataType();
 					}
 				}
-				return (DataType)_dataType.Copy();
+				return _dataType.Copy();
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
@@ -619,8 +614,7 @@ namespace Privevex.Noah.Modules
 			if (Parent == null)
 			{
 				// Copy the array
-				byte[] temp = data != null ? (byte[])data.Clone() : null;
-				_privateData = temp;
+				_privateData = data != null ? (byte[])data.Clone() : null;
 			}
 			else if (data == null)
 			{
@@ -630,11 +624,11 @@ namespace Privevex.Noah.Modules
 			else
 			{
 				// Copy the array
-				byte[] temp = (byte[])data.Clone();
+				byte[] privateData = (byte[])data.Clone();
 				// The same clone is sent and stored, so the local value matches what the server
 				// received.
-				Update(null, null, _moduleId, null, temp, null, null, null, null, null, null);
-				_privateData = temp;
+				Update(null, null, _moduleId, null, privateData, null, null, null, null, null, null);
+				_privateData = privateData;
 			}
 			loadedProperties["PrivateData"] = true;
 		}
@@ -655,32 +649,32 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static int GetManufacActID(object o)
+		static int GetUniqueModuleId(object ids)
 		{
 			// The manufacturer ID goes into the upper 16 bits and the module ID into the lower
 			// ones. For example, 3 << 16 = 196608, plus 5 gives 196613. The checked sum throws
 			// OverflowException instead of wrapping.
-			int manufacturerId = ((Privevex.Noah.ClientIF.IManufacModulIds)o).ManufactureID(ModuleContext.GetSettings().InstanceId) << 16;
-			int manufacturerModuleId = ((Privevex.Noah.ClientIF.IManufacModulIds)o).ManufactureModuleID(ModuleContext.GetSettings().InstanceId);
+			int manufacturerId = ((Privevex.Noah.ClientIF.IManufacModulIds)ids).ManufactureID(ModuleContext.GetSettings().InstanceId) << 16;
+			int manufacturerModuleId = ((Privevex.Noah.ClientIF.IManufacModulIds)ids).ManufactureModuleID(ModuleContext.GetSettings().InstanceId);
 			return checked(manufacturerId + manufacturerModuleId);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal bool UpdateValidModule()
+		internal bool BelongsToCurrentModule()
 		{
 			bool validActions = false;
 			int id = ModuleContext.GetSettings().ModuleId;
 
 			// Editing is allowed when the action belongs to the current module, or to a module
 			// that an alias of this module may replace.
-			if (ModuleId == id || HasMatchingManufacturer())
+			if (ModuleId == id || IsAliasOfCurrentModule())
 				validActions = true;
 			return validActions;
 		}
 
 		//Returns true if the Module Action to be updated is part of Manufactured Module specified by the Manufacturer IDs
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		bool HasMatchingManufacturer()
+		bool IsAliasOfCurrentModule()
 		{
 			int localModuleId = ModuleContext.GetSettings().ModuleId;
 			List<Privevex.Noah.ClientIF.IModuleAlias> aliases = ((Privevex.Noah.ClientIF.ISettings)ModuleContext.GetSettings().NoahClient).GetModuleAliases(ModuleContext.GetSettings().InstanceId);
@@ -689,16 +683,16 @@ namespace Privevex.Noah.Modules
 
 			foreach (Privevex.Noah.ClientIF.IModuleAlias alias in aliases)
 			{
-				int clientAliasId = GetManufacActID(alias.ManModIds(ModuleContext.GetSettings().InstanceId));
+				int clientAliasId = GetUniqueModuleId(alias.ManModIds(ModuleContext.GetSettings().InstanceId));
 				// Aliases with no replaceable list are skipped.
 				if (alias.CanReplaceManModIds(ModuleContext.GetSettings().InstanceId) == null)
 					continue;
 				foreach (Privevex.Noah.ClientIF.IManufacModulIds replaceId in alias.CanReplaceManModIds(ModuleContext.GetSettings().InstanceId))
 				{
-					int sum = GetManufacActID(replaceId);
+					int replaceableModuleId = GetUniqueModuleId(replaceId);
 					// Both must hold: the running module is the alias, and the action's module is
 					// one the alias may replace.
-					if (localModuleId == clientAliasId && ModuleId == sum)
+					if (localModuleId == clientAliasId && ModuleId == replaceableModuleId)
 					{
 						return true;
 					}
@@ -715,19 +709,19 @@ namespace Privevex.Noah.Modules
 			// sibling lists its Id among its referenced actions.
 			if (Parent == null)
 				throw new InvalidOperationException("Can't check if this is the latest or the archived version of the object.");
-			List<int> parentActionIds = new List<int>();
-			foreach (UnboundAction p in Parent)
+			List<int> referencedIds = new List<int>();
+			foreach (UnboundAction sibling in Parent)
 			{
-				if (p.ReferencedActions == null)
+				if (sibling.ReferencedActions == null)
 					continue;
-				int[] references = p.ReferencedActions;
+				int[] references = sibling.ReferencedActions;
 				for (int i = 0; i < references.Length; i++)
 				{
 					int currentId = references[i];
-					parentActionIds.Add(currentId);
+					referencedIds.Add(currentId);
 				}
 			}
-			return parentActionIds.Contains(Id);
+			return referencedIds.Contains(Id);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -763,7 +757,7 @@ namespace Privevex.Noah.Modules
 			if (ModuleId == ModuleContext.GetSettings().ModuleId)
 				return true;
 
-			if (HasMatchingManufacturer())
+			if (IsAliasOfCurrentModule())
 				return true;
 
 			if (_logger.IsInfoEnabled)
@@ -781,8 +775,7 @@ namespace Privevex.Noah.Modules
 			if (Parent == null)
 			{
 				// Copy the array
-				byte[] temp = data != null ? (byte[])data.Clone() : null;
-				_publicData = temp;
+				_publicData = data != null ? (byte[])data.Clone() : null;
 			}
 			else if (data == null)
 			{
@@ -794,9 +787,9 @@ namespace Privevex.Noah.Modules
 			else
 			{
 				// Copy the array
-				byte[] temp = (byte[])data.Clone();
-				Update(null, null, _moduleId, temp, null, null, null, null, null, null, null);
-				_publicData = temp;
+				byte[] publicData = (byte[])data.Clone();
+				Update(null, null, _moduleId, publicData, null, null, null, null, null, null, null);
+				_publicData = publicData;
 			}
 			loadedProperties["PublicData"] = true;
 		}
@@ -834,16 +827,15 @@ namespace Privevex.Noah.Modules
 					else
 					{
 						// Copy the array
-						int[] temp = (int[])value.Clone();
-						Update(null, null, _moduleId, null, null, temp, null, null, null, null, null);
-						_referencedUnboundActions = temp;
+						int[] referencedActions = (int[])value.Clone();
+						Update(null, null, _moduleId, null, null, referencedActions, null, null, null, null, null);
+						_referencedUnboundActions = referencedActions;
 					}
 				}
 				else
 				{
 					// Copy the array
-					int[] temp = value != null ? (int[])value.Clone() : null;
-					_referencedUnboundActions = temp;
+					_referencedUnboundActions = value != null ? (int[])value.Clone() : null;
 				}
 				loadedProperties["ReferencedActions"] = true;
 			}

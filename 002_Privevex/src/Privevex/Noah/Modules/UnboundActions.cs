@@ -76,7 +76,7 @@ namespace Privevex.Noah.Modules {
 
 				// Creation needs a client and a current user for this instance; either missing
 				// raises InvalidOperationException before any remote call.
-				Privevex.Noah.ClientIF.INoahClient client = (INoahClient)ModuleProcessHolder.GetInstance().NoahClient;
+				Privevex.Noah.ClientIF.INoahClient client = ModuleProcessHolder.GetInstance().NoahClient;
 				if(client == null) {
 					_log.Error(Defines.S_BSkCECAHBSAXKIUEXkORe);
 					throw new InvalidOperationException(Defines.S_BSkCECAHBSAXKIUEXkOSA);
@@ -89,7 +89,7 @@ namespace Privevex.Noah.Modules {
 				// call noah client to add new unbound action
 				int addedUnboundActionId;
 				// ModuleId comes from the running module, not from the item, so the new action is
-				// always owned by the caller; that owner is what CanBeRemoved is later checked
+				// always owned by the caller; that owner is what BelongsToCurrentModule is later checked
 				// against.
 				client.AddUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, item.Description, item.DeviceType, item.DataType.Format, item.DataType.FormatExt, ModuleProcessHolder.GetInstance().ModuleId, item.DataType.Code, item.GetPublicData(),
 				                        item.GetPrivateData(), item.ReferencedActions, item.Hidden, item.ActionGroup, out addedUnboundActionId);
@@ -100,12 +100,12 @@ namespace Privevex.Noah.Modules {
 				// id, so the local object wraps the client's stored action rather than the
 				// caller's item. If no match is found, FindLast yields null and the next line
 				// throws, which the catch below logs and rethrows.
-				IUnBoundAction noahObject = client.GetUnBoundActions(ModuleProcessHolder.GetInstance().InstanceId).FindLast(noahObject_ => addedUnboundActionId == noahObject_.ID(ModuleProcessHolder.GetInstance().InstanceId));
-				int id = noahObject.ID(ModuleProcessHolder.GetInstance().InstanceId);
+				IUnBoundAction addedIUnboundAction = client.GetUnBoundActions(ModuleProcessHolder.GetInstance().InstanceId).FindLast(noahObject => addedUnboundActionId == noahObject.ID(ModuleProcessHolder.GetInstance().InstanceId));
+				int id = addedIUnboundAction.ID(ModuleProcessHolder.GetInstance().InstanceId);
 				// The wrapper is appended only when the found id equals the one the client
 				// reported; any mismatch is logged with both ids and raised as an error.
 				if(addedUnboundActionId == id) {
-					UnboundAction unboundAction = new UnboundAction(noahObject, this);
+					UnboundAction unboundAction = new UnboundAction(addedIUnboundAction, this);
 					base.Add(unboundAction);
 				}
 				else {
@@ -168,18 +168,18 @@ namespace Privevex.Noah.Modules {
 		/// at most one entry. An action that lists its own id is skipped and never counts as its
 		/// own dependent. Actions with a null or empty ReferencedActions array are ignored.
 		/// </summary>
-		private List<UnboundAction> GetDependents(UnboundAction unboundAction, bool count) {
+		private List<UnboundAction> GetDependents(UnboundAction unboundAction, bool returnAtFirst) {
 			List<UnboundAction> result = new List<UnboundAction>();
-			int count_ = Count;
+			int itemCount = Count;
 			// Iterates over items, the unfiltered backing list, so dependents hidden by a filter
 			// still block removal.
-			for(int i = 0; i < count_; i++) {
-				UnboundAction unboundAction_ = items[i];
-				if(unboundAction_.ReferencedActions != null && unboundAction_.ReferencedActions.Length > 0 && unboundAction.Id != unboundAction_.Id) {
-					foreach(int id in unboundAction_.ReferencedActions) {
+			for(int i = 0; i < itemCount; i++) {
+				UnboundAction otherAction = items[i];
+				if(otherAction.ReferencedActions != null && otherAction.ReferencedActions.Length > 0 && unboundAction.Id != otherAction.Id) {
+					foreach(int id in otherAction.ReferencedActions) {
 						if(unboundAction.Id == id) {
-							result.Add(unboundAction_);
-							if(count) {
+							result.Add(otherAction);
+							if(returnAtFirst) {
 								return result;
 							}
 						}
@@ -204,7 +204,7 @@ namespace Privevex.Noah.Modules {
 					int ownerModuleId = base[ index ].ModuleId;
 
 					// remove unboundaction
-					if(base[ index ].UpdateValidModule()) {
+					if(base[ index ].BelongsToCurrentModule()) {
 						// Passing true stops at the first referring action, so only zero versus
 						// non-zero is meaningful here. The remote removal below is never attempted
 						// while another action in this collection still lists this id.
@@ -256,7 +256,7 @@ namespace Privevex.Noah.Modules {
 					unboundAction = Get(actionId, false);
 					int moduleId = ModuleProcessHolder.GetInstance().ModuleId;
 					int ownerModuleId = unboundAction.ModuleId;
-					if(unboundAction.UpdateValidModule() == false) {
+					if(unboundAction.BelongsToCurrentModule() == false) {
 						throw new InvalidOperationException(string.Format(Defines.S_BSkCECAHBSAXKIXDADW, moduleId, ownerModuleId));
 					}
 

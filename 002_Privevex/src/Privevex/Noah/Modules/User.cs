@@ -3,7 +3,6 @@ using Privevex.Noah.ClientIF;
 using log4net;
 using NoahDataInterfaces;
 using NOAHErrorLib;
-using System;
 
 namespace Privevex.Noah.Modules
 {
@@ -18,23 +17,22 @@ namespace Privevex.Noah.Modules
     internal readonly IUser _user;
 
     /// <summary>
-    /// Despite the name, a key here means the field has been loaded or set, so its getter no longer
-    /// queries _user.
+    /// A key here means the field has been loaded or set, so its getter no longer queries _user.
     /// </summary>
-    private readonly Dictionary<string, bool> _modifiedFields;
+    private readonly Dictionary<string, bool> _loadedProperties;
 
     internal User()
     {
-      _modifiedFields = new Dictionary<string, bool>();
+      _loadedProperties = new Dictionary<string, bool>();
     }
 
     internal User(IUser user)
     {
-      _modifiedFields = new Dictionary<string, bool>();
+      _loadedProperties = new Dictionary<string, bool>();
       _user = user;
     }
 
-    private static ModuleNoahClientProcess CurrentSession
+    private static ModuleNoahClientProcess ClientCore
     {
       get { return ModuleProcessHolder.GetInstance(); }
     }
@@ -46,17 +44,17 @@ namespace Privevex.Noah.Modules
     {
       get
       {
-        if (!_modifiedFields.ContainsKey("Initials"))
+        if (!_loadedProperties.ContainsKey("Initials"))
         {
-          _initials = (System.String) _user.UserInitials(CurrentSession.InstanceId);
-          _modifiedFields["Initials"] = true;
+          _initials = (System.String) _user.UserInitials(ClientCore.InstanceId);
+          _loadedProperties["Initials"] = true;
         }
         return _initials;
       }
       internal set
       {
         _initials = value;
-        _modifiedFields["Initials"] = true;  
+        _loadedProperties["Initials"] = true;  
       }
     }
     /// <summary> 
@@ -66,17 +64,17 @@ namespace Privevex.Noah.Modules
     {
       get
       {
-        if (!_modifiedFields.ContainsKey("Name"))
+        if (!_loadedProperties.ContainsKey("Name"))
         {
-          _name = (System.String) _user.UserName(CurrentSession.InstanceId);
-          _modifiedFields["Name"] = true;
+          _name = (System.String) _user.UserName(ClientCore.InstanceId);
+          _loadedProperties["Name"] = true;
         }
         return _name;
       }
       internal set
       {
         _name = value;
-        _modifiedFields["Name"] = true;
+        _loadedProperties["Name"] = true;
       }
     }
     /// <summary>  
@@ -84,20 +82,20 @@ namespace Privevex.Noah.Modules
     /// </summary>
     public byte[] GetSetupData()
     {
-      if (!_modifiedFields.ContainsKey("SetupBlob"))
+      if (!_loadedProperties.ContainsKey("SetupBlob"))
       {
         try
         {
-          _setupBlob = (byte[]) _user.GetUserSetup(CurrentSession.InstanceId, CurrentSession.ModuleId);
-          _modifiedFields["SetupBlob"] = true;
+          _setupBlob = (byte[]) _user.GetUserSetup(ClientCore.InstanceId, ClientCore.ModuleId);
+          _loadedProperties["SetupBlob"] = true;
         }
-        catch (NoahDatabaseException ndex)
+        catch (NoahDatabaseException exc)
         {
           // A missing setup record is cached as null, so later calls skip the database; any other
           // database error is rethrown and nothing is cached.
-          if ((int) ndex.Error == (int) NOAHErrorType.USER_NO_SETUP)
+          if ((int) exc.Error == (int) NOAHErrorType.USER_NO_SETUP)
           {
-            _modifiedFields["SetupBlob"] = true;
+            _loadedProperties["SetupBlob"] = true;
             _setupBlob = null;
           }
           else
@@ -129,7 +127,7 @@ namespace Privevex.Noah.Modules
       if (data != null)
       {
         int setupLength = data.Length;
-        if (setupLength > CurrentSession.NoahProperties.MaxSetupBlobSize)
+        if (setupLength > ClientCore.NoahProperties.MaxSetupBlobSize)
         {
           Logger.Error(Resources.User_SETUP_EXCEEDED);
           throw new System.ArgumentException(Resources.User_SETUP_EXCEEDED);
@@ -149,12 +147,12 @@ namespace Privevex.Noah.Modules
 
       if (!localOnly)
       {
-        _user.PutUserSetup(CurrentSession.InstanceId, CurrentSession.ModuleId, setup);
+        _user.PutUserSetup(ClientCore.InstanceId, ClientCore.ModuleId, setup);
       }
       // The cache is updated only after PutUserSetup returns, so a failed write keeps the previous
       // value.
       _setupBlob = setup;
-      _modifiedFields["SetupBlob"] = true;
+      _loadedProperties["SetupBlob"] = true;
     }
   }
 }
