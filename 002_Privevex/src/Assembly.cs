@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 // 어셈블리의 일반 정보는 다음 특성 세트를 통해 제어됩니다.

@@ -1,40 +1,40 @@
 namespace ModuleAPI
 {
-    // The kinds of the 16-bit fields of DeviceSettings and ChannelSettings. Their named values
-    // are not known; a field holds the number read from the stream.
-    internal enum JBKICKKJPBAJPPCBOEEGHHGKOFGMBLHECLMM : short
+    // The kinds of the 16-bit fields of DeviceSettings and ChannelSettings. They name no values;
+    // a field holds the number read from the stream.
+    internal enum SettingsType : short
     {
     }
 
-    internal enum IDDHJCDMKDBOMCELLDEPIIDMHBEEEMNKOFFO : short
+    internal enum SettingsState : short
     {
     }
 
-    internal enum CKGDMMPEDHIOICJDPIMMLENCMHKJKFHOJBAC : short
+    internal enum SettingsMode : short
     {
     }
 
-    internal enum MBFLNFFMOGHFAGDDEPGEPJMBAHNFLMHAFMPA : short
+    internal enum SettingsSource : short
     {
     }
 
-    internal enum LPELCOHNAJFDKEJJOGFOHAHJAPKNODCFCGNJ : short
+    internal enum SettingsOption : short
     {
     }
 
-    internal enum KCEGHNACLHMMCGEBFHJBMEPGNOHKLBCIIBKA : short
+    internal enum SettingsFilter : short
     {
     }
 
-    internal enum LHLAFDCMGEHAAKILFMPCBOHLINAHIOJAPPDM : short
+    internal enum SettingsSwitch : short
     {
     }
 
-    internal enum MAFCAFHIPHBBDHEOHNCBJFOGPAAJHNPJFCDF : short
+    internal enum SettingKind : short
     {
     }
 
-    internal enum IKMGFEGLMKONIEHAJNFFANDDJICAOPBEKGHK : short
+    internal enum ChannelKind : short
     {
     }
 }

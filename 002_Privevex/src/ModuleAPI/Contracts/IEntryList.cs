@@ -5,13 +5,13 @@ namespace ModuleAPI.Contracts
     #region INTERFACES
 
     /// <summary>  Encapsulated Enumeration </summary>
-    internal interface IEntryList : IEnumerable<EFDJJEFELMLANECHALIJMMPAEFGJCNFBLCAG>
+    internal interface IEntryList : IEnumerable<IEntry>
     {
         /// <summary>
         /// Count and the indexer give positional access alongside enumeration.
         /// </summary>
         int Count { get; }
-        EFDJJEFELMLANECHALIJMMPAEFGJCNFBLCAG this[int index] { get; }
+        IEntry this[int index] { get; }
     }
 
     #endregion

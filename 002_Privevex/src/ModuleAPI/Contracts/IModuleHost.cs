@@ -22,14 +22,14 @@ namespace ModuleAPI.Contracts
 
         void Refresh();
 
-        void AddAction(Modules.Module m, Modules.Action action);
+        void AddAction(Modules.Module module, Modules.Action action);
 
         /// <summary>
         /// Only unbound actions between the two dates are returned.
         /// </summary>
         Modules.UnboundActions GetUnboundActions(System.DateTime fromDate, System.DateTime toDate);
 
-        void AddUnboundAction(Modules.Module m, Modules.UnboundAction action);
+        void AddUnboundAction(Modules.Module module, Modules.UnboundAction action);
 
         /// <summary>
         /// The application identifier is returned as an untyped object.
@@ -38,9 +38,9 @@ namespace ModuleAPI.Contracts
 
         void GetApplicationInfo(int Id, out Modules.Module module, out object applicationName, out object cachedirectoryName);
 
-        void UpdateAction(Modules.Module m, Modules.Action action);
+        void UpdateAction(Modules.Module module, Modules.Action action);
 
-        void UpdateUnboundAction(Modules.Module m, Modules.UnboundAction action);
+        void UpdateUnboundAction(Modules.Module module, Modules.UnboundAction action);
 
         void Close();
 

@@ -8,7 +8,7 @@ namespace ModuleAPI.Contracts
         /// Transactions are addressed by an integer port number for lookup and removal, and by id
         /// for cancellation.
         /// </summary>
-        KNBNMLJCEICJAENOFJHFDKAIDACKPFABJLAP CreateSession();
+        ITransactionSession CreateSession();
 
         void Connect(object connectionInformation, int Id);
 

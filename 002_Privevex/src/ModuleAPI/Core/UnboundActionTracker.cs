@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Privevex.Noah.ClientIF;
 using Privevex.Noah.Modules;
@@ -96,14 +95,14 @@ namespace ModuleAPI.Core
             {
                 case NCEventType.NCSubmitOrderRequest:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(714), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(714), args.EventType, args.ActionId, args.SessionId);
                     // The new entry is fetched from the NOAH client by this instance's id and the
                     // event's action id, then added with the collection as its owner.
                     actions.AddLocal(new UnboundAction((IUnBoundAction)ModuleProcessHolder.GetInstance().NoahClient.GetUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), actions));
                     break;
                 case NCEventType.OrderStatus:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2004), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(2004), args.EventType, args.ActionId, args.SessionId);
                     try
                     {
                         // A status update for an id not in the list is caught and logged instead
@@ -112,12 +111,12 @@ namespace ModuleAPI.Core
                     }
                     catch (Exception ex)
                     {
-                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2110), args.ActionId, ex.Message);
+                        log.ErrorFormat(ModuleAPI.Runtime.HiddenStringTable.Get(2110), args.ActionId, ex.Message);
                     }
                     break;
                 case NCEventType.OnlineOrderStatus:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1492), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1492), args.EventType, args.ActionId, args.SessionId);
                     try
                     {
                         // Parent is cleared before removal, so the entry no longer points at the
@@ -126,11 +125,11 @@ namespace ModuleAPI.Core
                         // Get is called a second time here; a false result from removal is logged
                         // but does not stop the reference cleanup below.
                         if (!actions.Remove(actions.Get(args.ActionId, false)))
-                            log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1598), args.ActionId);
+                            log.ErrorFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1598), args.ActionId);
                     }
                     catch (Exception ex)
                     {
-                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1730), args.ActionId, ex.Message);
+                        log.ErrorFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1730), args.ActionId, ex.Message);
                     }
                     // References to the id are stripped even when the removal above failed or
                     // threw, so no remaining action keeps pointing at a deleted one.
@@ -138,35 +137,35 @@ namespace ModuleAPI.Core
                     break;
                 case NCEventType.NCRequestOrderReceiptRequest:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1898), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1898), args.EventType, args.ActionId, args.SessionId);
                     actions.AddLocal(new UnboundAction((IUnBoundAction)ModuleProcessHolder.GetInstance().NoahClient.GetUnBoundAction(ModuleProcessHolder.GetInstance().InstanceId, args.ActionId), actions));
                     break;
                 case NCEventType.NCRequestOrderStatusRequest:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(820), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(820), args.EventType, args.ActionId, args.SessionId);
                     try
                     {
                         actions.Get(args.ActionId, false).Parent = null;
                         if (!actions.Remove(actions.Get(args.ActionId, false)))
-                            log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(926), args.ActionId);
+                            log.ErrorFormat(ModuleAPI.Runtime.HiddenStringTable.Get(926), args.ActionId);
                     }
                     catch (Exception ex)
                     {
-                        log.ErrorFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1040), args.ActionId, ex.Message);
+                        log.ErrorFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1040), args.ActionId, ex.Message);
                     }
                     RemoveReferences(args.ActionId);
                     break;
                 case NCEventType.NCOrderStatus:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1348), args.EventType, args.ActionId, args.SessionId);
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1348), args.EventType, args.ActionId, args.SessionId);
                     // Unlike the other status cases, this call is not wrapped in try/catch, so a
                     // failure here propagates to the caller.
-                    actions.Get(args.ActionId, false).ResetLoadedProperty(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1454));
+                    actions.Get(args.ActionId, false).ResetLoadedProperty(ModuleAPI.Runtime.HiddenStringTable.Get(1454));
                     break;
                 case NCEventType.OnlineRequestOrderStatusRequest:
                     if (log.IsInfoEnabled)
-                        log.InfoFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1204), args.EventType, args.ActionId, args.SessionId);
-                    actions.Get(args.ActionId, false).ResetLoadedProperty(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(1310));
+                        log.InfoFormat(ModuleAPI.Runtime.HiddenStringTable.Get(1204), args.EventType, args.ActionId, args.SessionId);
+                    actions.Get(args.ActionId, false).ResetLoadedProperty(ModuleAPI.Runtime.HiddenStringTable.Get(1310));
                     break;
                 default:
                     // Unlisted event types report false so the chain can pass them on.

@@ -7,15 +7,15 @@ namespace ModuleAPI.Runtime
     internal class DelegateFieldInitializer
     {
         // Methods
-        internal static void InitializeDelegateFields(int typemdt)
+        internal static void InitializeDelegateFields(int typeRow)
         {
             Type type;
             FieldInfo field;
             MethodInfo method;
             FieldInfo[] fields;
             int index;
-            // 0x2000000 is the TypeDef table prefix, so typemdt is a row number in that table.
-            type = ManifestModule.ResolveType(0x2000000 + typemdt);
+            // 0x2000000 is the TypeDef table prefix, so typeRow is a row number in that table.
+            type = ManifestModule.ResolveType(0x2000000 + typeRow);
             fields = type.GetFields();
             for (index = 0; index < fields.Length; index++)
             {

@@ -20,7 +20,7 @@ namespace ModuleAPI.Runtime
         {
             // Every instance is handed to this setup call as soon as it is constructed, before any
             // caller can use it.
-            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
+            RegisterInstance(this);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         static ModuleBootstrap()

@@ -30,8 +30,7 @@ namespace ModuleAPI.Threading
                     // If the value is not an int, the parse throws before the assignment, so the
                     // 15000 default stays. The error is logged rather than breaking type
                     // initialisation.
-                    var timeout = System.Convert.ToInt32(setting);
-                    LockTimeout = timeout;
+                    LockTimeout = System.Convert.ToInt32(setting);
                 }
             }
             catch (Exception ex)

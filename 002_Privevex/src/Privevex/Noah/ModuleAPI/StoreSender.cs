@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using log4net;
 using Privevex.Noah.ClientIF;
 using System.Threading;

@@ -21,7 +21,7 @@ namespace Privevex.Noah.Modules
         internal static void InitializeRuntime()
         {
             // Every new collection reaches this call through its constructor.
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,8 +1,8 @@
 namespace Privevex.Noah.Modules
 {
 	/// <summary>
-	/// The module's hidden strings under the names the files use. They stay hidden: each one is
-	/// read from the one hidden string table, which answers an empty string.
+	/// The module's hidden strings: each one is read from the hidden string table, which answers an
+	/// empty string.
 	/// </summary>
 	internal sealed class EncodedStrings
 	{
@@ -10,7 +10,7 @@ namespace Privevex.Noah.Modules
 
 		internal string Get(int id)
 		{
-			return OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(id);
+			return global::ModuleAPI.Runtime.HiddenStringTable.Get(id);
 		}
 	}
 
@@ -18,13 +18,12 @@ namespace Privevex.Noah.Modules
 	{
 		internal static string Get(int id)
 		{
-			return OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(id);
+			return global::ModuleAPI.Runtime.HiddenStringTable.Get(id);
 		}
 	}
 
 	/// <summary>
-	/// Hidden strings named by constant; the names carry no id, so each is the table's empty
-	/// answer.
+	/// Hidden strings named by constant; each is an empty string.
 	/// </summary>
 	internal static class Defines
 	{

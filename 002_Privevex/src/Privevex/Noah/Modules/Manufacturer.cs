@@ -1,6 +1,5 @@
 using log4net;
 
-using Privevex.Noah.Common;
 using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules

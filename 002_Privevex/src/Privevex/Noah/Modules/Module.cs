@@ -126,7 +126,7 @@ namespace Privevex.Noah.Modules
         /// </summary>
         internal static string GetString(int id)
         {
-            return OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(id);
+            return global::ModuleAPI.Runtime.HiddenStringTable.Get(id);
         }
 
         /// <summary>

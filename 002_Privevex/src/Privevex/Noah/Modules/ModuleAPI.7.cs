@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Timers;
 using PRIVEVEX.Noah.CommonUtil;
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
+using ModuleAPI.Settings;
 using log4net;
 using log4net.Config;
 using log4net.Repository;
@@ -31,7 +31,7 @@ namespace Privevex.Noah.Modules
 			// ObjectDisposedException instead of touching released state.
 			if (BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC)
 			{
-				throw new ObjectDisposedException(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(36448));
+				throw new ObjectDisposedException(global::ModuleAPI.Runtime.HiddenStringTable.Get(36448));
 			}
 		}
 
@@ -45,7 +45,7 @@ namespace Privevex.Noah.Modules
 			// Members guarded by this method need both conditions: not disposed, and initialized.
 			if (!GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC)
 			{
-				throw new InvalidOperationException(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(36506));
+				throw new InvalidOperationException(global::ModuleAPI.Runtime.HiddenStringTable.Get(36506));
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void InvokeInitializer()
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			global::ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

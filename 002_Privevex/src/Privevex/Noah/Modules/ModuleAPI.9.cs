@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
+using ModuleAPI.Settings;
 using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules

@@ -1,5 +1,4 @@
 using Privevex.Noah.ClientIF;
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
 
 namespace Privevex.Noah.Modules
 {
@@ -17,7 +16,7 @@ namespace Privevex.Noah.Modules
             CheckRuntime();
             // Passes the new collection, cast to object, to a helper; the constructor is internal,
             // so only this assembly creates collections.
-            AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL((object)this);
+            RegisterInstance(this);
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -25,7 +24,7 @@ namespace Privevex.Noah.Modules
         {
             // Shared runtime check; ModuleCategory, ActionCategory and InstanceFactory's Holder
             // call the same routine from their constructors.
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
 
         /// <summary>
@@ -45,7 +44,7 @@ namespace Privevex.Noah.Modules
 	}
 }
 
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+namespace ModuleAPI.Settings
 {
     /// <summary>
     /// The constraint T : new() limits this factory to types with a public parameterless
@@ -72,7 +71,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
             public Holder()
             {
                 // Runs the shared runtime check whenever a Holder object is constructed.
-                LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+                global::ModuleAPI.Runtime.RuntimeHook.Initialize();
             }
 
             /// <summary>

@@ -1,4 +1,3 @@
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
 
 namespace Privevex.Noah.Modules
 {
@@ -85,7 +84,7 @@ namespace Privevex.Noah.Modules
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void CheckRuntime()
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -1,5 +1,5 @@
 using System;
-using LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB;
+using ModuleAPI.Settings;
 
 using Privevex.Noah.ClientIF;
 
@@ -54,7 +54,7 @@ namespace Privevex.Noah.Modules
         /// </summary>
         private static void RegisterInstance(object instance)
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
     }
 

@@ -33,13 +33,13 @@ namespace Privevex.Noah.Modules
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal NoahObjectCollectionWithChain()
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected NoahObjectCollectionWithChain(P parent)
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
             Parent = parent;
         }
 
@@ -60,14 +60,14 @@ namespace Privevex.Noah.Modules
             {
                 if (NoahObjectCollectionWithChain<T, P>.log.IsDebugEnabled)
                 {
-                    NoahObjectCollectionWithChain<T, P>.log.Debug(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2506));
+                    NoahObjectCollectionWithChain<T, P>.log.Debug(global::ModuleAPI.Runtime.HiddenStringTable.Get(2506));
                 }
                 return true;
             }
             if (NoahObjectCollectionWithChain<T, P>.log.IsDebugEnabled)
             {
                 // The last item is logged because the walk below starts from it.
-                NoahObjectCollectionWithChain<T, P>.log.DebugFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2578), items[count - 1].GetType());
+                NoahObjectCollectionWithChain<T, P>.log.DebugFormat(global::ModuleAPI.Runtime.HiddenStringTable.Get(2578), items[count - 1].GetType());
             }
             int index = count;
             // Items are tried from last to first, and the first one whose HandleRequest returns
@@ -77,7 +77,7 @@ namespace Privevex.Noah.Modules
                 result = items[index].HandleRequest(args);
                 if (NoahObjectCollectionWithChain<T, P>.log.IsDebugEnabled)
                 {
-                    NoahObjectCollectionWithChain<T, P>.log.DebugFormat(OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2620), result);
+                    NoahObjectCollectionWithChain<T, P>.log.DebugFormat(global::ModuleAPI.Runtime.HiddenStringTable.Get(2620), result);
                 }
                 if (result)
                 {
@@ -90,7 +90,7 @@ namespace Privevex.Noah.Modules
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static NoahObjectCollectionWithChain()
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            global::ModuleAPI.Runtime.RuntimeHook.Initialize();
             NoahObjectCollectionWithChain<T, P>.log = global::log4net.LogManager.GetLogger(global::System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         }
 

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using ModuleAPI;
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+namespace ModuleAPI.Settings
 {
 	/// <summary>
 	/// Reads one header followed by exactly one item from the stream, so each entry consumes the
@@ -10,7 +9,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 	internal struct RecordEntry
 	{
 		public DeviceSettings Header;
-		public JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[] Items;
+		public EntryItemPart[] Items;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal RecordEntry(BinaryReader reader)
@@ -20,17 +19,17 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			Header = new DeviceSettings(reader);
 
 			// The item count is fixed at one and never read from the data.
-			Items = new JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ[1];
+			Items = new EntryItemPart[1];
 			for (int i = 0; i < 1; i++)
 			{
-				Items[i] = new JPHKEEKLMNGDKGBHMAOFKIBNCKIMJGMAMKFJ(reader);
+				Items[i] = new EntryItemPart(reader);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void CallRuntimeHook()
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool ReturnTrue()

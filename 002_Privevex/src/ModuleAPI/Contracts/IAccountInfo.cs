@@ -8,7 +8,7 @@ namespace ModuleAPI.Contracts
         /// <summary>
         /// The getters reflect whatever the last Fill call loaded.
         /// </summary>
-        void Fill(object hTTPREQUEST);
+        void Fill(object httpRequest);
 
         string FirstName { get; }
         string LastName { get; }

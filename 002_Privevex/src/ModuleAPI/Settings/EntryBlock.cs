@@ -1,20 +1,22 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using ModuleAPI;
 
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
+namespace ModuleAPI.Settings {
 	/// <summary>
-	/// Same 24-entry layout; the header is read first, so the entries start right after it.
+	/// Fixed-layout record: one header then exactly 24 entries, read in that order from the same
+	/// reader.
 	/// </summary>
-	internal struct SecondaryEntryBlock {
+	internal struct EntryBlock {
 		public DeviceSettings Header;
 		public ChannelSettings[] Entries;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal SecondaryEntryBlock(BinaryReader reader) {
+		internal EntryBlock(BinaryReader reader) {
+			// Runs before any bytes are read, so the shared component is ready for every record.
 			EnsureInitialized();
 			Header = new DeviceSettings(reader);
-			// Array is always full length; no entry slot is left null after a complete read.
+			// Count is fixed by the layout, not read from the stream; a short stream throws
+			// partway.
 			Entries = new ChannelSettings[24];
 			for (int index = 0; index < 24; index++) {
 				Entries[index] = new ChannelSettings(reader);
@@ -23,7 +25,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void EnsureInitialized() {
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

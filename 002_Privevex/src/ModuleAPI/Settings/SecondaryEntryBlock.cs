@@ -1,29 +1,28 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using ModuleAPI;
 
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB {
+namespace ModuleAPI.Settings {
 	/// <summary>
-	/// Same layout as the 24-entry record but with 192 entries after the header.
+	/// Same 24-entry layout; the header is read first, so the entries start right after it.
 	/// </summary>
-	internal struct LargeEntryBlock {
+	internal struct SecondaryEntryBlock {
 		public DeviceSettings Header;
 		public ChannelSettings[] Entries;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal LargeEntryBlock(BinaryReader reader) {
+		internal SecondaryEntryBlock(BinaryReader reader) {
 			EnsureInitialized();
 			Header = new DeviceSettings(reader);
-			// 192 entries are read back to back; the reader ends just past the last one.
-			Entries = new ChannelSettings[192];
-			for (int index = 0; index < 192; index++) {
+			// Array is always full length; no entry slot is left null after a complete read.
+			Entries = new ChannelSettings[24];
+			for (int index = 0; index < 24; index++) {
 				Entries[index] = new ChannelSettings(reader);
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void EnsureInitialized() {
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,7 +2,7 @@ using System;
 
 using System.IO;
 using System.Runtime.CompilerServices;
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+namespace ModuleAPI.Settings
 {
 	internal partial class RecordReader
 	{
@@ -55,7 +55,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		public RecordReader()
 		{
 			CallRuntimeHook();
-			ay(this);
+			RegisterInstance(this);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void DisposeObject(object target)
@@ -81,7 +81,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void CallRuntimeHook()
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Privevex.Noah.Modules
 		/// </summary>
 		internal static void InitializeRuntime(object instance)
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			global::ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 	}
 }

@@ -10,9 +10,9 @@ namespace ModuleAPI
     /// </summary>
     internal struct DeviceSettings
     {
-        public JBKICKKJPBAJPPCBOEEGHHGKOFGMBLHECLMM TypeA;
+        public SettingsType TypeA;
 
-        public JBKICKKJPBAJPPCBOEEGHHGKOFGMBLHECLMM TypeB;
+        public SettingsType TypeB;
 
         public short Value1;
 
@@ -22,16 +22,16 @@ namespace ModuleAPI
 
         public short Value4;
 
-        public IDDHJCDMKDBOMCELLDEPIIDMHBEEEMNKOFFO StateA;
+        public SettingsState StateA;
 
-        public IDDHJCDMKDBOMCELLDEPIIDMHBEEEMNKOFFO StateB;
+        public SettingsState StateB;
 
-        public CKGDMMPEDHIOICJDPIMMLENCMHKJKFHOJBAC ModeA;
+        public SettingsMode ModeA;
 
-        public CKGDMMPEDHIOICJDPIMMLENCMHKJKFHOJBAC ModeB;
+        public SettingsMode ModeB;
 
-        public MBFLNFFMOGHFAGDDEPGEPJMBAHNFLMHAFMPA SourceA;
-        public MBFLNFFMOGHFAGDDEPGEPJMBAHNFLMHAFMPA SourceB;
+        public SettingsSource SourceA;
+        public SettingsSource SourceB;
 
         public short Value5;
 
@@ -60,21 +60,21 @@ namespace ModuleAPI
 
         public short Value18;
 
-        public LPELCOHNAJFDKEJJOGFOHAHJAPKNODCFCGNJ OptionA;
+        public SettingsOption OptionA;
 
-        public LPELCOHNAJFDKEJJOGFOHAHJAPKNODCFCGNJ OptionB;
+        public SettingsOption OptionB;
 
-        public KCEGHNACLHMMCGEBFHJBMEPGNOHKLBCIIBKA FilterA;
+        public SettingsFilter FilterA;
 
-        public KCEGHNACLHMMCGEBFHJBMEPGNOHKLBCIIBKA FilterB;
+        public SettingsFilter FilterB;
 
-        public LHLAFDCMGEHAAKILFMPCBOHLINAHIOJAPPDM SwitchA;
+        public SettingsSwitch SwitchA;
 
-        public LHLAFDCMGEHAAKILFMPCBOHLINAHIOJAPPDM SwitchB;
+        public SettingsSwitch SwitchB;
 
-        public MAFCAFHIPHBBDHEOHNCBJFOGPAAJHNPJFCDF SettingA;
+        public SettingKind SettingA;
 
-        public MAFCAFHIPHBBDHEOHNCBJFOGPAAJHNPJFCDF SettingB;
+        public SettingKind SettingB;
         /// <summary>
         /// Reads 34 consecutive 16-bit fields in declaration order, 68 bytes in all. The read order
         /// is the stream layout, so reordering these assignments shifts every later field.
@@ -83,18 +83,18 @@ namespace ModuleAPI
         {
             // BinaryReader reads little-endian. An enum cast accepts any short, even one with no
             // named member, so no value is checked here.
-            TypeA = (JBKICKKJPBAJPPCBOEEGHHGKOFGMBLHECLMM)reader.ReadInt16();
-            TypeB = (JBKICKKJPBAJPPCBOEEGHHGKOFGMBLHECLMM)reader.ReadInt16();
+            TypeA = (SettingsType)reader.ReadInt16();
+            TypeB = (SettingsType)reader.ReadInt16();
             Value1 = reader.ReadInt16();
             Value2 = reader.ReadInt16();
             Value3 = reader.ReadInt16();
             Value4 = reader.ReadInt16();
-            StateA = (IDDHJCDMKDBOMCELLDEPIIDMHBEEEMNKOFFO)reader.ReadInt16();
-            StateB = (IDDHJCDMKDBOMCELLDEPIIDMHBEEEMNKOFFO)reader.ReadInt16();
-            ModeA = (CKGDMMPEDHIOICJDPIMMLENCMHKJKFHOJBAC)reader.ReadInt16();
-            ModeB = (CKGDMMPEDHIOICJDPIMMLENCMHKJKFHOJBAC)reader.ReadInt16();
-            SourceA = (MBFLNFFMOGHFAGDDEPGEPJMBAHNFLMHAFMPA)reader.ReadInt16();
-            SourceB = (MBFLNFFMOGHFAGDDEPGEPJMBAHNFLMHAFMPA)reader.ReadInt16();
+            StateA = (SettingsState)reader.ReadInt16();
+            StateB = (SettingsState)reader.ReadInt16();
+            ModeA = (SettingsMode)reader.ReadInt16();
+            ModeB = (SettingsMode)reader.ReadInt16();
+            SourceA = (SettingsSource)reader.ReadInt16();
+            SourceB = (SettingsSource)reader.ReadInt16();
             Value5 = reader.ReadInt16();
             Value6 = reader.ReadInt16();
             Value7 = reader.ReadInt16();
@@ -109,14 +109,14 @@ namespace ModuleAPI
             Value16 = reader.ReadInt16();
             Value17 = reader.ReadInt16();
             Value18 = reader.ReadInt16();
-            OptionA = (LPELCOHNAJFDKEJJOGFOHAHJAPKNODCFCGNJ)reader.ReadInt16();
-            OptionB = (LPELCOHNAJFDKEJJOGFOHAHJAPKNODCFCGNJ)reader.ReadInt16();
-            FilterA = (KCEGHNACLHMMCGEBFHJBMEPGNOHKLBCIIBKA)reader.ReadInt16();
-            FilterB = (KCEGHNACLHMMCGEBFHJBMEPGNOHKLBCIIBKA)reader.ReadInt16();
-            SwitchA = (LHLAFDCMGEHAAKILFMPCBOHLINAHIOJAPPDM)reader.ReadInt16();
-            SwitchB = (LHLAFDCMGEHAAKILFMPCBOHLINAHIOJAPPDM)reader.ReadInt16();
-            SettingA = (MAFCAFHIPHBBDHEOHNCBJFOGPAAJHNPJFCDF)reader.ReadInt16();
-            SettingB = (MAFCAFHIPHBBDHEOHNCBJFOGPAAJHNPJFCDF)reader.ReadInt16();
+            OptionA = (SettingsOption)reader.ReadInt16();
+            OptionB = (SettingsOption)reader.ReadInt16();
+            FilterA = (SettingsFilter)reader.ReadInt16();
+            FilterB = (SettingsFilter)reader.ReadInt16();
+            SwitchA = (SettingsSwitch)reader.ReadInt16();
+            SwitchB = (SettingsSwitch)reader.ReadInt16();
+            SettingA = (SettingKind)reader.ReadInt16();
+            SettingB = (SettingKind)reader.ReadInt16();
         }
     }
     internal struct ChannelSettings
@@ -129,7 +129,7 @@ namespace ModuleAPI
 
         public short Value4;
 
-        public IKMGFEGLMKONIEHAJNFFANDDJICAOPBEKGHK Kind;
+        public ChannelKind Kind;
 
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace ModuleAPI
             Value4 = reader.ReadInt16();
             // Read unsigned, then narrowed to a signed short before the enum cast. Values above
             // 32767 wrap to negatives, for example 65535 becomes -1.
-            Kind = (IKMGFEGLMKONIEHAJNFFANDDJICAOPBEKGHK)(short)reader.ReadUInt16();
+            Kind = (ChannelKind)(short)reader.ReadUInt16();
         }
     }
     /// <summary>

@@ -5,7 +5,7 @@ using Privevex.Noah.ClientIF;
 using Privevex.Noah.Modules;
 using log4net;
 
-namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
+namespace ModuleAPI.Settings
 {
 	/// <summary>
 	/// Caches per-session settings lists. Each getter loads its list on first use, logs entry and
@@ -33,7 +33,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20368), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20368), GetName(GetCurrentMethod()));
 				}
 				if (this.actionCategories == null)
 				{
@@ -48,9 +48,9 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (ActionCategories)this.actionCategories;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				// A bare throw keeps the original stack trace after the failure is logged.
 				throw;
 			}
@@ -60,7 +60,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				// line.
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20392), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20392), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -75,7 +75,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20416), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20416), GetName(GetCurrentMethod()));
 				}
 				// The list is built once per cache instance. Later calls return the same
 				// collection until Clear sets the field back to null.
@@ -89,14 +89,13 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 						// Each data type expands to one DataType entry per format it reports, so
 						// code 3 with formats {1, 2} adds two entries: (3, 1) and (3, 2).
 						short code = GetDataTypeCode(idataType, GetInstanceId(GetSession()));
-						short[] array = (short[])GetDataFormats(idataType, GetInstanceId(GetSession()));
+						short[] formats = (short[])GetDataFormats(idataType, GetInstanceId(GetSession()));
 						// A data type that reports no formats adds nothing to the list.
-						if (array != null)
+						if (formats != null)
 						{
-							short[] array2 = array;
-							for (int i = 0; i < array2.Length; i++)
+							for (int i = 0; i < formats.Length; i++)
 							{
-								short format = array2[i];
+								short format = formats[i];
 								DataType item = new DataType();
 								SetCode(item, code);
 								SetFormat(item, format);
@@ -107,16 +106,16 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (DataTypes)this.dataTypes;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				throw;
 			}
 			finally
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20440), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20440), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -132,7 +131,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20464), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20464), GetName(GetCurrentMethod()));
 				}
 				if (this.manufacturers == null)
 				{
@@ -144,16 +143,16 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (Manufacturers)this.manufacturers;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				throw;
 			}
 			finally
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20488), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20488), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -168,7 +167,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20512), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20512), GetName(GetCurrentMethod()));
 				}
 				if (this.moduleCategories == null)
 				{
@@ -180,16 +179,16 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (ModuleCategories)this.moduleCategories;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				throw;
 			}
 			finally
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20536), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20536), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -204,7 +203,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20560), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20560), GetName(GetCurrentMethod()));
 				}
 				if (this.modules == null)
 				{
@@ -216,16 +215,16 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (Modules)this.modules;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				throw;
 			}
 			finally
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20584), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20584), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -240,7 +239,7 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20608), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20608), GetName(GetCurrentMethod()));
 				}
 				if (this.actionConverters == null)
 				{
@@ -252,16 +251,16 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 				}
 				return (ActionConverters)this.actionConverters;
 			}
-			catch (Exception obj)
+			catch (Exception ex)
 			{
-				Fatal(SettingsCache.Log, obj);
+				Fatal(SettingsCache.Log, ex);
 				throw;
 			}
 			finally
 			{
 				if (IsDebugEnabled(SettingsCache.Log))
 				{
-					DebugFormat(SettingsCache.Log, OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(20632), GetName(GetCurrentMethod()));
+					DebugFormat(SettingsCache.Log, ModuleAPI.Runtime.HiddenStringTable.Get(20632), GetName(GetCurrentMethod()));
 				}
 			}
 		}
@@ -269,13 +268,13 @@ namespace LKMIFILGEENICHDGIJPILNJDPMCLDIMNNFPB
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public SettingsCache()
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static SettingsCache()
 		{
-			LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+			ModuleAPI.Runtime.RuntimeHook.Initialize();
 			// The declaring type of the running static constructor is SettingsCache, so the logger
 			// is named after this class.
 			SettingsCache.Log = GetLogger(GetDeclaringType(GetCurrentMethod()));

@@ -56,9 +56,9 @@ namespace ModuleAPI.Common
             {
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2278), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2278), GetMemberName(GetCurrentMethod()));
                 }
-                object o = null;
+                object value = null;
                 // The 32-bit view is forced, so on 64-bit Windows this reads the redirected 32-bit
                 // branch, not the native one. The key is opened read-only.
                 RegistryKey registryKey = (RegistryKey)OpenSubKey(OpenBaseKey(hive, RegistryView.Registry32), subKeyName, false);
@@ -68,7 +68,7 @@ namespace ModuleAPI.Common
                     // rather than throw.
                     if (registryKey != null)
                     {
-                        o = GetValue(registryKey, valueName);
+                        value = GetValue(registryKey, valueName);
                     }
                 }
                 finally
@@ -82,9 +82,9 @@ namespace ModuleAPI.Common
                 }
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2302), o);
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2302), value);
                 }
-                return o;
+                return value;
             }
             catch (Exception ex)
             {
@@ -98,7 +98,7 @@ namespace ModuleAPI.Common
                 // The exit trace runs on success and on failure alike.
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2330), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2330), GetMemberName(GetCurrentMethod()));
                 }
             }
         }
@@ -110,16 +110,16 @@ namespace ModuleAPI.Common
             {
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2354), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2354), GetMemberName(GetCurrentMethod()));
                 }
                 // On a 64-bit OS the x86 folder is chosen, which matches the 32-bit registry view
                 // used by GetRegistryValue.
-                string text = (string)((!Is64BitOperatingSystem()) ? GetFolderPath(global::System.Environment.SpecialFolder.ProgramFiles) : GetFolderPath(global::System.Environment.SpecialFolder.ProgramFilesX86));
+                string path = (string)((!Is64BitOperatingSystem()) ? GetFolderPath(global::System.Environment.SpecialFolder.ProgramFiles) : GetFolderPath(global::System.Environment.SpecialFolder.ProgramFilesX86));
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2378), (object)text);
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2378), path);
                 }
-                return text;
+                return path;
             }
             catch (Exception ex)
             {
@@ -130,7 +130,7 @@ namespace ModuleAPI.Common
             {
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2406), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2406), GetMemberName(GetCurrentMethod()));
                 }
             }
         }
@@ -142,16 +142,16 @@ namespace ModuleAPI.Common
             {
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2430), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2430), GetMemberName(GetCurrentMethod()));
                 }
                 // ProgramFilesX86 and CommonProgramFilesX86 are used only on a 64-bit OS. On
                 // 32-bit Windows the plain folders are already the 32-bit ones.
-                string text = (string)((!Is64BitOperatingSystem()) ? GetFolderPath(global::System.Environment.SpecialFolder.CommonProgramFiles) : GetFolderPath(global::System.Environment.SpecialFolder.CommonProgramFilesX86));
+                string path = (string)((!Is64BitOperatingSystem()) ? GetFolderPath(global::System.Environment.SpecialFolder.CommonProgramFiles) : GetFolderPath(global::System.Environment.SpecialFolder.CommonProgramFilesX86));
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2454), (object)text);
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2454), path);
                 }
-                return text;
+                return path;
             }
             catch (Exception ex)
             {
@@ -162,7 +162,7 @@ namespace ModuleAPI.Common
             {
                 if (IsDebugEnabled(log))
                 {
-                    DebugFormat(log, (object)OLEBDAOHIOFJKFHFAOIKHCOOBLDAJGHOKPEM.DIFHNHCNBFGPFPFFJMFHEIAGNMJFEAKCKLGF.GLNHMJFBLNOHICAMEBKHBONINMAAMNECGLNC(2482), GetMemberName(GetCurrentMethod()));
+                    DebugFormat(log, ModuleAPI.Runtime.HiddenStringTable.Get(2482), GetMemberName(GetCurrentMethod()));
                 }
             }
         }
@@ -171,7 +171,7 @@ namespace ModuleAPI.Common
         public RegistryUtility()
         {
             InitializeRuntime();
-            ds(this);
+            RegisterInstance(this);
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -270,7 +270,7 @@ namespace ModuleAPI.Common
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
-            LKMJCALAIHLDFAKKONKPOLKMCJLNPEMAFFIC.ENHFBPMCIEDGKKINDENIMFGMOAAEPHHNOPAJ.ONGLHDOJKFGMEFMJPNHMHLEJOJDCDIAJFEMB();
+            ModuleAPI.Runtime.RuntimeHook.Initialize();
         }
 
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -5,7 +5,7 @@ namespace ModuleAPI.Common
         /// <summary>
         /// The protection tool's per-instance hook: the same empty hook as InitializeRuntime.
         /// </summary>
-        internal static void ds(object instance)
+        internal static void RegisterInstance(object instance)
         {
             InitializeRuntime();
         }
