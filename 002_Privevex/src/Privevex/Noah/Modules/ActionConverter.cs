@@ -1,6 +1,5 @@
 #pragma warning disable
 namespace Privevex.Noah.Modules {
-    using Privevex.Noah;
     using Privevex.Noah.ClientIF;
 
     /// <summary>
@@ -28,7 +27,7 @@ namespace Privevex.Noah.Modules {
         /// A converter registered with Noah.
         /// </summary>
         internal ActionConverter(IActionConverter converter, ActionConverters parent) : this() {
-            int instanceId = GetInstanceId(GetRegistry());
+            int instanceId = GetInstanceId(GetProcess());
             clsid = (string)GetClassPath(converter, instanceId);
             dataType = GetDataType(converter, instanceId);
             fromDataFmt = GetFromDataFmt(converter, instanceId);
@@ -130,47 +129,46 @@ namespace Privevex.Noah.Modules {
             return false;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetRegistry() {
+        internal static object GetProcess() {
             // Returned as object, so callers must cast to the registry type they expect.
             return ModuleProcessHolder.GetInstance();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetInstanceId(object instance) {
-            // The cast throws InvalidCastException if the instance is not a tracked object, and a
-            // null instance throws NullReferenceException.
-            return ((ModuleNoahClientProcess)instance).InstanceId;
+        internal static int GetInstanceId(object process) {
+            // The cast throws InvalidCastException if the argument is not the client process, and
+            // a null argument throws NullReferenceException.
+            return ((ModuleNoahClientProcess)process).InstanceId;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetClassPath(object converter, int index) {
-            // The index is passed straight to the converter; this helper checks neither its range
-            // nor the converter for null.
-            return ((IActionConverter)converter).ClassPath(index);
+        internal static object GetClassPath(object converter, int instanceId) {
+            // The instance id is passed straight to the converter; this helper does not check the
+            // converter for null.
+            return ((IActionConverter)converter).ClassPath(instanceId);
         }
         /// <summary>
-        /// Each getter below reads one field for the entry at index, so callers rebuild a converter
-        /// by passing the same index to all of them.
+        /// Each getter below reads one field of the converter through the same instance id.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static short GetDataType(object converter, int index) {
-            return ((IActionConverter)converter).DataType(index);
+        internal static short GetDataType(object converter, int instanceId) {
+            return ((IActionConverter)converter).DataType(instanceId);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static short GetFromDataFmt(object converter, int index) {
-            return ((IActionConverter)converter).FromDataFmt(index);
+        internal static short GetFromDataFmt(object converter, int instanceId) {
+            return ((IActionConverter)converter).FromDataFmt(instanceId);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static short GetToDataFmt(object converter, int index) {
-            return ((IActionConverter)converter).ToDataFmt(index);
+        internal static short GetToDataFmt(object converter, int instanceId) {
+            return ((IActionConverter)converter).ToDataFmt(instanceId);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static bool GetValidateFlag(object converter, int index) {
-            // A wrong object type throws InvalidCastException from the cast before the index is
-            // used.
-            return ((IActionConverter)converter).ValidateFlag(index);
+        internal static bool GetValidateFlag(object converter, int instanceId) {
+            // A wrong object type throws InvalidCastException from the cast before the instance id
+            // is used.
+            return ((IActionConverter)converter).ValidateFlag(instanceId);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static NoahVersionType GetVersionType(object converter, int index) {
-            return ((IActionConverter)converter).VersionType(index);
+        internal static NoahVersionType GetVersionType(object converter, int instanceId) {
+            return ((IActionConverter)converter).VersionType(instanceId);
         }
 
     }

@@ -132,7 +132,7 @@ namespace Privevex.Noah.Modules
                 // All work runs under the shared message broker lock, so server calls and changes
                 // to the local collections do not interleave with other calls that take the same
                 // lock.
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     if (ReferenceEquals(item, null))
                     {
@@ -283,7 +283,7 @@ namespace Privevex.Noah.Modules
                 System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     if (log.IsDebugEnabled) log.DebugFormat("Added action id : {0}",
                         item.Id);
@@ -324,7 +324,7 @@ namespace Privevex.Noah.Modules
             if (log.IsDebugEnabled) log.DebugFormat("Event generated : {0}", System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     if (ReferenceEquals(items, null))
                     {
@@ -540,7 +540,7 @@ namespace Privevex.Noah.Modules
                 System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
 
                     if (log.IsDebugEnabled) log.DebugFormat("Parameters : {0}",
@@ -634,7 +634,7 @@ namespace Privevex.Noah.Modules
                 System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     int moduleId = Client.ModuleId;
                     int ownerModuleId = base[index].ModuleId;
@@ -691,7 +691,7 @@ namespace Privevex.Noah.Modules
                 System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     // The action is found by Id in this collection only; the same permission and
                     // reference checks as RemoveAt follow.
@@ -735,7 +735,7 @@ namespace Privevex.Noah.Modules
                 System.Reflection.MethodBase.GetCurrentMethod().Name);
             try
             {
-                lock (Client.GetMessageBrokerLockObj())
+                lock (Client.GetModuleSyncRoot())
                 {
                     bool returnValue = Remove(action);
                     if (log.IsInfoEnabled) log.InfoFormat("Returned value : {0}",

@@ -35,7 +35,7 @@ namespace Privevex.Noah.Modules
 			return ModuleProcessHolder.GetInstance().NoahClient;
 		}
 
-		internal static object GetMessageBrokerLockObj()
+		internal static object GetModuleSyncRoot()
 		{
 			return ModuleProcessHolder.GetInstance().ModuleSyncRoot;
 		}

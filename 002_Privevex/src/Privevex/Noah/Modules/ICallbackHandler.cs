@@ -1,4 +1,3 @@
-using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules
 {

@@ -1,4 +1,3 @@
-using log4net;
 
 using Privevex.Noah.ClientIF;
 

@@ -1,13 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Runtime.Remoting;
-using System.Runtime.ExceptionServices;
 using Privevex.Noah.ClientIF;
 using System.Reflection;
-using log4net;
 
 namespace Privevex.Noah.Modules
 {
@@ -20,25 +16,25 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30242), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30242), MethodBase.GetCurrentMethod().Name);
 					}
 					// Every public member calls ThrowIfNotInitialized before using Connection, and any
 					// exception is logged and rethrown unchanged.
 					this.ThrowIfNotInitialized();
-					return ((IClientCore)this.Connection.NoahClient).GetRegionId(this.Connection.InstanceId);
+					return this.Connection.NoahClient.GetRegionId(this.Connection.InstanceId);
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30266), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30266), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -51,18 +47,18 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30290), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30290), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					// Bits 16-31 of the effective module id hold the manufacturer's module type
 					// id. For example, an id of 0x00050012 gives 5. The lookup uses the alias when
 					// one is set, so the manufacturer follows the alias.
-					int num = this.GetEffectiveModuleId() >> 16 & 0xFFFF;
+					int moduleTypeId = this.GetEffectiveModuleId() >> 16 & 0xFFFF;
 					foreach (Manufacturer manufacturer in this.Data.GetManufacturers())
 					{
-						if ((int)manufacturer.ModuleTypeId == num)
+						if (manufacturer.ModuleTypeId == moduleTypeId)
 						{
 							return manufacturer;
 						}
@@ -74,14 +70,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30314), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30314), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -94,33 +90,33 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30338), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30338), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					return this.Data.GetManufacturers();
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30362), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30362), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private bool CanUseAlias(int num)
+		private bool CanUseAlias(int aliasId)
 		{
 			int instanceId = this.Connection.InstanceId;
-			List<IModuleAlias> moduleAliases = ((ISettings)this.Connection.NoahClient).GetModuleAliases(instanceId);
+			List<IModuleAlias> moduleAliases = this.Connection.NoahClient.GetModuleAliases(instanceId);
 			if (moduleAliases == null)
 			{
 				return false;
@@ -141,11 +137,11 @@ namespace Privevex.Noah.Modules
 			{
 				return false;
 			}
-			return ((IEnumerable<IManufacModulIds>)moduleAlias.CanReplaceManModIds(instanceId)).Any(delegate(IManufacModulIds manMod)
+			return moduleAlias.CanReplaceManModIds(instanceId).Any(delegate(IManufacModulIds manMod)
 			{
 				// The requested id must be listed as an alias id in that entry's replacement list.
 				// Null or empty lists, or no matching entry, all refuse the alias.
-				return manMod.AlId == num;
+				return manMod.AlId == aliasId;
 			});
 		}
 
@@ -156,23 +152,23 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30386), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30386), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
-					return AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
+					return moduleAlias;
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30410), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30410), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -181,48 +177,48 @@ namespace Privevex.Noah.Modules
 			{
 				// The two flags record whether the alias id names a known module and whether that
 				// module shares the module type of the module this instance was registered with.
-				bool flag = default(bool);
-				bool flag2 = default(bool);
+				bool found = default(bool);
+				bool sameModuleType = default(bool);
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30434), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30434), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					// Zero clears the alias. The host is then told the registered module id
 					// instead of zero, so it falls back to the module's own identity.
 					if (0 == value)
 					{
-						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
-						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG);
+						moduleAlias = value;
+						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, connectedModuleId);
 					}
 					else
 					{
-						flag = false;
-						flag2 = false;
-						foreach (Module module_3 in this.Modules)
+						found = false;
+						sameModuleType = false;
+						foreach (Module module in this.Modules)
 						{
-							if (value == module_3.ModuleId)
+							if (value == module.ModuleId)
 							{
-								flag = true;
+								found = true;
 								// An alias must have the same module type as the module found by
 								// SetModuleId. If SetModuleId found no module, that field is null
 								// and this line throws a NullReferenceException.
-								if (module_3.ModuleTypeId == OHMFJNKMCHMEJMKIAMLDPFGCEEGNKMBFDPPE.ModuleTypeId)
+								if (module.ModuleTypeId == connectedModule.ModuleTypeId)
 								{
-									flag2 = true;
+									sameModuleType = true;
 								}
 								// Module ids are treated as unique, so only the first match is
 								// checked.
 								break;
 							}
 						}
-						if (!flag)
+						if (!found)
 						{
 							throw new InvalidOperationException(Strings.Get(30458));
 						}
-						if (!flag2)
+						if (!sameModuleType)
 						{
 							throw new InvalidOperationException(Strings.Get(30516));
 						}
@@ -234,33 +230,33 @@ namespace Privevex.Noah.Modules
 						}
 						// The field is set only after every check passes, so a rejected value
 						// leaves the previous alias in place.
-						AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP = value;
-						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP);
+						moduleAlias = value;
+						this.Connection.NoahClient.SetModuleAlias(this.Connection.InstanceId, moduleAlias);
 					}
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30632), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30632), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void SetModuleId(int num)
+		private void SetModuleId(int moduleId)
 		{
-			NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG = num;
+			connectedModuleId = moduleId;
 			// The module is looked up once and cached along with the id. The alias setter relies
 			// on this cached module for its type check, so it becomes null if the id is not in the
 			// catalogue.
-			OHMFJNKMCHMEJMKIAMLDPFGCEEGNKMBFDPPE = this.FindModule(num);
+			connectedModule = this.FindModule(moduleId);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -268,27 +264,27 @@ namespace Privevex.Noah.Modules
 		{
 			// Zero means no alias is set. Any non-zero alias takes priority over the registered
 			// module id.
-			if (AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP != 0)
+			if (moduleAlias != 0)
 			{
-				return AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
+				return moduleAlias;
 			}
-			return NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG;
+			return connectedModuleId;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private Module FindModule(int moduleId)
 		{
 			// Returns null when no module has the id. The first match wins.
-			Module module2_ = null;
-			foreach (Module module_ in this.Modules)
+			Module result = null;
+			foreach (Module module in this.Modules)
 			{
-				if (moduleId == module_.ModuleId)
+				if (moduleId == module.ModuleId)
 				{
-					module2_ = module_;
+					result = module;
 					break;
 				}
 			}
-			return module2_;
+			return result;
 		}
 
 		public ModuleCategories ModuleCategories
@@ -298,23 +294,23 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30656), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30656), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					return this.Data.GetModuleCategories();
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30680), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30680), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -327,23 +323,23 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30704), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30704), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					return this.Data.GetModules();
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30728), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30728), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -356,23 +352,23 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30752), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30752), MethodBase.GetCurrentMethod().Name);
 					}
 					this.ThrowIfNotInitialized();
 					return this.Data.GetActionConverters();
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30776), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(Strings.Get(30776), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -383,26 +379,26 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30800), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30800), MethodBase.GetCurrentMethod().Name);
 				}
 				this.ThrowIfNotInitialized();
 				// Patient data is keyed by the current patient and by the manufacturer's module
 				// type, which is derived from the alias when one is set. This throws if there is
 				// no current patient or no matching manufacturer.
-				PutPatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+				PutPatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, this.Manufacturer.ModuleTypeId, identification);
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30824), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30824), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -412,25 +408,25 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30848), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30848), MethodBase.GetCurrentMethod().Name);
 				}
 				this.ThrowIfNotInitialized();
 				// The delete uses the same patient and module type key as PutInfoByPatientID, so
 				// data is removed only for the manufacturer the effective module id resolves to.
-				DeletePatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, (int)this.Manufacturer.ModuleTypeId, identification);
+				DeletePatientIdentification(this.Connection.NoahClient, this.Connection.InstanceId, this.CurrentPatient.Id, this.Manufacturer.ModuleTypeId, identification);
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30872), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30872), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -440,23 +436,23 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30896), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30896), MethodBase.GetCurrentMethod().Name);
 				}
 				this.ThrowIfNotInitialized();
-				return ((IClientCore)this.Connection.NoahClient).StartGUI(this.Connection.InstanceId);
+				return this.Connection.NoahClient.StartGUI(this.Connection.InstanceId);
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30920), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30920), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -466,14 +462,14 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30944), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30944), MethodBase.GetCurrentMethod().Name);
 				}
 				this.ThrowIfNotInitialized();
 				// patientId is whatever the host writes, even when the call returns false.
-				bool flag = ((IClientCore)this.Connection.NoahClient).SetPatientIDByInfo(this.Connection.InstanceId, patientInfo, out patientId);
-				if (flag)
+				bool switched = this.Connection.NoahClient.SetPatientIDByInfo(this.Connection.InstanceId, patientInfo, out patientId);
+				if (switched)
 				{
 					// The host has switched patients, so the cached current patient is cleared,
 					// presumably so it is fetched again on next access. It is left untouched when
@@ -485,14 +481,14 @@ namespace Privevex.Noah.Modules
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30968), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30968), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -502,23 +498,23 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(30992), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(30992), MethodBase.GetCurrentMethod().Name);
 				}
 				this.ThrowIfNotInitialized();
-				return ((IClientCore)this.Connection.NoahClient).GetPatientIDsByInfo(this.Connection.InstanceId, patientInfo, out patientIds);
+				return this.Connection.NoahClient.GetPatientIDsByInfo(this.Connection.InstanceId, patientInfo, out patientIds);
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(Strings.Get(31016), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(Strings.Get(31016), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}

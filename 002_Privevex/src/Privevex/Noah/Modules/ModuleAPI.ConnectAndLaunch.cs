@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Reflection;
 using System.Threading;
-using log4net;
 using Privevex.Noah.ClientIF;
 using System.Diagnostics;
 
@@ -16,7 +15,7 @@ namespace Privevex.Noah.Modules
         {
             object launchData = null;
 
-            if (GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC)
+            if (initialized)
                 throw new InvalidOperationException("NOAH client-mode API can not perform this action because NOAH is running in embedded mode for modules.");
 
             bool lockTaken = false;
@@ -24,7 +23,7 @@ namespace Privevex.Noah.Modules
 
             try
             {
-                syncRoot = ccFrameWork.ModuleSyncRoot;
+                syncRoot = Connection.ModuleSyncRoot;
                 // The ref overload records whether the lock was really taken, so the finally block
                 // releases only a lock this call holds, even if Enter itself throws.
                 Monitor.Enter(syncRoot, ref lockTaken);
@@ -33,24 +32,24 @@ namespace Privevex.Noah.Modules
 
                 // launchData and the ref field are filled in by the host call; launchData stays
                 // null if the host leaves it unset.
-                NCRCode result = ((IClientCore)ccFrameWork.NoahClient).ConnectModule(ccFrameWork.ModuleId, moduleId, connectAsPrintHandler, ref launchData, ref KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
+                NCRCode result = Connection.NoahClient.ConnectModule(Connection.ModuleId, moduleId, connectAsPrintHandler, ref launchData, ref moduleHandle);
 
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[ConnectModule] result = {0}", result);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[ConnectModule] result = {0}", result);
 
                 // Any non-zero NCRCode counts as failure; the flag, initialization and the
                 // follow-up call below are skipped, so a failed connect can be retried.
-                if (result != 0)
+                if (result != NCRCode.OK)
                 {
-                    ccFrameWork.RaiseErrorEvent(null, null);
+                    Connection.RaiseErrorEvent(null, null);
                     throw new InvalidOperationException("An error occurred while connecting to the module: " + result);
                 }
 
                 // Setting this flag after a successful connect makes any later ConnectModule call
                 // on this instance throw at the check above, so a second Connect fails rather than
                 // connecting twice.
-                GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC = true;
-                MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Reload();
+                initialized = true;
+                unboundActionTracker.Reload();
                 SetModuleId(moduleId);
             }
             finally
@@ -70,22 +69,22 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                 // All exceptions are logged as fatal and rethrown unchanged, so callers still see
                 // the original exception type.
-                return ccFrameWork.NoahProperties;
+                return ModuleProcessHolder.GetInstance().NoahProperties;
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                logger.Fatal(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -168,8 +167,8 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                 // The null check comes before ConnectModule, so a missing callback never takes the
                 // framework lock or reaches the host.
@@ -179,23 +178,23 @@ namespace Privevex.Noah.Modules
 
                 // The module id and class id are stored as AppDomain data, so other code in this
                 // domain can read them by these keys without a reference to this instance.
-                AppDomain.CurrentDomain.SetData("CurrentWorkingModuleId", ccFrameWork.ModuleId);
-                AppDomain.CurrentDomain.SetData("CurrentWorkingModuleName", ccFrameWork.ClassId);
-                DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.Data = launchData;
+                AppDomain.CurrentDomain.SetData("CurrentWorkingModuleId", Connection.ModuleId);
+                AppDomain.CurrentDomain.SetData("CurrentWorkingModuleName", Connection.ClassId);
+                launchInfo.Data = launchData;
                 // The launch info is filled only after a successful connect; if ConnectModule
                 // throws, these fields keep their earlier values.
-                DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.Action = FindAction(FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB);
-                DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.UnboundAction = FindUnboundAction(MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO);
+                launchInfo.Action = FindAction(actionId);
+                launchInfo.UnboundAction = FindUnboundAction(unboundActionId);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                logger.Fatal(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -205,7 +204,7 @@ namespace Privevex.Noah.Modules
         /// <returns>アプリケーション起動情報</returns>
         public LaunchInfo GetLaunchInfo()
         {
-            return DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD;
+            return launchInfo;
         }
 
         /// <summary>
@@ -227,8 +226,8 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                 // This runs before Disconnect, so a failure here leaves the current connection
                 // open and no module is started.
@@ -244,13 +243,13 @@ namespace Privevex.Noah.Modules
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                logger.Fatal(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -265,29 +264,29 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                 ThrowIfNotInitialized();
-                IEnumerable<UnboundAction> ual = MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Actions
+                IEnumerable<UnboundAction> inRange = unboundActionTracker.Actions
                                          .Where(unboundAction => unboundAction.CreateDate >= startDate && unboundAction.CreateDate <= endDate);
 
                 // The results are copied into a new list, so the returned read-only view does not
                 // change if the source collection changes later.
-                List<UnboundAction> un = new List<UnboundAction>();
-                foreach (UnboundAction add in ual)
-                    un.Add(add);
-                return un.AsReadOnly();
+                List<UnboundAction> result = new List<UnboundAction>();
+                foreach (UnboundAction unboundAction in inRange)
+                    result.Add(unboundAction);
+                return result.AsReadOnly();
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                logger.Fatal(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -300,21 +299,21 @@ namespace Privevex.Noah.Modules
                 {
                     try
                     {
-                        if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                            DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                        if (logger.IsDebugEnabled)
+                            logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                         ThrowIfNotInitialized();
-                        return MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Actions;
+                        return unboundActionTracker.Actions;
                     }
                     catch (Exception ex)
                     {
-                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                        logger.Fatal(ex);
                         throw;
                     }
                     finally
                     {
-                        if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                            DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                        if (logger.IsDebugEnabled)
+                            logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
                     }
 
                 }
@@ -329,8 +328,8 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] start.", MethodBase.GetCurrentMethod().Name);
 
                 ThrowIfNotInitialized();
                 // As in CloseAndLaunchWithAction, the connection is closed first and stays closed
@@ -344,13 +343,13 @@ namespace Privevex.Noah.Modules
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(ex);
+                logger.Fatal(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled)
+                    logger.DebugFormat("[{0}()] end.", MethodBase.GetCurrentMethod().Name);
             }
         }
         #endregion
@@ -368,49 +367,49 @@ namespace Privevex.Noah.Modules
             switch (((Module)target).VerType)
             {
                 case NoahVersionType.Web:
-                    DLKHJBBMNNNIPKJPLGAJBLLLDLIJDIFLKPJH(actionId, actionKind, target);
+                    LaunchWebModule(actionId, actionKind, target);
                     break;
                 case NoahVersionType.WebSocket:
-                    DLKHJBBMNNNIPKJPLGAJBLLLDLIJDIFLKPJH(actionId, actionKind, target);
+                    LaunchWebModule(actionId, actionKind, target);
                     break;
                 case NoahVersionType.WindowsClient:
                     Module module = (Module)target;
-                    PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI jpc;
+                    PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI commandLine;
                     // The id goes in the second constructor slot for an action and the third for
                     // an unbound action; a null id leaves both empty.
                     if ("action" == (string)actionKind)
-                        jpc = actionId != null
+                        commandLine = actionId != null
                                 ? new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, actionId, null, null, null, null)
                                 : new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, null, null, null, null, null);
                     else if ("unboundAction" == (string)actionKind)
-                        jpc = actionId != null
+                        commandLine = actionId != null
                                 ? new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, null, actionId, null, null, null)
                                 : new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, null, null, null, null, null);
                     else
-                        jpc = null;
+                        commandLine = null;
 
                     // Any kind other than "action" or "unboundAction" ends here, before a process
                     // is created.
-                    if (jpc == null)
+                    if (commandLine == null)
                         throw new InvalidOperationException("Invalid operation by branching.");
 
-                    var p = new Process();
+                    var process = new Process();
 
-                    p.StartInfo.UseShellExecute = false;
+                    process.StartInfo.UseShellExecute = false;
                     // The module ClassId is used as the executable name, and UseShellExecute is
                     // false, so it must resolve as a file to run.
-                    p.StartInfo.FileName = module.ClassId;
-                    p.StartInfo.Arguments = PRIVEVEX.Noah.CommonUtil.Util.MakeCmdLineModuleAPI(jpc);
-                    if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[Execute:\"{0}\"].", p.StartInfo.Arguments);
+                    process.StartInfo.FileName = module.ClassId;
+                    process.StartInfo.Arguments = PRIVEVEX.Noah.CommonUtil.Util.MakeCmdLineModuleAPI(commandLine);
+                    if (logger.IsDebugEnabled)
+                        logger.DebugFormat("[Execute:\"{0}\"].", process.StartInfo.Arguments);
 
                     // Start returns false when no new process is started; the result is only
                     // logged, and the launch is not checked further. Disposing only releases the
                     // process handle; the started module runs on.
-                    var la = p.Start();
-                    if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[Executed] {0}", la);
-                    p.Dispose();
+                    var started = process.Start();
+                    if (logger.IsDebugEnabled)
+                        logger.DebugFormat("[Executed] {0}", started);
+                    process.Dispose();
                     break;
                 default:
                     // Any version type not handled above throws, so a new NoahVersionType needs

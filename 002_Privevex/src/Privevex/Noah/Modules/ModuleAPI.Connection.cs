@@ -11,40 +11,35 @@ namespace Privevex.Noah.Modules
 		/// The handle of this module's connection, given by ConnectModule and handed back when the
 		/// module is unregistered.
 		/// </summary>
-		private int KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO;
+		private int moduleHandle;
 
 		/// <summary>
 		/// The module alias (0: none), the module id this instance connected as, and that module.
 		/// </summary>
-		private int AIEFPDEEJNFPEKBLJNKOJHMIPFOAFBNGBCHP;
-		private int NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG;
-		private Module OHMFJNKMCHMEJMKIAMLDPFGCEEGNKMBFDPPE;
+		private int moduleAlias;
+		private int connectedModuleId;
+		private Module connectedModule;
 
 		/// <summary>
 		/// The user's unbound actions, read again on every connect and kept in step with Noah's
 		/// events.
 		/// </summary>
-		private readonly global::ModuleAPI.Core.UnboundActionTracker MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO = new global::ModuleAPI.Core.UnboundActionTracker();
+		private readonly global::ModuleAPI.Core.UnboundActionTracker unboundActionTracker = new global::ModuleAPI.Core.UnboundActionTracker();
 
 		/// <summary>
 		/// The process's one connection to Noah.
 		/// </summary>
-		private static ModuleNoahClientProcess ccFrameWork
-		{
-			get { return ModuleProcessHolder.GetInstance(); }
-		}
-
 		private ModuleNoahClientProcess Connection
 		{
 			get { return ModuleProcessHolder.GetInstance(); }
 		}
 
-		private IClientCore core
+		private IClientCore ClientCore
 		{
 			get { return ModuleProcessHolder.GetInstance().NoahClient; }
 		}
 
-		private int sub
+		private int InstanceId
 		{
 			get { return ModuleProcessHolder.GetInstance().InstanceId; }
 		}
@@ -87,13 +82,13 @@ namespace Privevex.Noah.Modules
 		private bool OnServerCallback(INCEventArgs args)
 		{
 			bool handled = false;
-			if (LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ != null)
+			if (currentPatient != null)
 			{
-				handled |= ((IChain)LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ).HandleRequest(args);
+				handled |= ((IChain)currentPatient).HandleRequest(args);
 			}
-			if (MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO.Actions != null)
+			if (unboundActionTracker.Actions != null)
 			{
-				handled |= ((IChain)MMBJKKGOOHEABMLKJLDAJCLFKBNFKCFPJEBO).HandleRequest(args);
+				handled |= ((IChain)unboundActionTracker).HandleRequest(args);
 			}
 			if (eventForwarder != null)
 			{
@@ -106,24 +101,24 @@ namespace Privevex.Noah.Modules
 		/// A Web or WebSocket module is opened at its address, with the same launch arguments a
 		/// Windows module gets on its command line.
 		/// </summary>
-		private static void DLKHJBBMNNNIPKJPLGAJBLLLDLIJDIFLKPJH(int? actionId, object actionKind, object target)
+		private static void LaunchWebModule(int? actionId, object actionKind, object target)
 		{
 			Module module = (Module)target;
-			PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI jpc;
+			PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI commandLine;
 			if ("action" == (string)actionKind)
-				jpc = new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, actionId, null, null, null, null);
+				commandLine = new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, actionId, null, null, null, null);
 			else if ("unboundAction" == (string)actionKind)
-				jpc = new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, null, actionId, null, null, null);
+				commandLine = new PRIVEVEX.Noah.CommonUtil.CmdLineModuleAPI(module.ModuleId, null, actionId, null, null, null);
 			else
 				throw new InvalidOperationException("Invalid operation by branching.");
 
-			var p = new Process();
-			p.StartInfo.UseShellExecute = true;
-			p.StartInfo.FileName = module.Path;
-			p.StartInfo.Arguments = PRIVEVEX.Noah.CommonUtil.Util.MakeCmdLineModuleAPI(jpc);
-			bool started = p.Start();
-			if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("[Executed] {0}", started);
+			var process = new Process();
+			process.StartInfo.UseShellExecute = true;
+			process.StartInfo.FileName = module.Path;
+			process.StartInfo.Arguments = PRIVEVEX.Noah.CommonUtil.Util.MakeCmdLineModuleAPI(commandLine);
+			bool started = process.Start();
+			if (logger.IsDebugEnabled)
+				logger.DebugFormat("[Executed] {0}", started);
 		}
 	}
 }

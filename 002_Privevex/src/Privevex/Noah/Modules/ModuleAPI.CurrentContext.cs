@@ -2,11 +2,9 @@ namespace Privevex.Noah.Modules
 {
 	using System;
 	using Privevex.Noah.ClientIF;
-	using log4net;
 	using Microsoft.Win32;
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
-	using System.Diagnostics;
 	using System.Reflection;
 	using System.Runtime.CompilerServices;
 	public sealed partial class ModuleAPI : MarshalByRefObject, IDisposable
@@ -14,31 +12,31 @@ namespace Privevex.Noah.Modules
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static string GetLauncherPath()
 		{
-			string text;
+			string launcherPath;
 			// When the path from string 29004 exists, the fixed path from string 29054 is used.
 			// Otherwise the launcher location is read from the LocalMachine registry hive, and the
 			// result is null if that value is missing or is not a string.
 			if (!FileExists(EncodedStrings.Default.Get(29004)))
 			{
-				text = ReadRegistryValue(RegistryHive.LocalMachine, EncodedStrings.Default.Get(29104), EncodedStrings.Default.Get(29166)) as string;
+				launcherPath = ReadRegistryValue(RegistryHive.LocalMachine, EncodedStrings.Default.Get(29104), EncodedStrings.Default.Get(29166)) as string;
 			}
 			else
 			{
-				text = EncodedStrings.Default.Get(29054);
+				launcherPath = EncodedStrings.Default.Get(29054);
 			}
-			return text;
+			return launcherPath;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void LaunchWithAction(Module module, Action action)
 		{
 			// Every public entry follows the same pattern: debug logging of entry and exit,
-			// EnsureInitialized before any work, and any exception logged as Fatal and then
+			// ThrowIfNotInitialized before any work, and any exception logged as Fatal and then
 			// rethrown unchanged to the caller.
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29410), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29410), MethodBase.GetCurrentMethod().Name);
 				}
 				ThrowIfNotInitialized();
 				// A null action is allowed and launches the module with no action id.
@@ -49,7 +47,7 @@ namespace Privevex.Noah.Modules
 			}
 			catch (Exception exception)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				logger.Fatal(exception);
 				// A bare throw keeps the original stack trace.
 				throw;
 			}
@@ -57,9 +55,9 @@ namespace Privevex.Noah.Modules
 			{
 				// The exit log sits in the finally block, so it is written on success, on failure
 				// and on an early return alike.
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29440), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29440), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -68,9 +66,9 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29464), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29464), MethodBase.GetCurrentMethod().Name);
 				}
 				ThrowIfNotInitialized();
 				// Unbound actions get their id through GetUnboundActionId, which is separate from
@@ -80,14 +78,14 @@ namespace Privevex.Noah.Modules
 			}
 			catch (Exception exception)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				logger.Fatal(exception);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29494), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29494), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -96,23 +94,23 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29518), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29518), MethodBase.GetCurrentMethod().Name);
 				}
 				// This call only makes sure the API is initialized and does no other work.
 				ThrowIfNotInitialized();
 			}
 			catch (Exception exception)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+				logger.Fatal(exception);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29542), MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat(EncodedStrings.Default.Get(29542), MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}
@@ -123,9 +121,9 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29566), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29566), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// The categories are built fresh on every read and are not cached.
@@ -133,14 +131,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29590), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29590), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -153,9 +151,9 @@ namespace Privevex.Noah.Modules
 				ReadOnlyCollection<Action> result;
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29614), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29614), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					Actions actions = new Actions();
@@ -182,14 +180,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29638), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29638), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 				return result;
@@ -202,50 +200,50 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29662), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29662), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// The patient is fetched once and cached in
-					// LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ; later calls return the cached object
+					// currentPatient; later calls return the cached object
 					// without asking the client core again. While the core reports no patient,
 					// nothing is cached, so the next call asks again.
-					if (LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ == null && GetCurrentPatient(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
+					if (currentPatient == null && GetCurrentPatient(GetNoahClient(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
 					{
 						// The core is asked a second time here, so the object wrapped may differ
 						// from the one tested for null in the condition above.
-						LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = new Patient((IPatient)GetCurrentPatient(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
-						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+						currentPatient = new Patient((IPatient)GetCurrentPatient(GetNoahClient(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
+						if (logger.IsDebugEnabled)
 						{
 							// These details are written only when debug logging is enabled and
 							// only when the patient is first cached, not on every read.
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29686), (object)GetPatientId(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29720), GetPatientNumber(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29762), GetPatientFirstName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29810), GetPatientLastName(LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29860), LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ.BirthDate);
+							logger.DebugFormat(EncodedStrings.Default.Get(29686), GetPatientId(currentPatient));
+							logger.DebugFormat(EncodedStrings.Default.Get(29720), GetPatientNumber(currentPatient));
+							logger.DebugFormat(EncodedStrings.Default.Get(29762), GetPatientFirstName(currentPatient));
+							logger.DebugFormat(EncodedStrings.Default.Get(29810), GetPatientLastName(currentPatient));
+							logger.DebugFormat(EncodedStrings.Default.Get(29860), currentPatient.BirthDate);
 						}
 					}
-					return LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ;
+					return currentPatient;
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29906), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29906), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			private set
 			{
-				LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ = value;
+				currentPatient = value;
 			}
 		}
 		public Session CurrentSession
@@ -255,9 +253,9 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29930), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29930), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// Without a current patient there is no session, so null is returned rather
@@ -272,14 +270,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29954), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29954), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -291,42 +289,42 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(29978), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(29978), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// Same caching rule as the patient: the user is read once and kept in
-					// MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO. A null user from the core leaves the
+					// currentUser. A null user from the core leaves the
 					// field null, and the next call asks again.
-					if (MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO == null && GetCurrentUser(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
+					if (currentUser == null && GetCurrentUser(GetNoahClient(GetServiceInstance()), GetInstanceId(GetServiceInstance())) != null)
 					{
-						MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = new User((IUser)GetCurrentUser(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
-						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+						currentUser = new User((IUser)GetCurrentUser(GetNoahClient(GetServiceInstance()), GetInstanceId(GetServiceInstance())));
+						if (logger.IsDebugEnabled)
 						{
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30002), GetUserInitials(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30042), GetUserFullName(MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO));
+							logger.DebugFormat(EncodedStrings.Default.Get(30002), GetUserInitials(currentUser));
+							logger.DebugFormat(EncodedStrings.Default.Get(30042), GetUserFullName(currentUser));
 						}
 					}
-					return MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO;
+					return currentUser;
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30074), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30074), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			private set
 			{
-				MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO = value;
+				currentUser = value;
 			}
 		}
 		public bool EditOldActionsAllowed
@@ -336,9 +334,9 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30098), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30098), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// The setting is read from the client context on each call, so a change there
@@ -347,14 +345,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30122), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30122), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -366,23 +364,23 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30146), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30146), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					return false;
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30170), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30170), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -394,24 +392,24 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30194), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30194), MethodBase.GetCurrentMethod().Name);
 					}
 					ThrowIfNotInitialized();
 					// The language is read from the client core on each call and is not cached.
-					return GetLanguageId(GetClientInfo(GetServiceInstance()), GetInstanceId(GetServiceInstance()));
+					return GetLanguageId(GetNoahClient(GetServiceInstance()), GetInstanceId(GetServiceInstance()));
 				}
 				catch (Exception exception)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Fatal(exception);
+					logger.Fatal(exception);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat(EncodedStrings.Default.Get(30218), MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat(EncodedStrings.Default.Get(30218), MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}

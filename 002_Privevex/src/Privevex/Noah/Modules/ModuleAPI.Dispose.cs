@@ -19,17 +19,17 @@ namespace Privevex.Noah.Modules
 
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
+				if (logger.IsInfoEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
+					logger.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
 				}
 
 				// This flag is cleared on every call, before the disposed check.
-				GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC = false;
+				initialized = false;
 
 				// The flag is set only after the whole cleanup succeeds, so a throw from
 				// unregistering leaves it false and a later call runs the cleanup again.
-				if (!BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC)
+				if (!disposed)
 				{
 					if (disposing)
 					{
@@ -40,7 +40,7 @@ namespace Privevex.Noah.Modules
 							// running while it is unregistered and closed.
 							Monitor.Enter(lockObject = Connection.ModuleSyncRoot, ref lockTaken);
 
-							if (Connection.IsLoading)
+							if (Connection.IsLoaded)
 							{
 								try
 								{
@@ -49,12 +49,12 @@ namespace Privevex.Noah.Modules
 										if (Connection.NoahClient != null)
 										{
 											//Release resources held by managed objects
-											Connection.NoahClient.UnregisterModule(Connection.InstanceId, KEDODNIELKCNEMHEHNMAPBMONGPABDJHFANO);
+											Connection.NoahClient.UnregisterModule(Connection.InstanceId, moduleHandle);
 										}
 									}
 									catch (Exception ex)
 									{
-										DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+										logger.Error(ex);
 										throw;
 									}
 								}
@@ -66,11 +66,11 @@ namespace Privevex.Noah.Modules
 								}
 							}
 
-							if (DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD != null)
+							if (launchInfo != null)
 							{
-								DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ModuleInfo = null;
-								DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ActionSettings = null;
-								DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ModuleCommands = null;
+								launchInfo.ModuleInfo = null;
+								launchInfo.ActionSettings = null;
+								launchInfo.ModuleCommands = null;
 							}
 						}
 						finally
@@ -86,17 +86,17 @@ namespace Privevex.Noah.Modules
 					// torn down.
 					if (!Environment.HasShutdownStarted)
 					{
-						if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
+						if (logger.IsInfoEnabled)
 						{
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
+							logger.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
 						}
 					}
-					else if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
+					else if (logger.IsInfoEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("FNCDPPJOLOHEBJNJIIGMEPLDEPOFMIKJPJFN.", new object[0]);
+						logger.InfoFormat("FNCDPPJOLOHEBJNJIIGMEPLDEPOFMIKJPJFN.", new object[0]);
 					}
 
-					BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC = true;
+					disposed = true;
 				}
 
 				// A forced generation 2 collection runs on every call, including repeated ones
@@ -107,15 +107,15 @@ namespace Privevex.Noah.Modules
 			{
 				if (!Environment.HasShutdownStarted)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 				}
 				throw;
 			}
 			finally
 			{
-				if (!Environment.HasShutdownStarted && DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
+				if (!Environment.HasShutdownStarted && logger.IsInfoEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
+					logger.InfoFormat("AKEMINBAIMBEINNMENBFJFMOCBDFBFLNDGJM {0}.", AppDomain.CurrentDomain.FriendlyName);
 				}
 			}
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -29,7 +28,7 @@ namespace Privevex.Noah.Modules
 		{
 			// Once the flag read here is set, every member guarded by this check throws
 			// ObjectDisposedException instead of touching released state.
-			if (BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC)
+			if (disposed)
 			{
 				throw new ObjectDisposedException(global::ModuleAPI.Runtime.HiddenStringTable.Get(36448));
 			}
@@ -43,7 +42,7 @@ namespace Privevex.Noah.Modules
 			// InvalidOperationException.
 			ThrowIfDisposed();
 			// Members guarded by this method need both conditions: not disposed, and initialized.
-			if (!GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC)
+			if (!initialized)
 			{
 				throw new InvalidOperationException(global::ModuleAPI.Runtime.HiddenStringTable.Get(36506));
 			}
@@ -387,9 +386,9 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool CheckClientState(object client)
+		internal static bool IsClientLoaded(object client)
 		{
-			return ((ModuleNoahClientProcess)client).IsLoading;
+			return ((ModuleNoahClientProcess)client).IsLoaded;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -399,13 +398,13 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetClientData(object client)
+		internal static object GetEventSyncRoot(object client)
 		{
 			return ((ModuleNoahClientProcess)client).EventSyncRoot;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetClientInfo(object client)
+		internal static object GetNoahClient(object client)
 		{
 			return ((ModuleNoahClientProcess)client).NoahClient;
 		}
@@ -417,7 +416,7 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void InvokeHelper(object helper)
+		internal static void ReloadUnboundActions(object helper)
 		{
 			((global::ModuleAPI.Core.UnboundActionTracker)helper).Reload();
 		}
@@ -443,7 +442,7 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetClientState(object client)
+		internal static object GetModuleSyncRoot(object client)
 		{
 			return ((ModuleNoahClientProcess)client).ModuleSyncRoot;
 		}
@@ -505,7 +504,7 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetHelperResult(object helper)
+		internal static object GetUnboundActions(object helper)
 		{
 			return ((global::ModuleAPI.Core.UnboundActionTracker)helper).Actions;
 		}
@@ -531,7 +530,7 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetSecondServiceInstance()
+		internal static object GetSettingsCache()
 		{
 			return ModuleProcessHolder.GetInstance().Data;
 		}
@@ -621,7 +620,7 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetServiceManufacturer(object service)
+		internal static object GetManufacturers(object service)
 		{
 			return ((SettingsCache)service).GetManufacturers();
 		}
@@ -659,19 +658,19 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object QueryServiceFirst(object service)
+		internal static object GetModuleCategories(object service)
 		{
 			return ((SettingsCache)service).GetModuleCategories();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object QueryServiceSecond(object service)
+		internal static object GetModules(object service)
 		{
 			return ((SettingsCache)service).GetModules();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object QueryServiceThird(object service)
+		internal static object GetActionConverters(object service)
 		{
 			return ((SettingsCache)service).GetActionConverters();
 		}
@@ -732,9 +731,9 @@ namespace Privevex.Noah.Modules
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetPatientSetupForCompanyModules(object clientCore, int handle, int patientId, bool flag)
+		internal static object GetPatientSetupForCompanyModules(object clientCore, int handle, int moduleId, bool flag)
 		{
-			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).GetPatientSetupForCompanyModules(handle, patientId, flag);
+			return ((Privevex.Noah.ClientIF.IClientCore)clientCore).GetPatientSetupForCompanyModules(handle, moduleId, flag);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -23,7 +23,7 @@ namespace Privevex.Noah.Modules
         /// <param name="patientIds">Patient ID(s)</param>
         public void GetPatientIDsByInfo(string patientInfo, out int[] patientIds)
         {
-            if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientIDsByInfo() => patientInfo: {0}", MethodBase.GetCurrentMethod().Name);
+            if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientIDsByInfo() => patientInfo: {0}", MethodBase.GetCurrentMethod().Name);
 
             try
             {
@@ -32,11 +32,11 @@ namespace Privevex.Noah.Modules
                 this.ThrowIfNotInitialized();
                 // The manufacturer is passed as its integer value. The search text goes to the
                 // host unchanged, so its pattern format is whatever the host accepts.
-                core.GetPatientFromIdentification(this.sub, patientInfo, (int)this.Manufacturer.ModuleTypeId, out patientIds);
+                ClientCore.GetPatientFromIdentification(this.InstanceId, patientInfo, this.Manufacturer.ModuleTypeId, out patientIds);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 // A bare throw keeps the original stack trace for the caller after the error is
                 // logged.
                 throw;
@@ -45,7 +45,7 @@ namespace Privevex.Noah.Modules
             {
                 // The exit message is written from finally, so it is logged on both normal return
                 // and exception.
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientIDsByInfo() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientIDsByInfo() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -80,25 +80,23 @@ namespace Privevex.Noah.Modules
         [Obsolete]
         public NoahDataObjects.PatientSetup[] GetPatientsSetup()
         {
-            Privevex.Noah.ClientIF.PatientSetup[] setupData = null;
-
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
                 // This obsolete variant differs from GetPatientsSetupEx only in passing true as
                 // the last argument and in the result type it converts to.
-                setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient.Id, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
+                Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])ClientCore.GetPatientsSetup(this.InstanceId, this.CurrentPatient.Id, connectedModuleId, true);
                 return Convert(setupData);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetup() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -112,21 +110,21 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
                 // No patient is passed here; Noah answers for its current patient.
                 // The last argument is true, as in the other obsolete variant.
-                Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientSetupForCompanyModules(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, true);
+                Privevex.Noah.ClientIF.PatientSetup[] setupData = (Privevex.Noah.ClientIF.PatientSetup[])ClientCore.GetPatientSetupForCompanyModules(this.InstanceId, connectedModuleId, true);
                 return Convert(setupData);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetupForCompanyModules() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -162,21 +160,21 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetup()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
                 // Same call as GetPatientsSetup but with false as the last argument. The result is
                 // converted to the newer PatientSetup type.
-                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientsSetup(this.sub, this.CurrentPatient.Id, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
+                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])ClientCore.GetPatientsSetup(this.InstanceId, this.CurrentPatient.Id, connectedModuleId, false);
                 return ConvertEx(patientSetups);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetup() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetup() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -189,21 +187,21 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetupForCompanyModules()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
                 // Same call as GetPatientSetupForCompanyModules but with false as the last
                 // argument.
-                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])core.GetPatientSetupForCompanyModules(this.sub, NJICEFBEOJOEJEEPGFCOPBJOHEFEMLDGCNOG, false);
+                Privevex.Noah.ClientIF.PatientSetup[] patientSetups = (Privevex.Noah.ClientIF.PatientSetup[])ClientCore.GetPatientSetupForCompanyModules(this.InstanceId, connectedModuleId, false);
                 return ConvertEx(patientSetups);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetPatientSetupForCompanyModules() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetPatientSetupForCompanyModules() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -216,21 +214,21 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("IsNoahAlive()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("IsNoahAlive()", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
 
                 // Initialisation is checked before asking the host, so this call throws rather
                 // than returning false when the API is not initialised.
-                return core.IsNoahAlive(this.sub);
+                return ClientCore.IsNoahAlive(this.InstanceId);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("IsNoahAlive() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("IsNoahAlive() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -243,22 +241,22 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetupKeys({0})", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetManufacturerSetupKeys({0})", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
 
                 // The host result is cast to a string array, so a result of another type throws
                 // InvalidCastException.
-                return (string[])core.GetManufacturerSetupKeys(this.sub, ManufacturerID);
+                return (string[])ClientCore.GetManufacturerSetupKeys(this.InstanceId, ManufacturerID);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error("GetManufacturerSetupKeys() : error => ", ex);
+                logger.Error(ex);
+                logger.Error("GetManufacturerSetupKeys() : error => ", ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetupKeys() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetManufacturerSetupKeys() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -291,23 +289,23 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetup({0})", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetManufacturerSetup({0})", MethodBase.GetCurrentMethod().Name);
                 this.ThrowIfNotInitialized();
                 
                 // The host result is cast to the interface array, so a result of another array
                 // type throws here and is logged below.
-                IManufacturerSetup[] manufacturerSetups = (IManufacturerSetup[])core.GetManufacturerSetup(this.sub, ManufacturerID, Keys);
+                IManufacturerSetup[] manufacturerSetups = (IManufacturerSetup[])ClientCore.GetManufacturerSetup(this.InstanceId, ManufacturerID, Keys);
 
                 return Convert(manufacturerSetups);
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error("GetManufacturerSetup() : error => ", ex);
+                logger.Error("GetManufacturerSetup() : error => ", ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("GetManufacturerSetup() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("GetManufacturerSetup() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -321,11 +319,11 @@ namespace Privevex.Noah.Modules
 
             IManufacturerSetup[] manufacturerSetupNoah = new IManufacturerSetup[manufacturerSetups.Length];
 
-            // Each item is created by the host through core rather than constructed here, so this
-            // conversion needs an initialised core and sub.
+            // Each item is created by the host through ClientCore rather than constructed here, so
+            // this conversion needs an initialised ClientCore and InstanceId.
             for (int i = 0; i < manufacturerSetupNoah.Length; i++)
             {
-                manufacturerSetupNoah[i] = (IManufacturerSetup) core.CreateManufacturerSetup(this.sub, manufacturerSetups[i].ManufacturerID, manufacturerSetups[i].Key, manufacturerSetups[i].Data);
+                manufacturerSetupNoah[i] = (IManufacturerSetup) ClientCore.CreateManufacturerSetup(this.InstanceId, manufacturerSetups[i].ManufacturerID, manufacturerSetups[i].Key, manufacturerSetups[i].Data);
             }
 
             return manufacturerSetupNoah;
@@ -340,9 +338,9 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("PutManufacturerSetup()", MethodBase.GetCurrentMethod().Name);
 
-                // A null array returns before CheckInit, so it does nothing even when the API is
+                // A null array returns before ThrowIfNotInitialized, so it does nothing even when the API is
                 // not initialised. An empty array still goes through the checks and is passed on
                 // to the host.
                 if (SetupData == null) return;
@@ -353,7 +351,7 @@ namespace Privevex.Noah.Modules
                 // size test.
                 if (noahProperties.MaxManufacturerBlobSize == null)
                 {
-                    DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup() => MaxManufacturerBlobSize is null");
+                    logger.DebugFormat("PutManufacturerSetup() => MaxManufacturerBlobSize is null");
                     throw new Exception("MaxManufacturerBlobSize parameter is not defined");
                 }
 
@@ -364,23 +362,23 @@ namespace Privevex.Noah.Modules
                     // 1025 bytes throws ArgumentException, while one of exactly 1024 bytes passes.
                     if (SetupData[i].Data.Length > noahProperties.MaxManufacturerBlobSize)
                     {
-                        DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup() : data records length {0} exceeding 'MaxManufacturerBlobSize' {1} for Index {2}", SetupData[i].Data.Length, noahProperties.MaxManufacturerBlobSize, i);
+                        logger.DebugFormat("PutManufacturerSetup() : data records length {0} exceeding 'MaxManufacturerBlobSize' {1} for Index {2}", SetupData[i].Data.Length, noahProperties.MaxManufacturerBlobSize, i);
                         throw new System.ArgumentException("data records length exceeding 'MaxManufacturerBlobSize'");
                     }
                 }
 
-                // Convert builds the host-side objects through core, so it must run after
-                // CheckInit and after the size checks.
-                core.PutManufacturerSetup(this.sub, Convert(SetupData));
+                // Convert builds the host-side objects through ClientCore, so it must run after
+                // ThrowIfNotInitialized and after the size checks.
+                ClientCore.PutManufacturerSetup(this.InstanceId, Convert(SetupData));
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error("PutManufacturerSetup : ", ex);
+                logger.Error("PutManufacturerSetup : ", ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("PutManufacturerSetup() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("PutManufacturerSetup() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
         #endregion
@@ -394,7 +392,7 @@ namespace Privevex.Noah.Modules
         {
             try
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("Dispose()", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("Dispose()", MethodBase.GetCurrentMethod().Name);
 
                 // The COM server is ended before this object is disconnected. Errors are logged
                 // and rethrown, so Dispose itself can throw.
@@ -403,12 +401,12 @@ namespace Privevex.Noah.Modules
             }
             catch (Exception ex)
             {
-                DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+                logger.Error(ex);
                 throw;
             }
             finally
             {
-                if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled) DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("Dispose() => Exit", MethodBase.GetCurrentMethod().Name);
+                if (logger.IsDebugEnabled) logger.DebugFormat("Dispose() => Exit", MethodBase.GetCurrentMethod().Name);
             }
         }
 

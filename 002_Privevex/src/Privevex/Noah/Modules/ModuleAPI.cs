@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Permissions;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 using log4net;
@@ -28,24 +26,24 @@ namespace Privevex.Noah.Modules
 	public sealed partial class ModuleAPI : MarshalByRefObject, IDisposable
 	{
 		private Module module;
-		private bool GADKHMLKKPGHFHBFGMGKAGOGNNOHBDJMAGCC;
-		private bool BFIFMKJIGLNAHLLIFHGEBFFBHIAIGKHHDEIC;
+		private bool initialized;
+		private bool disposed;
 		private int userId;
 		private int patientId;
 		private int languageId;
 		private EventPublisher eventPublisher;
 		private ModuleInternals.EventForwarder eventForwarder;
-		private static readonly ILog DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF;
-		private readonly int? FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB;
+		private static readonly ILog logger;
+		private readonly int? actionId;
 		private readonly int? archivedActionId;
-		private readonly int? MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO;
+		private readonly int? unboundActionId;
 		private readonly int? moduleId;
 		private readonly bool? print;
 		private readonly DateTime? actionGroup;
-		private readonly LaunchInfo DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD;
+		private readonly LaunchInfo launchInfo;
 		private ModuleInternals.CallbackSink callbackSink;
-		private User MPCMHPMILHDKPBLJCJINKNAJKMMIIEBBCDLO;
-		private Patient LLGEPJAHHJMJJCLIPEEMKOOCOCANHJGANDBJ;
+		private User currentUser;
+		private Patient currentPatient;
 
 		/// <summary>
 		/// Runs once per AppDomain before any instance exists. The process id goes into the log4net
@@ -58,7 +56,7 @@ namespace Privevex.Noah.Modules
 			ConfigureLogging();
 			// The logger is fetched only after configuration, so it binds to the repository that
 			// ConfigureAndWatch has just set up.
-			DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+			logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		}
 
 		/// <summary>
@@ -91,9 +89,9 @@ namespace Privevex.Noah.Modules
 			{
 				try
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 					}
 					// Created lazily on first access. The forwarder is built together with the
 					// publisher so events reach it from the start.
@@ -106,14 +104,14 @@ namespace Privevex.Noah.Modules
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+					logger.Error(ex);
 					throw;
 				}
 				finally
 				{
-					if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+					if (logger.IsDebugEnabled)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+						logger.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 					}
 				}
 			}
@@ -123,18 +121,18 @@ namespace Privevex.Noah.Modules
 		{
 			try
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 				}
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsInfoEnabled)
+				if (logger.IsInfoEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.MachineName);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.UserName);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.Is64BitProcess);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.OSVersion);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.Version);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.CurrentDirectory);
+					logger.InfoFormat("", Environment.MachineName);
+					logger.InfoFormat("", Environment.UserName);
+					logger.InfoFormat("", Environment.Is64BitProcess);
+					logger.InfoFormat("", Environment.OSVersion);
+					logger.InfoFormat("", Environment.Version);
+					logger.InfoFormat("", Environment.CurrentDirectory);
 					// Each assembly block has its own catch, so a failure here costs only these
 					// log lines and does not abort construction. GetEntryAssembly can be null when
 					// the host is unmanaged, which lands in this catch.
@@ -143,69 +141,69 @@ namespace Privevex.Noah.Modules
 						Assembly entryAssembly = Assembly.GetEntryAssembly();
 						if (!string.IsNullOrEmpty(entryAssembly.Location))
 						{
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.GetName().Version);
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.FullName);
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", entryAssembly.Location);
+							logger.InfoFormat("", entryAssembly.GetName().Version);
+							logger.InfoFormat("", entryAssembly.FullName);
+							logger.InfoFormat("", entryAssembly.Location);
 						}
 					}
 					catch (Exception ex)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
+						logger.Warn("", ex);
 					}
 					try
 					{
 						Assembly executingAssembly = Assembly.GetExecutingAssembly();
 						if (!string.IsNullOrEmpty(executingAssembly.Location))
 						{
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", executingAssembly.GetName().Version);
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", executingAssembly.FullName);
-							DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", FileVersionInfo.GetVersionInfo(executingAssembly.Location).FileVersion);
+							logger.InfoFormat("", executingAssembly.GetName().Version);
+							logger.InfoFormat("", executingAssembly.FullName);
+							logger.InfoFormat("", FileVersionInfo.GetVersionInfo(executingAssembly.Location).FileVersion);
 						}
 					}
 					catch (Exception ex)
 					{
-						DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
+						logger.Warn("", ex);
 					}
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", Environment.CommandLine);
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", AppDomain.CurrentDomain.FriendlyName);
+					logger.InfoFormat("", Environment.CommandLine);
+					logger.InfoFormat("", AppDomain.CurrentDomain.FriendlyName);
 				}
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", new object[0]);
+				logger.InfoFormat("", new object[0]);
 				// Bad or missing launch arguments are logged as a warning and not rethrown. The
 				// readonly ids, print and actionGroup then stay null, and
-				// DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD stays null too.
+				// launchInfo stays null too.
 				try
 				{
 					CmdLineModuleAPI commandLine = new CmdLineModuleAPI(Environment.GetCommandLineArgs());
-					FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB = commandLine.ActionID;
+					actionId = commandLine.ActionID;
 					archivedActionId = commandLine.ArchivedActionID;
-					MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO = commandLine.UnboundActionID;
+					unboundActionId = commandLine.UnboundActionID;
 					moduleId = commandLine.ModuleID;
 					actionGroup = commandLine.ActionGroup;
 					print = commandLine.Print;
 
-					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD = new LaunchInfo();
-					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ModuleId = moduleId;
-					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.ActionGroup = actionGroup;
+					launchInfo = new LaunchInfo();
+					launchInfo.ModuleId = moduleId;
+					launchInfo.ActionGroup = actionGroup;
 					// A missing print flag becomes false here, while the print field itself keeps
 					// the null.
-					DABNOPKDJHIIAFIEHLFLMLNDNPCMKMHOEPHD.Print = print.GetValueOrDefault();
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.InfoFormat("", new object[] { FDKJMPEECOLIJAKKMKNBKNNBJDFHHLDJJJLB, archivedActionId, MINGEOEFKLMOIDHAIGLPHOPFJBAPBNLCENPO, moduleId, actionGroup, print });
+					launchInfo.Print = print.GetValueOrDefault();
+					logger.InfoFormat("", new object[] { actionId, archivedActionId, unboundActionId, moduleId, actionGroup, print });
 				}
 				catch (Exception ex)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Warn("", ex);
+					logger.Warn("", ex);
 				}
 			}
 			catch (Exception ex)
 			{
-				DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.Error(ex);
+				logger.Error(ex);
 				throw;
 			}
 			finally
 			{
-				if (DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.IsDebugEnabled)
+				if (logger.IsDebugEnabled)
 				{
-					DDAJBADPKCPFBOJFKPJMAMBBLEHGGDCFGKEF.DebugFormat("", MethodBase.GetCurrentMethod().Name);
+					logger.DebugFormat("", MethodBase.GetCurrentMethod().Name);
 				}
 			}
 		}

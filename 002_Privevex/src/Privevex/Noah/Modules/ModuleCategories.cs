@@ -1,4 +1,3 @@
-using Privevex.Noah.ClientIF;
 
 namespace Privevex.Noah.Modules
 {
@@ -14,7 +13,7 @@ namespace Privevex.Noah.Modules
             // The runtime check runs before the collection is handed to the routine below, so that
             // routine never receives an instance built without it.
             CheckRuntime();
-            // Passes the new collection, cast to object, to a helper; the constructor is internal,
+            // Passes the new collection to the per-instance hook; the constructor is internal,
             // so only this assembly creates collections.
             RegisterInstance(this);
 		}

@@ -1,4 +1,3 @@
-
 namespace Privevex.Noah.Modules
 {
 	/// <summary>
@@ -36,7 +35,7 @@ namespace Privevex.Noah.Modules
         internal ModuleCategory(Privevex.Noah.ClientIF.IModuleCategory category, ModuleCategories parent)
             : this()
         {
-            int instanceId = GetInstanceId(Create());
+            int instanceId = GetInstanceId(GetProcess());
             code = (short)GetCode(category, instanceId);
             name = (string)GetName(category, instanceId);
             this.parent = parent;
@@ -100,36 +99,36 @@ namespace Privevex.Noah.Modules
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object Create()
+        internal static object GetProcess()
         {
             // Returns object, so callers must cast the result themselves.
             return ModuleProcessHolder.GetInstance();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetInstanceId(object a)
+        internal static int GetInstanceId(object process)
         {
             // Throws InvalidCastException if the argument does not implement the instance-id
             // interface; a null argument gives NullReferenceException.
-            return ((ModuleNoahClientProcess)a).InstanceId;
+            return ((ModuleNoahClientProcess)process).InstanceId;
         }
 
         /// <summary>
         /// Each of these readers casts the argument to the client interface IModuleCategory and
-        /// passes l through unchanged.
+        /// passes instanceId through unchanged.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static int GetCode(object a, int l)
+        internal static int GetCode(object category, int instanceId)
         {
             // The short field Code and this int result differ in range; storing the result back
             // into Code needs a cast and keeps only the low 16 bits.
-            return ((Privevex.Noah.ClientIF.IModuleCategory)a).Code(l);
+            return ((Privevex.Noah.ClientIF.IModuleCategory)category).Code(instanceId);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object GetName(object a, int l)
+        internal static object GetName(object category, int instanceId)
         {
-            return ((Privevex.Noah.ClientIF.IModuleCategory)a).Name(l);
+            return ((Privevex.Noah.ClientIF.IModuleCategory)category).Name(instanceId);
         }
     }
 }

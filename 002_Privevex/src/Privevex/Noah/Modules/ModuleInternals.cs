@@ -48,7 +48,7 @@ namespace Privevex.Noah.Modules.ModuleInternals
 
 		internal bool IsRegistered
 		{
-			get { return ModuleProcessHolder.GetInstance().IsLoading; }
+			get { return ModuleProcessHolder.GetInstance().IsLoaded; }
 		}
 
 		internal void Register(CallbackHandlerDelegate handler, int callbackId, ICallbackHandler callbackHandler)

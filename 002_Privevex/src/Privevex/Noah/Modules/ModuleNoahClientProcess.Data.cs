@@ -1,8 +1,6 @@
 using System;
 using ModuleAPI.Settings;
 
-using Privevex.Noah.ClientIF;
-
 namespace Privevex.Noah.Modules
 {
     internal partial class ModuleNoahClientProcess
@@ -74,12 +72,12 @@ namespace Privevex.Noah.Modules
     /// <summary>
     /// The server's properties, asked of Noah through the process's connection.
     /// </summary>
-    internal static class Common
+    internal static class ServerProperties
     {
         internal static object GetNoahProperties()
         {
             ModuleNoahClientProcess process = ModuleProcessHolder.GetInstance();
-            return ((IClientCore)process.NoahClient).GetNoahProperties(process.InstanceId);
+            return process.NoahClient.GetNoahProperties(process.InstanceId);
         }
     }
 }

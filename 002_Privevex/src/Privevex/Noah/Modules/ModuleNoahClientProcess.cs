@@ -29,7 +29,7 @@ namespace Privevex.Noah.Modules
         private NoahEventReceiver _eventReceiver;
         private INoahClient _noahClient;
         private int _moduleId;
-        private bool _isLoading;
+        private bool _isLoaded;
 
         public ModuleNoahClientProcess()
         {
@@ -60,15 +60,15 @@ namespace Privevex.Noah.Modules
             }
         }
 
-        internal bool IsLoading
+        internal bool IsLoaded
         {
             get
             {
-                return _isLoading;
+                return _isLoaded;
             }
             private set
             {
-                _isLoading = value;
+                _isLoaded = value;
             }
         }
 
@@ -99,7 +99,7 @@ namespace Privevex.Noah.Modules
                     // The setting is read through the holder's instance id, not this object's
                     // _instanceId, so both must refer to the same connection for the lookup to
                     // match.
-                    object setting = ((IClientCore)NoahClient).GetGlobalClientSettings(ModuleProcessHolder.GetInstance().InstanceId, "ModuleCallbackHandler.EditOldMethod");
+                    object setting = NoahClient.GetGlobalClientSettings(ModuleProcessHolder.GetInstance().InstanceId, "ModuleCallbackHandler.EditOldMethod");
                     if (setting != null)
                     {
                         // A non-null setting that is not a bool throws InvalidCastException here;
@@ -154,7 +154,7 @@ namespace Privevex.Noah.Modules
                     {
                         // Built once from the service's properties and cached until Shutdown,
                         // Dispose, Initialize or the setter replaces it.
-                        _noahProperties = new Privevex.Noah.Modules.NoahProperties((Privevex.Noah.ClientIF.NoahProperties)Common.GetNoahProperties());
+                        _noahProperties = new Privevex.Noah.Modules.NoahProperties((Privevex.Noah.ClientIF.NoahProperties)ServerProperties.GetNoahProperties());
                     }
                     return _noahProperties;
                 }
@@ -262,7 +262,7 @@ namespace Privevex.Noah.Modules
                 // reference.
                 _clientConnect.Disconnect(ModuleProcessHolder.GetInstance().InstanceId);
                 _connected = false;
-                IsLoading = false;
+                IsLoaded = false;
             }
             finally
             {
@@ -349,7 +349,7 @@ namespace Privevex.Noah.Modules
 
                 // Set only after Initialize succeeded, since an exception from Initialize skips
                 // this line.
-                IsLoading = true;
+                IsLoaded = true;
             }
             finally
             {

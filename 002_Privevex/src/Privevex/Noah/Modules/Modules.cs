@@ -1,18 +1,10 @@
 #region Using directives
 
 using System;
-using System.Linq;
-using System.Reflection;
-using System.Resources;
-using System.Security.Cryptography;
-
-using log4net;
 
 
 
-using Privevex;
-using Privevex.Noah;
-using Privevex.Noah.ClientIF;
+
 
 #endregion
 

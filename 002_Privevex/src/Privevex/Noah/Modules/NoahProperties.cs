@@ -1,4 +1,3 @@
-using Privevex.Noah.ClientIF;
 using log4net;
 
 namespace Privevex.Noah.Modules

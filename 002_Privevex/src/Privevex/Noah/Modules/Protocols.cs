@@ -1,8 +1,6 @@
 #pragma warning disable
 namespace Privevex.Noah.Modules
 {
-    using Privevex.Noah;
-    using System.Reflection;
 
     public partial class Protocols : NoahObjectCollection<Protocol>
     {

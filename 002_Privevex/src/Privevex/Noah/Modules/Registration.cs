@@ -49,13 +49,11 @@ namespace Privevex.Noah.Modules
                 // Converters are registered with NOAH_EXTERN. The unregister call takes no version
                 // type or path, so a converter is identified there only by data type, both formats
                 // and the validate flag.
-                bool flag = this.client.RegisterActionConverter(this.userId, NoahVersionType.NOAH_EXTERN, path, dataType, fromDataFmt, toDataFmt, validateFlag);
+                result = this.client.RegisterActionConverter(this.userId, NoahVersionType.NOAH_EXTERN, path, dataType, fromDataFmt, toDataFmt, validateFlag);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("RegisterActionConverter resulted in [{0}]", flag);
+                    Log.DebugFormat("RegisterActionConverter resulted in [{0}]", result);
                 }
-
-                result = flag;
             }
             catch (Exception exception)
             {
@@ -81,7 +79,7 @@ namespace Privevex.Noah.Modules
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool RegisterModule(RegistrationData regData)
         {
-            bool flag;
+            bool registered;
             try
             {
                 if (Log.IsDebugEnabled)
@@ -159,13 +157,11 @@ namespace Privevex.Noah.Modules
                 // This is the single call that registers the module. The descriptor and alias
                 // objects built above were only created on the client and have no effect unless
                 // this call is reached. If it throws, the exception is logged and rethrown.
-                bool flag2 = this.client.RegisterModule4(this.userId, regData.ManufacturerId, regData.ManufacturerModuleId, (string) regData.ModuleName, (string) regData.Version, regData.ModuleCategory, (string) regData.ExePath, (string) regData.ButtonDLLPath, (string) regData.HelpPath, (string) regData.PrintHandler, regData.Show, actionMake, actionShow, protocols, moduleAlias, (string) regData.IMCServer, (string) regData.UninstallCmd);
+                registered = this.client.RegisterModule4(this.userId, regData.ManufacturerId, regData.ManufacturerModuleId, regData.ModuleName, regData.Version, regData.ModuleCategory, regData.ExePath, regData.ButtonDLLPath, regData.HelpPath, regData.PrintHandler, regData.Show, actionMake, actionShow, protocols, moduleAlias, regData.IMCServer, regData.UninstallCmd);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("RegisterModule resulted in [{0}]", flag2);
+                    Log.DebugFormat("RegisterModule resulted in [{0}]", registered);
                 }
-
-                flag = flag2;
             }
             catch (Exception exception)
             {
@@ -180,7 +176,7 @@ namespace Privevex.Noah.Modules
                 }
             }
 
-            return flag;
+            return registered;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -281,13 +277,11 @@ namespace Privevex.Noah.Modules
 
                 // This has to match the dataType, fromDataFmt and toDataFmt values used when the
                 // converter was registered.
-                bool flag = this.client.UnregisterActionConverter(this.userId, dataType, fromDataFmt, toDataFmt, validateFlag);
+                result = this.client.UnregisterActionConverter(this.userId, dataType, fromDataFmt, toDataFmt, validateFlag);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("UnregisterActionConverter resulted in [{0}]", flag);
+                    Log.DebugFormat("UnregisterActionConverter resulted in [{0}]", result);
                 }
-
-                result = flag;
             }
             catch (Exception exception)
             {
@@ -308,7 +302,7 @@ namespace Privevex.Noah.Modules
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool UnRegisterModule(int manufacturerId, int manufacturerModuleId)
         {
-            bool flag;
+            bool unregistered;
             try
             {
                 if (Log.IsDebugEnabled)
@@ -325,13 +319,11 @@ namespace Privevex.Noah.Modules
                 // The module is identified only by the manufacturer and module ids. These must be
                 // the ones passed as ManufacturerId and ManufacturerModuleId in the
                 // RegistrationData at registration.
-                bool flag2 = this.client.UnregisterModule(this.userId, manufacturerId, manufacturerModuleId);
+                unregistered = this.client.UnregisterModule(this.userId, manufacturerId, manufacturerModuleId);
                 if (Log.IsDebugEnabled)
                 {
-                    Log.DebugFormat("UnregisterModule resulted in [{0}]", flag2);
+                    Log.DebugFormat("UnregisterModule resulted in [{0}]", unregistered);
                 }
-
-                flag = flag2;
             }
             catch (Exception exception)
             {
@@ -346,7 +338,7 @@ namespace Privevex.Noah.Modules
                 }
             }
 
-            return flag;
+            return unregistered;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -530,7 +530,7 @@ namespace Privevex.Noah.Modules
 			{
 				// The lookup runs only while connected and a module manager exists. Until a match
 				// is found, the result stays null and the lookup is retried on the next read.
-				if (_module == null && ModuleContext.GetSettings().IsLoading && ModuleContext.GetSettings().Data != null)
+				if (_module == null && ModuleContext.GetSettings().IsLoaded && ModuleContext.GetSettings().Data != null)
 				{
 					var modules = ModuleContext.GetSettings().Data.GetModules();
 					foreach (Module module in modules)
